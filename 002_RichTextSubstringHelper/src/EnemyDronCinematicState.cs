@@ -1,0 +1,4 @@
+public class EnemyDronCinematicState : EnemyDronState {
+    public EnemyDronCinematicState(ACharacterController targetController) : base(targetController) {
+    }
+}

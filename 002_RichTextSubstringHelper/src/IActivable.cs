@@ -1,0 +1,7 @@
+/// <summary>
+/// Contract for objects that report a boolean status through GetStatus.
+/// </summary>
+public interface IActivable
+{
+    bool GetStatus();
+}

@@ -1,0 +1,5 @@
+public interface IBulletActivable
+{
+    void BulletActivation(RayCastCollisionCustom colli);
+    bool GetBulletActivatedState();
+}

@@ -1,0 +1,4 @@
+public interface IEnvDynamic
+{
+    void OnEnvUpdate(EnvPack newPack);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IHookActivable
+{
+    void HookActivation(RaycastHit colli);
+}

@@ -1,0 +1,4 @@
+public interface ILevelDynamic
+{
+    void Restart(bool isHardReset);
+}

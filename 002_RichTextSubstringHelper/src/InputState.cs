@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public enum InputState
+{
+    Down,
+    Held,
+    Up
+}

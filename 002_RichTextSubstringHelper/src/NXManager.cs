@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class NXManager : GenericSingleton<NXManager>
+{
+    public static bool IsInit;
+
+    protected override void Init()
+    {
+    }
+}

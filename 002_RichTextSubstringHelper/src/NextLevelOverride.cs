@@ -1,0 +1,5 @@
+using UnityEngine;
+public class NextLevelOverride : MonoBehaviour
+{
+    public SO_Level TutorialNextLevelOverride;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class NumeroBossActionGroup : MonoBehaviour
+{
+    #region Fields
+    public NumeroBossAction[] actions;
+    #endregion
+}

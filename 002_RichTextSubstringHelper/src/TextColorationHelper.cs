@@ -1,0 +1,6 @@
+/// <summary>
+/// Declares a class with no fields or methods.
+/// </summary>
+public class TextColorationHelper
+{
+}

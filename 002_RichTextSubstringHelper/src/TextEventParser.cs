@@ -1,0 +1,6 @@
+public class TextEventParser
+{
+    public void Init()
+    {
+    }
+}

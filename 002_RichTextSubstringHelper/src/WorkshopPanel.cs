@@ -1,0 +1,8 @@
+using System;
+using TMPro;
+using UnityEngine;
+
+public class WorkshopPanel : StageSelectPanel
+{
+    public static Action<WorkshopLevelDiv> OnDivUpdate;
+}
