@@ -1,6 +1,5 @@
 using BrainCloud;
 using BrainCloud.LitJson;
-using CustomExtensions;
 using FMOD.Studio;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Curvy;
 
 public class EnemyDronPatrollingState : EnemyDronState
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Curvy;
 using FMODUnity;
 
 public class EnemyDronSpawningState : EnemyDronState

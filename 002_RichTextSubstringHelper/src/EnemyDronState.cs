@@ -14,6 +14,10 @@ public class EnemyDronState : CharacterState {
         }
     }
     
+    protected static float CustomDeltaTime => EnemyDronController.CustomDeltaTime;
+    protected static float CustomFixedDeltaTime => EnemyDronController.CustomFixedDeltaTime;
+    protected static float CustomTimeScale => EnemyDronController.CustomTimeScale;
+
     public EnemyDronState(ACharacterController targetController) : base(targetController) {
         
     }

@@ -60,9 +60,21 @@ public class EnvPack : ScriptableObject
     }
     #endregion
 
+    /// <summary>
+    /// Puts a copy of the prefab in the source's place (parent, local pose and name) and removes the source. Returns null without a prefab.
+    /// </summary>
     public static T SwitchPrefabs<T>(Transform source, T prefab) where T : MonoBehaviour
     {
-        return default;
+        if (prefab == null)
+            return default;
+
+        T newObject = Instantiate(prefab, source.parent);
+        newObject.name = source.name;
+        newObject.transform.localPosition = source.localPosition;
+        newObject.transform.localRotation = source.localRotation;
+        newObject.transform.localScale = source.localScale;
+        Destroy(source.gameObject);
+        return newObject;
     }
     [System.Serializable]
     public class EnvMaterialList

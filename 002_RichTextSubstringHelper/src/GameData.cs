@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using FMODUnity;
 using UnityEngine;
-using UIPopups;
 
 [System.Serializable]
 public class GameData

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ShadowPA.Core;
-using ObsarixUtils;
 using UnityEngine;
 using Random = System.Random;
 
@@ -535,9 +533,9 @@ public class GrapplingHook : MonoBehaviour
 
     RaycastHit CastSphereForLaunching(Vector3 direction, RaycastHit previousHit = default(RaycastHit))
     {
-        if(Fendeno.OptionManager.GameDataIsLoaded)
+        if(OptionManager.GameDataIsLoaded)
         {
-            if(!Fendeno.OptionManager.GameDataLoaded.AimAssist)
+            if(!OptionManager.GameDataLoaded.AimAssist)
             {
                 return default;
             }

@@ -96,7 +96,7 @@ public class LevelBehavior_Convention : ALevelBehavior
 
         if ((needSend || firstTime) && BrainCloudManager.IsReady)
         {
-            BrainCloudManager.SendTime(LevelDataSO, deathCount: -1, (rank) =>
+            BrainCloudManager.SendTime(LevelDataSO, -1, (rank) =>
             {
                 GenericSingleton<PauseManager>.Instance.LBContainer.ForceUpdateLeaderboardRanks(false);
             });

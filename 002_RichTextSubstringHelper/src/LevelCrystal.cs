@@ -131,7 +131,7 @@ public class LevelCrystal : MonoBehaviour, IActivable, ILevelDynamic, IBulletAct
     {
         LevelCrystal targetPrefab = EnvPack.SwitchPrefabs(transform, newPack.LevelCrystalPrefab);
 
-        // Nothing is copied when SwitchPrefabs gives no new crystal.
+        // SwitchPrefabs gives no new crystal when the pack has no crystal prefab: nothing is copied then.
         if(!targetPrefab)
         {
             return;

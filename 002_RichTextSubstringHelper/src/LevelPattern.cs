@@ -204,7 +204,7 @@ public class LevelPattern : MonoBehaviour
         {
             CubeMaterial.CubeShaderType type = cubes[i].CubeDisplayState.ShaderTypeDesired;
             
-            if (type == CubeMaterial.CubeShaderType.None)
+            if (type == CubeMaterial.CubeShaderType.Normal)
             {
                 type = CubeMaterial.CubeShaderType.Cutout;
             } 

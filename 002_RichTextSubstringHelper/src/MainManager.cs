@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GlobalUtils;
 using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -377,7 +376,7 @@ public class MainManager : GenericSingleton<MainManager>
 
     private void SendCrashReport()
     {
-        ConsoleV.SendMail("Crash report", OptionManager.GameDataLoaded.DisplayedName + " / " + OptionManager.GameDataLoaded.UniquePlayerID, CrashReport.lastReport.text);
+        ConsoleV.SendMail("Crash report", OptionManager.GameDataLoaded.DisplayedName + " / " + OptionManager.GameDataLoaded.UniquePlayerID, CrashReport.lastReport.text, null);
         Debug.Log("Crash report sent => \n" + CrashReport.lastReport.text);
         CrashReport.RemoveAll();
     }

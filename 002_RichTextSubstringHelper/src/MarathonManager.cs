@@ -1,5 +1,4 @@
 using GameSparks.Core;
-using GlobalUtils;
 using System;
 using System.Collections;
 using System.Linq;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using GlobalUtils;
 using Rewired;
 
 public class MenuManager : GenericSingleton<MenuManager>

@@ -16,6 +16,7 @@ public class NumeroBossState : CharacterState
     }
 
     protected Transform _BossTransform { get { return _NumeroBossController.transform; } }
+    protected static float CustomDeltaTime => NumeroBossController.CustomDeltaTime;
 
 
     public NumeroBossState(ACharacterController targetController) : base(targetController)

@@ -1,6 +1,5 @@
 using FMODUnity;
 using UnityEngine;
-using UIPopups;
 
 /// <summary>
 /// In which we put all our options mirroring GameData variables

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FMODUnity;
 using Rewired;
 using TMPro;
-using SettingsStruct;
 using System.Linq;
 using GameSparks.Api.Requests;
 using UnityEngine.Rendering.PostProcessing;
@@ -12,7 +11,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
-using static HudManager;
 
 #region GameSettings
 

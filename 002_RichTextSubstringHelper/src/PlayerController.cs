@@ -5,7 +5,6 @@ using System.Linq;
 using FluffyUnderware.Curvy;
 using FluffyUnderware.Curvy.Generator.Modules;
 using FMODUnity;
-using NonSerialized = System.NonSerializedAttribute;
 using Rewired;
 using TMPro;
 using UnityEngine;

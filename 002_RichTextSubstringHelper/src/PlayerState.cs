@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Curves;
+using static Curves;
 using UnityEngine;
 using Rewired;
 using UnityEngine.UI;
@@ -641,7 +641,7 @@ public class PlayerState : CharacterState
 		_activeSpeed = __activeSpeed;
 		PlayerData._timePulling += Time.deltaTime;
 
-		if ( _PlayerControllerTarget.Hook.IsMinPullDistance() )
+		if ( _PlayerControllerTarget.Hook.IsMinPullDistance(1f) )
 		{
 			_activeSpeed *= 0.75f;
 		}
@@ -1057,7 +1057,7 @@ public class PlayerState : CharacterState
 
 		for (int i = 0; i < _PlayerControllerTarget.WallRideColliders.Length; i++)
 		{
-			_bufferedWallrideColliders.Add(_PlayerControllerTarget.WallRideColliders[i].Overlap(_PlayerControllerTarget.VaultLayerMask, QueryTriggerInteraction.UseGlobal));
+			_bufferedWallrideColliders.AddRange(_PlayerControllerTarget.WallRideColliders[i].Overlap(_PlayerControllerTarget.VaultLayerMask, QueryTriggerInteraction.UseGlobal));
 		}
 		
 		return _bufferedWallrideColliders.ToArray();

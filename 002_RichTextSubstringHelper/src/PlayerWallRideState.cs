@@ -7,7 +7,6 @@
  * player off the wall into the airborne state, and stamps a time that CanWallride compares
  * against.
  */
-using cyberhook.core;
 using UnityEngine;
 
 public class PlayerWallRideState : PlayerState

@@ -384,7 +384,7 @@ public class ReplayData
 		_lastDataIndexDisplayed = newIndex;
 		_actionToForce.Clear();
 		GenericSingleton<PauseManager>.Instance.OpenVictory(-1f);
-		LevelManager.Instance.ActiveBehavior.Exit();
+		LevelManager.Instance.ActiveBehavior.Exit(false);
 		LevelManager.ReplayLevelLoadRequest(levelIndex, newTime);
 	}
 
@@ -432,7 +432,7 @@ public class ReplayData
 			GameManager.IsInReplay = true;
 			GameManager.ReplayDataActive = this;
 			Debug.Log("Request level load => " + _cachedFirstLevel.LevelNameKey + " + Pause scene");
-			_cachedFirstLevel.Launch(UseFading: false, useKey: false);
+			_cachedFirstLevel.Launch(false, false);
 		}
 	}
 

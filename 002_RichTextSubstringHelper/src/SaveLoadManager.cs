@@ -803,7 +803,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
     public static void RemoveAllLevelData() {
         List<SO_Level> levelList = new List<SO_Level>();
-        levelList.Add(GameManager.Instance.LevelPack.GetLevelList);
+        levelList.AddRange(GameManager.Instance.LevelPack.GetLevelList);
         for (int i = 0; i < levelList.Count; i++) {
             if (levelList[i] == null) {
                 continue;

@@ -221,7 +221,7 @@ public class StageSelectPanel : MenuPanel
                     result[j].TargetSelectable.MakeNav(
                         j == 0 ? ReturnButton : result[(j - 1).Modulo(result.Length)].TargetSelectable,
                         j == result.Length - 1 ? ReturnButton : result[(j + 1).Modulo(result.Length)].TargetSelectable,
-                        onRight: result[j].TargetLevelContainer.GetComponentInChildren<Selectable>(true));
+                        null, onRight: result[j].TargetLevelContainer.GetComponentInChildren<Selectable>(true));
                 }
             }
             DoLevelDivNavigation();
@@ -391,6 +391,18 @@ public class StageSelectPanel : MenuPanel
 
             SetLevelButtonCallBacks(newDiv);
             return newDiv;
+        }
+
+        protected void SetLevelButtonCallBacks(UILevelDiv levelDiv)
+        {
+            levelDiv.TargetButton.onClick.AddListener(levelDiv.UpdateLevelDetail);
+
+            SentSenderLevelDiv selectSender = levelDiv.GetComponentInChildren<SentSenderLevelDiv>(true);
+            if (selectSender != null)
+            {
+                selectSender.OnSelectEvent.AddListener(levelDiv.OnSelect);
+                selectSender.OnDeSelectEvent.AddListener(() => levelDiv.OnDeSelectCustom());
+            }
         }
 
         void SwitchWorldDiv(WorldButton levelContainerToActivate)

@@ -26,7 +26,7 @@ public class UnityEventSerialized {
             this.ArgumentType = Argument?.GetType();
         }
 
-        public override string ToString() => $"[{String.Join(",", new string[] {
+        public override string ToString() => $@"[{String.Join(",", new string[] {
             MethodName,
             $"{Argument}({ArgumentType})",
             $"objID => {TargetInstanceID}"

@@ -1,0 +1,60 @@
+// Stand-in for the engine's player loop: runs one frame of the scripts at a time, called by the host and the tests.
+using System.Collections;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class EngineLoop
+    {
+        // One frame: input edges, time step, scene loads, Start, FixedUpdate steps, Update, invokes, coroutines, LateUpdate, end of frame, delayed destroys.
+        public static void RunFrame()
+        {
+            Input.NextFrame();
+            Time.NextFrame();
+            SceneManager.Update();
+            foreach (MonoBehaviour b in MonoBehaviour.s_All.ToArray())
+                if (b.m_OnEnabled && !b.m_Started && !b.m_Destroyed)
+                {
+                    b.m_Started = true;
+                    if (b.Call(b.magic.Start) is IEnumerator routine) b.StartCoroutine(routine);
+                }
+            while (Time.NextFixedStep())
+            {
+                Send(b => b.magic.FixedUpdate);
+                Coroutine.Run(Coroutine.Phase.FixedUpdate);
+            }
+            Send(b => b.magic.Update);
+            MonoBehaviour.RunInvokes();
+            Coroutine.Run(Coroutine.Phase.Update);
+            Send(b => b.magic.LateUpdate);
+            Coroutine.Run(Coroutine.Phase.EndOfFrame);
+            Object.DestroyDue();
+        }
+
+        static void Send(System.Func<MonoBehaviour, MethodInfo> message)
+        {
+            foreach (MonoBehaviour b in MonoBehaviour.s_All.ToArray())
+                if (b.m_Started && b.m_OnEnabled && !b.m_Destroyed) b.Call(message(b));
+        }
+
+        // The game closing: OnApplicationQuit to every active script, as the engine sends it before it quits; the host calls it once, after the last frame (when Application.IsQuitting or its frame count is reached).
+        public static void Quit()
+        {
+            foreach (MonoBehaviour b in MonoBehaviour.s_All.ToArray())
+                if (!b.m_Destroyed && b.m_GameObject.activeInHierarchy) b.Call(b.magic.OnApplicationQuit);
+        }
+
+        // A clean start: every object destroyed, no coroutine or invoke left, time at zero, one empty scene.
+        public static void Reset()
+        {
+            foreach (GameObject go in GameObject.s_All.ToArray())
+                if (go.transform.parent == null) Object.DestroyImmediate(go);
+            Object.DestroyDue(true);
+            Coroutine.s_Running.Clear();
+            MonoBehaviour.s_Invokes.Clear();
+            Time.Reset();
+            SceneManager.Reset();
+        }
+    }
+}

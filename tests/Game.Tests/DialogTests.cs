@@ -1,0 +1,82 @@
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+[Collection("EngineLoop")]
+public class DialogTests
+{
+    public DialogTests()
+    {
+        EngineLoop.Reset();
+    }
+
+    private static void RunFrames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineLoop.RunFrame();
+        }
+    }
+
+    private static DialogLine Line(DialogSpeaker speaker, string textKey, bool isBlocking, string endLineEvent = "")
+    {
+        DialogMonoLine line = ScriptableObject.CreateInstance<DialogMonoLine>();
+        line.Speaker = speaker;
+        line.LineTextKeys = new[] { new DialogLine.DialogTextLine(textKey, false, true, isBlocking) { EndLineEvent = endLineEvent } };
+        line.NextLines = new DialogLine[0];
+        return line;
+    }
+
+    [Fact]
+    public void LanguageManager_TranslatesKeysOfACsvWithQuotedFieldsAndDoubledQuotes()
+    {
+        Language_SO language = ScriptableObject.CreateInstance<Language_SO>();
+        language.Text_CSV = new TextAsset("key,text\r\n\r\nGreeting,\"Hello, \"\"friend\"\"\"\r\nlines,\"one\ntwo\"\r\nlonely\r\n");
+        GameObject managers = new GameObject("Managers");
+        managers.SetActive(false);
+        LanguageManager manager = managers.AddComponent<LanguageManager>();
+        typeof(LanguageManager).GetField("Languages", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, new[] { language });
+        managers.SetActive(true);
+
+        Assert.Equal("Hello, \"friend\"", LanguageManager.Instance.QuickTranslate("GREETING"));
+        Assert.Equal("one\ntwo", LanguageManager.Instance.QuickTranslate("lines"));
+        Assert.False(language.KeyExists("lonely"));
+    }
+
+    [Fact]
+    public void Dialog_OfTwoLines_HoldsOnTheBlockingLine_ThenPlaysToItsEndEventAndCloses()
+    {
+        DialogSpeaker speaker = ScriptableObject.CreateInstance<DialogSpeaker>();
+        speaker.TypingSoundEvents = new DialogSpeaker.TypingData[0];
+        DialogLine first = Line(speaker, "Hello", true);
+        first.NextLines = new[] { Line(speaker, "World", false, "Done") };
+
+        GameObject box = new GameObject("Dialog");
+        GameObject textObject = new GameObject("Text", typeof(RectTransform));
+        textObject.transform.SetParent(box.transform);
+        TextMeshProUGUI text = textObject.AddComponent<TextMeshProUGUI>();
+        textObject.AddComponent<DialogTextDisplay>();
+        bool hasEnded = false;
+        AnimationTriggerName trigger = box.AddComponent<AnimationTriggerName>();
+        trigger.EventName = "Done";
+        trigger.EventToTrigger = new UnityEvent();
+        trigger.EventToTrigger.AddListener(() => hasEnded = true);
+        DialogInstance dialog = box.AddComponent<DialogInstance>();
+        dialog.StartingLine = first;
+
+        dialog.LaunchDialog();
+        RunFrames(120);
+        Assert.True(speaker.IsInDialog);
+        Assert.Equal("Hello", text.text);
+        Assert.Equal(5, dialog.CharacterCount);
+
+        dialog.ForceNextLine();
+        RunFrames(120);
+        Assert.Equal("World", text.text);
+        Assert.True(hasEnded);
+        Assert.False(speaker.IsInDialog);
+    }
+}
