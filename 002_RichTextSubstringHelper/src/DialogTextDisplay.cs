@@ -342,7 +342,7 @@ public class DialogTextDisplay : MonoBehaviour{
 		
 		for(int i = 0; i < tmp.textInfo.linkCount; i++){
 			if(_characterProgress <= tmp.textInfo.linkInfo[i].linkTextfirstCharacterIndex)
-				_activeTextEvents.Add(ParseStringToEventObj(tmp.textInfo.linkInfo[i].GetLinkID(),
+				_activeTextEvents.AddRange(ParseStringToEventObj(tmp.textInfo.linkInfo[i].GetLinkID(),
 					tmp.textInfo.linkInfo[i]));
 		}
 	}

@@ -18,6 +18,9 @@ public class MarathonSerializedData
     public float[] Stars = new float[3];
     public Ranks LeaderboardRanks = new Ranks();
 
+    /// <summary>
+    /// A marathon read from the server, on the default leaderboard version
+    /// </summary>
     public MarathonSerializedData(BrainCloudManager.BCMarathonData marathonData, string seed) : this(seed, "1.0", marathonData.levelList) { }
 
     public MarathonSerializedData(string seed, string version, string levelIDs)
@@ -38,6 +41,9 @@ public class MarathonSerializedData
             Stars[i] = levels.Sum(a => a.Stars[i]);
     }
 
+    /// <summary>
+    /// The pack's levels of the record's IDs; IDs the pack doesn't have are left out
+    /// </summary>
     public SO_Level[] AllLevels
     {
         get

@@ -62,8 +62,15 @@ namespace UnityEngine.SceneManagement
             activeSceneChanged?.Invoke(old, new Scene(d.handle));
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneBuildIndex, mode);
+        // Done at the start of the next frame.
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Loaded(LoadSceneAsync(sceneName, mode));
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Loaded(LoadSceneAsync(sceneBuildIndex, mode));
+
+        static void Loaded(AsyncOperation op)
+        {
+            if (op != null) op.progress = 0.9f;
+        }
+
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(s_BuildScenes.IndexOf(sceneName), mode, sceneName);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneBuildIndex, mode, "#" + sceneBuildIndex);
 

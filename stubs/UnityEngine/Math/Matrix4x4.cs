@@ -16,8 +16,6 @@ namespace UnityEngine
             m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
         }
 
-        public static Matrix4x4 identity => new Matrix4x4(new Vector4(1f, 0f, 0f, 0f), new Vector4(0f, 1f, 0f, 0f), new Vector4(0f, 0f, 1f, 0f), new Vector4(0f, 0f, 0f, 1f));
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 x = q * new Vector3(s.x, 0f, 0f), y = q * new Vector3(0f, s.y, 0f), z = q * new Vector3(0f, 0f, s.z);
@@ -34,15 +32,5 @@ namespace UnityEngine
             float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
             return MultiplyPoint3x4(p) / w;
         }
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-            m00 * v.x + m01 * v.y + m02 * v.z,
-            m10 * v.x + m11 * v.y + m12 * v.z,
-            m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public override string ToString() =>
-            m00.ToString("F5") + "\t" + m01.ToString("F5") + "\t" + m02.ToString("F5") + "\t" + m03.ToString("F5") + "\n" +
-            m10.ToString("F5") + "\t" + m11.ToString("F5") + "\t" + m12.ToString("F5") + "\t" + m13.ToString("F5") + "\n" +
-            m20.ToString("F5") + "\t" + m21.ToString("F5") + "\t" + m22.ToString("F5") + "\t" + m23.ToString("F5") + "\n" +
-            m30.ToString("F5") + "\t" + m31.ToString("F5") + "\t" + m32.ToString("F5") + "\t" + m33.ToString("F5") + "\n";
     }
 }

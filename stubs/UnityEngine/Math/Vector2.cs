@@ -29,6 +29,7 @@ namespace UnityEngine
         public Vector2 normalized { get { Vector2 v = new Vector2(x, y); v.Normalize(); return v; } }
 
         public void Set(float newX, float newY) { x = newX; y = newY; }
+        public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
         public void Normalize()
         {
             float mag = magnitude;

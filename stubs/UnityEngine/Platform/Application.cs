@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: paths under the user-data folder (env GAME_USERDATA, ./userdata by default), the log event, and a quit flag the host's frame loop reads.
+// Stand-in for UnityEngine.Application and UnityEngine.CrashReport: paths under the user-data folder (env GAME_USERDATA, ./userdata by default), the log event, and a quit flag the host's frame loop reads.
 using System;
 using System.Globalization;
 using System.IO;
@@ -74,6 +74,7 @@ namespace UnityEngine
         public static void ForceCrash(int mode)
         {
             Debug.LogError("Application.ForceCrash(" + mode + ")");
+            File.WriteAllText(CrashReport.FilePath, "Application.ForceCrash(" + mode + ") at " + DateTime.Now);
             IsQuitting = true;
         }
 
@@ -81,5 +82,18 @@ namespace UnityEngine
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+    }
+
+    // The report of the last run's crash (ForceCrash writes it to crash.txt in the user-data folder), until removed.
+    public sealed class CrashReport
+    {
+        internal static string FilePath => Path.Combine(Application.UserDataPath, "crash.txt");
+
+        public readonly string text;
+
+        CrashReport(string text) { this.text = text; }
+
+        public static CrashReport lastReport => File.Exists(FilePath) ? new CrashReport(File.ReadAllText(FilePath)) : null;
+        public static void RemoveAll() => File.Delete(FilePath);
     }
 }

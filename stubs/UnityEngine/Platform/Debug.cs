@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug: writes the log to the console and raises Application.logMessageReceived; drawing calls draw nothing.
+// Stand-in for UnityEngine.Debug and UnityEngine.StackTraceUtility: writes the log to the console and raises Application.logMessageReceived; drawing calls draw nothing.
 using System;
 
 namespace UnityEngine
@@ -42,5 +42,10 @@ namespace UnityEngine
         public static void Break() { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
+    }
+
+    public static class StackTraceUtility
+    {
+        public static string ExtractStackTrace() => Environment.StackTrace;
     }
 }
