@@ -3,14 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("EngineLoop")]
-public class AutoFadeTests
+public class AutoFadeTests : GameTest
 {
-    public AutoFadeTests()
-    {
-        EngineLoop.Reset();
-    }
-
     private static int FramesUntil(Func<bool> condition)
     {
         int frames = 0;

@@ -3,8 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-[Collection("EngineLoop")]
-public class CountriesFlagsTests
+public class CountriesFlagsTests : GameTest
 {
     [Fact]
     public void LoadFlag_FindsAFlagWhateverTheCodesCase_AndGivesNullForNullEmptyOrUnknownCodes()

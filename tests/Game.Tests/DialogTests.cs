@@ -5,22 +5,8 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-[Collection("EngineLoop")]
-public class DialogTests
+public class DialogTests : GameTest
 {
-    public DialogTests()
-    {
-        EngineLoop.Reset();
-    }
-
-    private static void RunFrames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            EngineLoop.RunFrame();
-        }
-    }
-
     private static DialogLine Line(DialogSpeaker speaker, string textKey, bool isBlocking, string endLineEvent = "")
     {
         DialogMonoLine line = ScriptableObject.CreateInstance<DialogMonoLine>();

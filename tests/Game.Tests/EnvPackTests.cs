@@ -2,14 +2,8 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-[Collection("EngineLoop")]
-public class EnvPackTests
+public class EnvPackTests : GameTest
 {
-    public EnvPackTests()
-    {
-        EngineLoop.Reset();
-    }
-
     [Fact]
     public void EnvUpdate_SwapsALevelCrystalForThePacksPrefab_InItsPlace_KeepingItsTimerAndEvents()
     {

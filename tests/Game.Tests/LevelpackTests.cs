@@ -5,27 +5,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-[Collection("EngineLoop")]
-public class LevelpackTests : IDisposable
+public class LevelpackTests : GameTest
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "levelpack-" + Guid.NewGuid().ToString("N"));
-    private readonly string _home = Environment.GetEnvironmentVariable("HOME");
-
-    public LevelpackTests()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_USERDATA", _folder);
-        // The replay folder is under the user's documents (the home folder here).
-        Environment.SetEnvironmentVariable("HOME", _folder);
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("HOME", _home);
-        if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
-    }
-
     private static SO_Level Level(string id)
     {
         SO_Level level = ScriptableObject.CreateInstance<SO_Level>();
@@ -45,8 +26,7 @@ public class LevelpackTests : IDisposable
 
     private static void RunUntilLoaded(Levelpack pack)
     {
-        for (int i = 0; i < 100 && !pack.IsLoaded; i++) EngineLoop.RunFrame();
-        Assert.True(pack.IsLoaded);
+        Assert.True(RunUntil(() => pack.IsLoaded, 100));
     }
 
     // The managers scene: the save manager, and the game manager, whose selector gives the pack and which loads it.
@@ -57,7 +37,7 @@ public class LevelpackTests : IDisposable
         managers.AddComponent<SaveLoadManager>();
         LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
         selector.ActiveLevelPack = pack;
-        typeof(GameManager).GetField("LevelPackSelector", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(managers.AddComponent<GameManager>(), selector);
+        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
         managers.SetActive(true);
         RunUntilLoaded(pack);
     }

@@ -3,22 +3,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-[Collection("EngineLoop")]
-public class MarathonRecordTests : IDisposable
+public class MarathonRecordTests : GameTest
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "marathon-" + Guid.NewGuid().ToString("N"));
-
-    public MarathonRecordTests()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_USERDATA", _folder);
-    }
-
-    public void Dispose()
-    {
-        if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
-    }
-
     [Fact]
     public void Record_AddedAndSaved_IsReadBackFromTheMarathonFile_AndFoundBySeedAndVersion()
     {

@@ -4,8 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("EngineLoop")]
-public class StageSelectTests
+public class StageSelectTests : GameTest
 {
     public class TilePanel : StageSelectPanel
     {
@@ -15,11 +14,6 @@ public class StageSelectTests
     public class Tile : UILevelDiv
     {
         public void Show(SO_Level level) => _targetLevel = level;
-    }
-
-    public StageSelectTests()
-    {
-        EngineLoop.Reset();
     }
 
     [Fact]

@@ -68,7 +68,6 @@ namespace UnityEngine
         }
 
         public static void Quit() => IsQuitting = true;
-        public static void Quit(int exitCode) => IsQuitting = true;
 
         // A crash ends the run as a quit does; the stand-in does not kill the process.
         public static void ForceCrash(int mode)

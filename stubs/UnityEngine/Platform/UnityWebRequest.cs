@@ -26,8 +26,6 @@ namespace UnityEngine.Networking
         public string text => data == null ? null : System.Text.Encoding.UTF8.GetString(data);
     }
 
-    public class DownloadHandlerBuffer : DownloadHandler { }
-
     public class DownloadHandlerTexture : DownloadHandler
     {
         // No image decoder here: the texture keeps the downloaded bytes, at the engine's placeholder size.
@@ -45,10 +43,9 @@ namespace UnityEngine.Networking
         public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
     }
 
-    public class CertificateHandler : IDisposable
+    public class CertificateHandler
     {
         protected virtual bool ValidateCertificate(byte[] certificateData) => false;
-        public void Dispose() { }
     }
 
     public static class UnityWebRequestTexture
@@ -56,7 +53,7 @@ namespace UnityEngine.Networking
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET) { downloadHandler = new DownloadHandlerTexture() };
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
 
@@ -68,7 +65,7 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
         public string method { get; set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandlerBuffer();
+        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public CertificateHandler certificateHandler { get; set; }
         public bool isDone { get; private set; }
         public Result result { get; private set; }
@@ -79,7 +76,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET);
         public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, kHttpVerbPOST);
-        public static UnityWebRequest Post(string uri, string postData) => new UnityWebRequest(uri, kHttpVerbPOST);
         public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT);
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -117,8 +113,5 @@ namespace UnityEngine.Networking
             }
             isDone = true;
         }
-
-        public void Abort() => s_Pending.RemoveAll(op => op.webRequest == this);
-        public void Dispose() => Abort();
     }
 }
