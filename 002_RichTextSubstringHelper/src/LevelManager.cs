@@ -392,7 +392,7 @@ public class LevelManager : BaseLevelObject, ISoundList, IPreventChildSerializat
         }
         else
         {
-            _activeBehavior = (ALevelBehavior)Activator.CreateInstance(Type.GetType(DefaultLevelBehavior.name), this);
+            _activeBehavior = (ALevelBehavior)Activator.CreateInstance(Type.GetType(DefaultLevelBehavior.name), new object[] { this });
         }
 
         _activeBehavior.Init();

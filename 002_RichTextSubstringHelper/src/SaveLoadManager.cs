@@ -467,7 +467,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
         if (!DirectoryExistsOverride(customPath)) CreateDirectoryOverride(customPath);
 
-        using var saveStream = GetStreamOverride(customPath + MarathonNameString, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+        using var saveStream = GetStreamOverride(customPath + MarathonNameString, FileMode.Create, FileAccess.ReadWrite);
         var objToWrite = ZipObject(dataToSave);
         saveStream.Write(objToWrite, 0, objToWrite.Length); // File written here
 

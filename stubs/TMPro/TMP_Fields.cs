@@ -1,4 +1,4 @@
-// Stand-in for TMPro.TMP_InputField and TMP_Dropdown: text, options and value with their events; no keyboard typing, caret or list is drawn.
+// Stand-in for TMPro.TMP_InputField and TMP_Dropdown: text, options and value with their events; a field being edited takes the typed characters; no caret or list is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -49,6 +49,12 @@ namespace TMPro
                 onEndEdit.Invoke(m_Text);
             }
             base.OnDeselect(eventData);
+        }
+
+        // The characters typed this frame go to the end of the field being edited.
+        void LateUpdate()
+        {
+            if (m_Focused) foreach (char c in Input.inputString) if (!char.IsControl(c)) text += c;
         }
 
         // There is no caret to move.

@@ -4,6 +4,13 @@ using Xunit;
 
 public class BootTests : GameTest
 {
+    // The boot never ends here, so its flag stays up: the managers of later tests would wait for it.
+    public override void Dispose()
+    {
+        MainManager.IsBaseInit = false;
+        base.Dispose();
+    }
+
     [Fact]
     public void Host_StartsMainManagersBoot_WhichLoadsTheLoaderSceneAndWaitsForItsLoadingScreen()
     {

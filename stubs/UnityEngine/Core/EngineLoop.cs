@@ -7,10 +7,11 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        // One frame: input edges, time step, scene loads, Start, FixedUpdate steps, Update, invokes, coroutines, LateUpdate, end of frame, delayed destroys.
+        // One frame: input edges, web requests, time step, scene loads, Start, FixedUpdate steps, Update, invokes, coroutines, LateUpdate, end of frame, delayed destroys.
         public static void RunFrame()
         {
             Input.NextFrame();
+            Networking.UnityWebRequest.NextFrame();
             Time.NextFrame();
             SceneManager.Update();
             foreach (MonoBehaviour b in MonoBehaviour.s_All.ToArray())

@@ -76,7 +76,15 @@ namespace UnityEngine
 
         internal Component Attach(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            // A script with no parameterless constructor is made as the engine makes it: the engine's part set up, the script's constructor not run.
+            var ctor = type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            var c = (Component)(ctor?.Invoke(null) ?? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
+            if (ctor == null)
+            {
+                Type engine = type;
+                while (engine.Assembly != typeof(Object).Assembly) engine = engine.BaseType;
+                engine.GetConstructor(Type.EmptyTypes).Invoke(c, null);
+            }
             c.m_GameObject = this;
             m_Components.Add(c);
             if (c is MonoBehaviour b) MonoBehaviour.s_All.Add(b);

@@ -8,6 +8,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> s_Values;
+        static string s_Path;
 
         static string FilePath => Path.Combine(Application.UserDataPath, "playerprefs.json");
 
@@ -15,8 +16,11 @@ namespace UnityEngine
         {
             get
             {
-                if (s_Values == null)
-                    s_Values = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) : new Dictionary<string, object>();
+                if (s_Path != FilePath)
+                {
+                    s_Path = FilePath;
+                    s_Values = File.Exists(s_Path) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(s_Path)) : new Dictionary<string, object>();
+                }
                 return s_Values;
             }
         }
