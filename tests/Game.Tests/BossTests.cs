@@ -1,0 +1,101 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The boss level: its first phase as the scene holds it (the boss, its states and its three crystals) run by the level's boss-fight behaviour.
+public class BossTests : SceneTest
+{
+    private static T State<T>(Component boss) where T : CharacterState
+    {
+        T state = boss.gameObject.AddComponent<T>();
+        state.enabled = false;
+        return state;
+    }
+
+    private static BossCrystalContainer Crystal(Component parent, int index)
+    {
+        BossCrystalContainer container = Make<BossCrystalContainer>("Crystal" + index, parent);
+        Set(container, "_shield", Make<ForceField>("Shield", container));
+        Set(container, "_crystalAnimator", Make<Animator>("Crystal Animator", container));
+        container.Crystal = Make<BossCrystal>("Heart", container);
+        Set(container.Crystal, "_animator", container.Crystal.gameObject.AddComponent<Animator>());
+        Set(container, "_shieldCurve", AnimationCurve.Linear(0, 0, 0.5f, 1));
+        Set(container, "_crystalCurve", AnimationCurve.Linear(0, 0, 0.5f, 1));
+        return container;
+    }
+
+    private static NumeroBossControllerPhase1 Phase1(Transform scene, out BossCrystalContainer[] crystals)
+    {
+        GameObject go = new GameObject("Boss Phase 1");
+        go.SetActive(false);
+        go.transform.SetParent(scene);
+        NumeroBossControllerPhase1 boss = go.AddComponent<NumeroBossControllerPhase1>();
+        boss.AnimatorBoss = go.AddComponent<Animator>();
+        boss.CharacterData = ScriptableObject.CreateInstance<SO_NumeroBossData>();
+        Set(boss, "_LD", new GameObject("LD"));
+        Set(boss, "_hurtCinematicAnimator", Make<Animator>("Hurt Cinematic", boss));
+        crystals = new[] { Crystal(boss, 1), Crystal(boss, 2), Crystal(boss, 3) };
+        CharacterState[] states = { State<NumeroBossSpawningState>(boss), State<NumeroBossIdleState>(boss), Set(State<NumeroBossHurtState>(boss), "_hurtParam", "Hit"),
+            State<NumeroBossInvoking1State>(boss), State<NumeroBossInvoking2State>(boss), State<NumeroBossInvoking3State>(boss) };
+        for (int i = 0; i < 3; i++)
+        {
+            Set(states[3 + i], "_crystalContainer", crystals[i]);
+            Set(states[3 + i], "MovementSplines", new FluffyUnderware.Curvy.CurvySpline[0]);
+        }
+        Set(boss, "_characterStatesRefs", states);
+        boss.StartingState = states[0];
+        go.SetActive(true);
+        return boss;
+    }
+
+    [Fact]
+    public void PhaseOne_SpawnsACrystalPerHit_AndItsThirdCrystalEndsThePhase_LaunchingPhaseTwo()
+    {
+        SceneManager.RegisterBuildScene("BossPhase1");
+        SceneManager.RegisterBuildScene("BossPhase2");
+        SO_Level phase2 = ScriptableObject.CreateInstance<SO_Level>();
+        phase2.name = phase2.LevelUniqueID = "phase2";
+        phase2.SceneLevel = new SceneField("BossPhase2");
+        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
+        pack.LocalWorldList.Add(new WorldDetail(0, new[] { phase2 }));
+        StartManagers(pack);
+        SceneManager.LoadSceneAsync("BossPhase1", LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => SceneManager.GetSceneByName("BossPhase1").isLoaded && OptionManager.GameDataIsLoaded));
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName("BossPhase1"));
+
+        GameObject scene = BuildLevel(nameof(LevelBehavior_BossFight));
+        NumeroBossControllerPhase1 boss = Phase1(scene.transform, out BossCrystalContainer[] crystals);
+        // The player's parts the fight uses: its left hand and the helper that sends ghosts along the way to the crystal.
+        Player.HandRoot = Make<Transform>("Hand", Player);
+        GhostHelperSpawner helper = Make<GhostHelperSpawner>("Ghost Helper", Player);
+        helper.GhostPrefab = Make<SplineFollower>("Ghost", Prefabs);
+        helper.GhostPrefab.gameObject.AddComponent<Rigidbody>();
+        Set(Player, "_bossHelperSpawner", helper);
+        scene.SetActive(true);
+        Assert.True(RunUntil(() => LevelManager.IsReady));
+        Level.gameObject.SendMessage("OnStartCameraAnimationDone");
+
+        for (int i = 0; i < 3; i++)
+        {
+            // The crystal rises; its animation's end event ends the cinematic.
+            Assert.True(RunUntil(() => crystals[i].Crystal.gameObject.activeInHierarchy && crystals[i].Crystal.transform.localScale == Vector3.one));
+            crystals[i].EndCinematic();
+            RunFrames(90);
+            Assert.True(boss.HasSpawnFirstCrystal);
+            Assert.IsAssignableFrom<NumeroBossInvokingState>(boss.ActiveState);
+            // The player's bullet destroys it: the boss is hurt (the hurt cinematic's events), then invokes the next one.
+            crystals[i].Crystal.BulletActivation(null);
+            if (i == 2) break;
+            RunFrames(60);
+            Animator hurt = boss.transform.Find("Hurt Cinematic").GetComponent<Animator>();
+            Assert.True(hurt.gameObject.activeSelf && hurt.GetBool("Hurt" + (i + 1)));
+            Assert.NotNull(Object.FindObjectOfType<SplineFollower>());
+            boss.GetHurt();
+            Assert.IsType<NumeroBossHurtState>(boss.ActiveState);
+            boss.EndHurtCinematic();
+            Assert.Equal(i == 0 ? typeof(NumeroBossInvoking2State) : typeof(NumeroBossInvoking3State), boss.ActiveState.GetType());
+        }
+        Assert.True(RunUntil(() => GameManager.ActiveLevel == phase2, 300));
+        Assert.False(SceneManager.GetSceneByName("BossPhase1").isLoaded);
+    }
+}
