@@ -180,7 +180,7 @@ public class NumeroBossControllerPhase2 : NumeroBossController
             }
         }
         ++_actionIndex;
-        _actionIndex.LoopAround(0, _subPhases[_maxHealth - _health].Actions.Length);
+        _actionIndex = _actionIndex.LoopAround(0, _subPhases[_maxHealth - _health].Actions.Length - 1);
 
         if(_actionType == _spawnDronsActionType)
         {

@@ -37,11 +37,7 @@ public class BossTests : SceneTest
         crystals = new[] { Crystal(boss, 1), Crystal(boss, 2), Crystal(boss, 3) };
         CharacterState[] states = { State<NumeroBossSpawningState>(boss), State<NumeroBossIdleState>(boss), Set(State<NumeroBossHurtState>(boss), "_hurtParam", "Hit"),
             State<NumeroBossInvoking1State>(boss), State<NumeroBossInvoking2State>(boss), State<NumeroBossInvoking3State>(boss) };
-        for (int i = 0; i < 3; i++)
-        {
-            Set(states[3 + i], "_crystalContainer", crystals[i]);
-            Set(states[3 + i], "MovementSplines", new FluffyUnderware.Curvy.CurvySpline[0]);
-        }
+        for (int i = 0; i < 3; i++) Set(Set(states[3 + i], "_crystalContainer", crystals[i]), "MovementSplines", new FluffyUnderware.Curvy.CurvySpline[0]);
         Set(boss, "_characterStatesRefs", states);
         boss.StartingState = states[0];
         go.SetActive(true);
@@ -97,5 +93,68 @@ public class BossTests : SceneTest
         }
         Assert.True(RunUntil(() => GameManager.ActiveLevel == phase2, 300));
         Assert.False(SceneManager.GetSceneByName("BossPhase1").isLoaded);
+    }
+
+    // The second phase plays its sub-phase's actions in turn, over and over, until it is hurt past its sub-phases.
+    [Fact]
+    public void PhaseTwo_CyclesThroughItsSubPhaseActions_ThenIdlesPastItsLastSubPhase()
+    {
+        GameObject go = new GameObject("Boss Phase 2");
+        go.SetActive(false);
+        NumeroBossControllerPhase2 boss = go.AddComponent<NumeroBossControllerPhase2>();
+        boss.CharacterData = ScriptableObject.CreateInstance<SO_NumeroBossData>();
+        foreach (CharacterState state in new CharacterState[] { go.AddComponent<NumeroBossIdleState>(), go.AddComponent<NumeroBossPreparePunchState>(),
+            go.AddComponent<NumeroBossPunchingState>(), go.AddComponent<NumeroBossHeavyPunchingState>(), go.AddComponent<NumeroBossSpawnDronsState>() }) state.Init(boss);
+        SO_NumeroBossSubPhaseActions subPhase = ScriptableObject.CreateInstance<SO_NumeroBossSubPhaseActions>();
+        subPhase.Actions = new SO_NumeroBossSubPhaseAction[] { ScriptableObject.CreateInstance<SO_NumeroBossSubPhaseLowPunch>(),
+            ScriptableObject.CreateInstance<SO_NumeroBossSubPhaseSpawnDrons>(), ScriptableObject.CreateInstance<SO_NumeroBossSubPhaseHeavyPunch>() };
+        Set(boss, "_subPhases", new[] { subPhase });
+        Set(boss, "_health", 4);
+
+        for (int i = 0; i < 7; i++)
+        {
+            NumeroBossState next = boss.GetNextPattern();
+            Assert.Same(subPhase.Actions[i % 3], boss.SubPhaseAction);
+            Assert.IsType(i % 3 == 1 ? typeof(NumeroBossSpawnDronsState) : typeof(NumeroBossPreparePunchState), next);
+        }
+        Set(boss, "_health", 3);
+        Assert.IsType<NumeroBossIdleState>(boss.GetNextPattern());
+    }
+
+    // The last phase loses health to each of the player's hits as its damage curve gives; the hit after its health is spent ends the phase.
+    [Fact]
+    public void PhaseThree_LosesHealthToTheHits_AndTheFinalHitEndsThePhase()
+    {
+        GameObject go = new GameObject("Boss Phase 3");
+        go.SetActive(false);
+        NumeroBossControllerPhase3 boss = go.AddComponent<NumeroBossControllerPhase3>();
+        boss.AnimatorBoss = go.AddComponent<Animator>();
+        boss.CharacterData = ScriptableObject.CreateInstance<SO_NumeroBossData>();
+        Make<FMODUnity.StudioEventEmitter>("sfx_boss_take_damage_light", boss);
+        Set(boss, "_eye", Make<Transform>("Eye", boss));
+        FillBar bar = Make<FillBar>("Health", boss);
+        Set(bar, "_fillBars", new System.Collections.Generic.List<UnityEngine.UI.Image> { Make<UnityEngine.UI.Image>("Fill", bar) });
+        Set(boss, "_healthBar", bar);
+        Set(boss, "DamagePerDPSCurve", AnimationCurve.Constant(0, 10, 30));
+        NumeroBossActionState actions = go.AddComponent<NumeroBossActionState>();
+        Set(actions, "_actions", new NumeroBossAction[0]);
+        Set(boss, "_characterStatesRefs", new CharacterState[] { boss.StartingState = go.AddComponent<NumeroBossSpawningState>(), go.AddComponent<NumeroBossIdleState>(), actions });
+        int ended = 0;
+        boss.OnEndPhase += () => ended++;
+        go.SetActive(true);
+
+        Assert.True(RunUntil(() => boss.ActiveState == actions));
+        for (int i = 0; i < 4; i++)
+        {
+            boss.BulletActivation(null);
+            RunFrames(120);
+            Assert.Equal(i < 3 ? 70 - 30 * i : 0, bar.Amount, 3);
+        }
+        Assert.True(boss.AnimatorBoss.GetBool("Hit"));
+        Assert.IsType<NumeroBossActionState>(boss.ActiveState);
+        Assert.Equal(0, ended);
+        boss.BulletActivation(null);
+        Assert.IsType<NumeroBossIdleState>(boss.ActiveState);
+        Assert.True(RunUntil(() => ended == 1, 30));
     }
 }
