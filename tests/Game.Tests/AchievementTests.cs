@@ -5,18 +5,6 @@ using Xunit;
 
 public class AchievementTests : GameTest
 {
-    private readonly List<string> _log = new List<string>();
-
-    public AchievementTests() => Application.logMessageReceived += OnLog;
-
-    public override void Dispose()
-    {
-        Application.logMessageReceived -= OnLog;
-        base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type) => _log.Add(message);
-
     // The managers scene: the achievement list as the asset holds it, the GOG stats client, saves; then the game data loads.
     private static AchievementManager StartManagers()
     {
@@ -49,8 +37,8 @@ public class AchievementTests : GameTest
         Assert.Equal(0, data.cubes_destroyed);
         Assert.Equal(0, data.watch_own_replay);
         Assert.False(manager.AchievementArray[0].IsUnlocked);
-        Assert.Contains("Can't use Steam stats, cancelling achievement save!", _log);
-        Assert.Contains("Can't store gog stats", _log);
+        Assert.Contains("Can't use Steam stats, cancelling achievement save!", Log);
+        Assert.Contains("Can't store gog stats", Log);
         Assert.False(File.Exists(SaveLoadManager.SavePath + AchievementData.GetSerializationPath()));
     }
 

@@ -1,27 +1,56 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
 
 // Base of the tests that run the game in the engine stand-in: a clean engine, and the user-data and home folders
-// (saves, options, PlayerPrefs, replays under the documents folder) in a temporary folder.
+// (saves, options, PlayerPrefs, replays under the documents folder) in a temporary folder, and the game's log.
 public abstract class GameTest : IDisposable
 {
     protected readonly string Folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    protected readonly List<string> Log = new List<string>();
     private readonly string _home = Environment.GetEnvironmentVariable("HOME");
 
     protected GameTest()
     {
         EngineLoop.Reset();
+        ClearStatics();
         Environment.SetEnvironmentVariable("GAME_USERDATA", Folder);
         Environment.SetEnvironmentVariable("HOME", Folder);
+        Application.logMessageReceived += OnLog;
     }
 
     public virtual void Dispose()
     {
+        Application.logMessageReceived -= OnLog;
         EngineLoop.Reset();
+        ClearStatics();
         Environment.SetEnvironmentVariable("HOME", _home);
         if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+    }
+
+    private void OnLog(string message, string stackTrace, LogType type) => Log.Add(message);
+
+    // The game's static state that outlives the scene objects.
+    private static void ClearStatics()
+    {
+        OptionManager.GameDataLoaded = null;
+        LevelManager.IsReady = LoadingInstance.IsLoading = MainManager.IsBaseInit = false;
+        StoryManager.CheckStoryUpdate = null;
+        GameManager.OnStarCountChange = null;
+        GameManager.OnWorldUnlocked = null;
+        LevelManager.OnLevelEnd = null;
+    }
+
+    // A level asset with its ID, scene and star times.
+    protected static SO_Level Level(string id)
+    {
+        SO_Level level = ScriptableObject.CreateInstance<SO_Level>();
+        level.name = level.LevelUniqueID = id;
+        level.SceneLevel = new SceneField("Level_" + id);
+        level.Stars = new[] { 60f, 45f, 30f };
+        return level;
     }
 
     // Runs frames until the condition holds; false if it still does not after the given count.

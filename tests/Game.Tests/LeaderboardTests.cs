@@ -6,18 +6,6 @@ using Xunit;
 
 public class LeaderboardTests : GameTest
 {
-    private readonly List<string> _log = new List<string>();
-
-    public LeaderboardTests() => Application.logMessageReceived += OnLog;
-
-    public override void Dispose()
-    {
-        Application.logMessageReceived -= OnLog;
-        base.Dispose();
-    }
-
-    private void OnLog(string message, string stackTrace, LogType type) => _log.Add(message);
-
     private static Leaderboard NewLeaderboard(string name, Transform parent, Leaderboard.LeaderboardType type)
     {
         GameObject lbObject = new GameObject(name, typeof(RectTransform), typeof(Animator));
@@ -84,16 +72,16 @@ public class LeaderboardTests : GameTest
         Assert.Same(global.ParentSelectable, detail.ButtonPlay.navigation.selectOnRight);
 
         // Sign-in fails as offline and is tried again ten seconds later.
-        Assert.Single(_log, m => m == "Player Authentication failed, details below");
+        Assert.Single(Log, m => m == "Player Authentication failed, details below");
         RunFrames(11 * 60);
-        Assert.Equal(2, _log.FindAll(m => m == "Player Authentication failed, details below").Count);
+        Assert.Equal(2, Log.FindAll(m => m == "Player Authentication failed, details below").Count);
         Assert.False(BrainCloudManager.IsReady);
 
         // A time sent while offline fails, and the level's data keeps its best time.
-        Assert.DoesNotContain(_log, m => m.StartsWith("Failed | "));
+        Assert.DoesNotContain(Log, m => m.StartsWith("Failed | "));
         BrainCloudManager.SendTime(level);
         RunFrames(2);
-        Assert.Contains(_log, m => m.StartsWith("Failed | 900  90001"));
+        Assert.Contains(Log, m => m.StartsWith("Failed | 900  90001"));
         SO_Level reloaded = ScriptableObject.CreateInstance<SO_Level>();
         reloaded.LevelUniqueID = level.LevelUniqueID;
         GenericSingleton<SaveLoadManager>.Instance.LoadLevelData(reloaded);

@@ -24,7 +24,7 @@ public class LevelImportTests : GameTest
     {
         foreach (string scene in new[] { "Loader Scene", "Pause Scene", "Level_Src", Globals.InternalKeys.SceneNames.LevelImporter })
             SceneManager.RegisterBuildScene(scene);
-        MainManager.USING_ASSETBUNDLES = MainManager.IsBaseInit = false; // a boot left unfinished by another test leaves IsBaseInit set
+        MainManager.USING_ASSETBUNDLES = false;
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
         managers.AddComponent<SaveLoadManager>();
@@ -171,14 +171,10 @@ public class LevelImportTests : GameTest
         string file = Path.Combine(Folder, "level.chcl");
         if (fault == "corrupt") File.WriteAllBytes(file, new byte[] { 0, 1, 0, 0, 0, 255, 255, 255, 255, 9 });
         if (fault == "version") SaveLoadManager.SaveAsByteArray(file, new LevelExportObject(null, new LevelMap()) { SerializedVersion = "beta" });
-        var errors = new List<string>();
-        Application.LogCallback collect = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
-        Application.logMessageReceived += collect;
         Import(file);
         RunFrames(5);
-        Application.logMessageReceived -= collect;
 
-        Assert.Equal("Couldn't parse Object at " + file, errors.Last());
+        Assert.Equal("Couldn't parse Object at " + file, Log.Last(m => m.StartsWith("Couldn't")));
         Assert.Empty(SteamManager.CustomLevelCache);
         Assert.False(GenericSingleton<MainManager>.Instance.IsLoadingLevel);
     }

@@ -7,15 +7,6 @@ using Xunit;
 
 public class LevelpackTests : GameTest
 {
-    private static SO_Level Level(string id)
-    {
-        SO_Level level = ScriptableObject.CreateInstance<SO_Level>();
-        level.name = level.LevelUniqueID = id;
-        level.SceneLevel = new SceneField("Level_" + id);
-        level.Stars = new[] { 60f, 45f, 30f };
-        return level;
-    }
-
     private static Levelpack Pack(StoryKeys tag, params WorldDetail[] worlds)
     {
         Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();

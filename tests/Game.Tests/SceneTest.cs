@@ -21,24 +21,6 @@ public abstract class SceneTest : GameTest
         Prefabs = new GameObject("Prefabs").transform;
         Prefabs.gameObject.SetActive(false);
         Speaker.TypingSoundEvents = new DialogSpeaker.TypingData[0];
-        ClearStatics();
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        ClearStatics();
-    }
-
-    // The game's static state that outlives the scene objects.
-    private static void ClearStatics()
-    {
-        OptionManager.GameDataLoaded = null;
-        LevelManager.IsReady = LoadingInstance.IsLoading = MainManager.IsBaseInit = false;
-        StoryManager.CheckStoryUpdate = null;
-        GameManager.OnStarCountChange = null;
-        GameManager.OnWorldUnlocked = null;
-        LevelManager.OnLevelEnd = null;
     }
 
     protected static T Make<T>(string name, Component parent = null) where T : Component

@@ -3,23 +3,14 @@ using Xunit;
 
 public class StoryTests : SceneTest
 {
-    private static SO_Level Stage(string id)
-    {
-        SO_Level level = ScriptableObject.CreateInstance<SO_Level>();
-        level.name = level.LevelUniqueID = id;
-        level.SceneLevel = new SceneField("Level_" + id);
-        level.Stars = new[] { 60f, 45f, 30f };
-        return level;
-    }
-
     [Fact]
     public void StarsUnlockingAWorld_RequestItsStory_WhichTheHubPlaysWithItsDialog_AndSavesAsShown()
     {
-        SO_Level first = Stage("a");
+        SO_Level first = Level("a");
         first.IsAlwaysUnlocked = true;
         Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
         pack.LocalWorldList.Add(new WorldDetail(0, new[] { first }));
-        pack.LocalWorldList.Add(new WorldDetail(1, new[] { Stage("b") }) { UnlockStarsThreshold = 3, StoryIndexOnUnlock = 1 });
+        pack.LocalWorldList.Add(new WorldDetail(1, new[] { Level("b") }) { UnlockStarsThreshold = 3, StoryIndexOnUnlock = 1 });
         StorySequence_Default story = Sequence<StorySequence_Default>(Prefabs);
         story.StoryIndex = 1;
         Set(story, "Dialogs", new[] { Dialog(story, Line("World two is open")) });
