@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
         ClearStatics();
         Environment.SetEnvironmentVariable("GAME_USERDATA", Folder);
         Environment.SetEnvironmentVariable("HOME", Folder);
+        // The user's documents folder, where the replays go: without it the documents path is empty.
+        Directory.CreateDirectory(Path.Combine(Folder, "Documents"));
         Application.logMessageReceived += OnLog;
     }
 

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// A level run recorded as the level behaviour records it, saved from the victory screen, and listed back by the replay menu's local div.
+public class ReplayTests : GameTest
+{
+    // The references a scene or prefab holds: a child object with the component for each unset serialized component field.
+    internal static T Fill<T>(T target) where T : Component
+    {
+        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            Type t = f.FieldType;
+            if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || f.GetValue(target) != null
+                || (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t))) continue;
+            GameObject go = new GameObject(f.Name);
+            go.transform.SetParent(target.transform, false);
+            f.SetValue(target, t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : go.AddComponent(t));
+        }
+        return target;
+    }
+
+    public override void Dispose()
+    {
+        LevelManager.Instance = null;
+        OptionManager.GameDataLoaded = null;
+        base.Dispose();
+    }
+
+    [Fact]
+    public void RunRecorded_SavedFromTheVictoryScreen_IsListedByTheReplayMenuWithTheSameFrames()
+    {
+        SO_Level level = Level("a");
+        Assert.StartsWith(Folder, SaveLoadManager.ReplaySaveRoot);
+        OptionManager.GameDataLoaded = new GameData { DisplayedName = "Runner" };
+        GameObject managers = new GameObject("Managers");
+        managers.SetActive(false);
+        managers.AddComponent<SaveLoadManager>();
+        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
+        pack.LocalWorldList.Add(new WorldDetail(0, new[] { level }));
+        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
+        selector.ActiveLevelPack = pack;
+        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        managers.SetActive(true);
+        Assert.True(RunUntil(() => pack.IsLoaded));
+
+        // The level scene, as far as the recorder and the victory screen read it.
+        GameObject scene = new GameObject("Level");
+        scene.SetActive(false);
+        PlayerController player = scene.AddComponent<PlayerController>();
+        player.PlayerCam = new GameObject("Cam").AddComponent<Camera>();
+        player.PlayerCam.transform.SetParent(scene.transform);
+        LevelManager.Instance = scene.AddComponent<LevelManager>();
+        LevelManager.Instance.LevelDataSO = level;
+        PauseManager pause = Set(scene.AddComponent<PauseManager>(), "VictoryAnimator", scene.AddComponent<Animator>());
+
+        // The run: begun, a frame recorded each level update (one jump), ended at the door.
+        LevelData data = level.SerializedData;
+        data.BeginRecord(player);
+        for (int i = 1; i <= 30; i++)
+        {
+            RunFrames(1);
+            player.transform.position = new Vector3(i, 1f, 0f);
+            player.PlayerCam.transform.rotation = Quaternion.Euler(0f, i, 0f);
+            if (i == 10) TimeStampLevelData.SetIsJumping();
+            data.RecordPlayer(player, i / 60f);
+        }
+        data.RecordPlayer(player, 0.55f, true);
+        data.EndRecording();
+        TimeStampLevelData[] recorded = data.ActiveReplay.RecordHistory;
+        Assert.Equal(0.55f, data.BestTime);
+        pause.SaveReplay();
+        Assert.Single(Directory.GetFiles(SaveLoadManager.ReplaySaveRoot + SaveLoadManager.ReplaySaveFolderPath, "*.shr"));
+
+        // The replay menu's local div, as the menu scene holds it, populated when the menu opens.
+        GameObject menu = new GameObject("Local");
+        menu.SetActive(false);
+        menu.AddComponent<Animator>();
+        new GameObject("Scroll").AddComponent<ScrollRect>().transform.SetParent(menu.transform);
+        LocalSaveDiv div = menu.AddComponent<LocalSaveDiv>();
+        div.ScrollBarSelectAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        div.ReplayFieldPrefab = Fill(new GameObject("Field").AddComponent<ReplayField>());
+        Fill(div).ActivatorButton.gameObject.AddComponent<Animator>();
+        menu.SetActive(true);
+        div.CheckNeedPopulate();
+        // The files are read by tasks on the thread pool, which the frames wait for.
+        Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return div.BodyDiv.GetComponentInChildren<ReplayField>() != null; }));
+
+        ReplayField field = div.BodyDiv.GetComponentInChildren<ReplayField>();
+        ReplayData loaded = field.LoadedReplay;
+        Assert.Equal("Runner", field.transform.Find("PlayerName").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal(0.55f.ToTimerString(), field.transform.Find("Time").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal(new[] { "a" }, loaded.LevelIDList);
+        Assert.Equal(0.55f, loaded.FinalTime);
+        Assert.Equal(recorded.Select(r => (r.TimeStamp, r.PlayerPos[0], r.CameraRotation[1], r.IsJumping)),
+            loaded.RecordHistory.Select(r => (r.TimeStamp, r.PlayerPos[0], r.CameraRotation[1], r.IsJumping)));
+        Assert.Contains(loaded.RecordHistory, r => r.IsJumping);
+    }
+}
