@@ -31,9 +31,7 @@ public class LeaderboardTests : GameTest
         Set(managers.AddComponent<AchievementManager>(), "AchievementArray", new AchievementUnlock[0]);
         managers.AddComponent<BrainCloudWrapper>();
         managers.AddComponent<BrainCloudManager>();
-        SO_Level level = ScriptableObject.CreateInstance<SO_Level>();
-        level.name = level.LevelUniqueID = "w0-l1";
-        level.Stars = new[] { 60f, 45f, 30f };
+        SO_Level level = Level("w0-l1");
         Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
         pack.LocalWorldList.Add(new WorldDetail(0, new[] { level }));
         LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();

@@ -55,17 +55,17 @@ public class LevelImportTests : GameTest
             loader.SetActive(true);
         };
 
-        LevelManager lim = Prefab("_internal_lim_prefab_", new GameObject()).AddComponent<LevelManager>();
+        LevelManager lim = Prefab<LIMSerializer>(new GameObject()).AddComponent<LevelManager>();
         lim.EnvPostProcess = lim.gameObject.AddComponent<PostProcessLayer>();
         lim.LevelSpline = lim.gameObject.AddComponent<CurvySpline>();
         lim.LevelNameText = lim.gameObject.AddComponent<StringParser>();
         lim.LevelSoundList = new SoundList();
         new GameObject("world_music", typeof(StudioEventEmitter)).transform.SetParent(lim.transform);
-        PlayerController player = Prefab("_internal_cyberhook_player_prefab_", new GameObject()).AddComponent<PlayerController>();
+        PlayerController player = Prefab<PlayerSerializer>(new GameObject()).AddComponent<PlayerController>();
         player.EnvPostProcessLayer = player.gameObject.AddComponent<PostProcessLayer>();
         player.GunAnimator = player.gameObject.AddComponent<Animator>();
-        Prefab("_internal_cyberhook_cube_prefab_", Cube("Cube"));
-        Prefab("_internal_end_door_", Door("Door"));
+        Prefab<CubeSerializer>(Cube("Cube"));
+        Prefab<EndDoorSerializer>(Door("Door"));
     }
 
     public override void Dispose()
@@ -77,11 +77,12 @@ public class LevelImportTests : GameTest
         base.Dispose();
     }
 
-    private static GameObject Prefab(string path, GameObject prefab)
+    // A prefab in Resources under the name its serializer rebuilds it from.
+    private static GameObject Prefab<T>(GameObject prefab) where T : GOSerializer
     {
         prefab.SetActive(false);
         UnityEngine.Object.DontDestroyOnLoad(prefab);
-        Resources.Add(path, prefab);
+        Resources.Add(((T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T))).PrefabName, prefab);
         return prefab;
     }
 

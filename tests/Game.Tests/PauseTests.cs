@@ -18,9 +18,7 @@ public class PauseTests : SceneTest
     [Fact]
     public void PauseInput_StopsTheGamesTime_AndUnpauseGivesItBackWhenTheCountdownEnds()
     {
-        SO_Level data = ScriptableObject.CreateInstance<SO_Level>();
-        data.name = data.LevelUniqueID = "a";
-        data.Stars = new[] { 60f, 45f, 30f };
+        SO_Level data = Level("a");
         Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
         pack.LocalWorldList.Add(new WorldDetail(0, new[] { data }));
         StartManagers(pack);

@@ -7,8 +7,7 @@ public class TutorialTests : SceneTest
     [Fact]
     public void SectionTwo_JudgesThePreviousRun_TeachesTheTimeWarp_AndSavesItsTutorialPhase()
     {
-        SO_Level previous = ScriptableObject.CreateInstance<SO_Level>();
-        previous.Stars = new[] { 60f, 45f, 30f };
+        SO_Level previous = Level("previous");
         Tutorial_sect_02_behavior.LastTime = 25f;
         StartManagers(ScriptableObject.CreateInstance<Levelpack>());
         Assert.True(RunUntil(() => OptionManager.GameDataIsLoaded));
