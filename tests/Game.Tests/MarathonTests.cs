@@ -3,48 +3,34 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// A marathon started from the marathon menu's full div: its record made, its levels requested in order as each level ends, its replay marking each end.
-public class MarathonTests : GameTest
+// A marathon started from the marathon menu's full div: its record made, its levels loaded in order as each end door is reached, the whole run's time recorded as the record's best time and saved when the victory screen is left.
+public class MarathonTests : LevelSceneTest
 {
-    private static SO_Level Level(string id)
-    {
-        SO_Level level = ScriptableObject.CreateInstance<SO_Level>();
-        level.name = level.LevelUniqueID = id;
-        level.SceneLevel = new SceneField("Level_" + id);
-        level.Stars = new[] { 60f, 45f, 30f };
-        return level;
-    }
-
     public override void Dispose()
     {
         MarathonManager.StopMarathon();
         MarathonManager.OwnMarathonSerializer = new MarathonSerializer();
-        GameManager.ActiveLevel = null;
-        OptionManager.GameDataLoaded = null;
         base.Dispose();
     }
 
+    private float RunToTheDoor(string id)
+    {
+        Assert.True(RunUntil(() => Animate(() => _level != null && _level.LevelDataSO?.LevelUniqueID == id && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        RunUntil(() => Animate(() => false), 60);
+        float time = MarathonManager.MarathonTime;
+        _door.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
+        return time;
+    }
+
     [Fact]
-    public void MarathonStartedFromTheMenu_RequestsItsLevelsInOrder_AndItsReplayRecordsEachLevelsEnd()
+    public void MarathonStartedFromTheMenu_RunsItsLevelsInOrder_AndSavesTheWholeRunsTimeInItsRecord()
     {
         SO_Level a = Level("a"), b = Level("b");
-        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
-        pack.LocalWorldList.Add(new WorldDetail(0, new[] { a, b }));
+        Levelpack pack = Pack(a, b);
         pack.MarathonSelectWorld = new WorldDetail(42, new[] { a, b });
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = pack;
-        OptionManager.GameDataLoaded = new GameData { DisplayedName = "Runner" };
-        GameObject managers = new GameObject("Managers");
-        managers.SetActive(false);
-        managers.AddComponent<SaveLoadManager>();
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
-        managers.AddComponent<MainManager>();
-        managers.AddComponent<BrainCloud.BrainCloudWrapper>();
-        managers.AddComponent<BrainCloudManager>();
-        managers.AddComponent<MarathonManager>();
-        managers.SetActive(true);
+        StartManagers(pack, typeof(BrainCloud.BrainCloudWrapper), typeof(BrainCloudManager), typeof(MarathonManager), typeof(UnityEngine.EventSystems.EventSystem));
         MarathonManager.OwnMarathonSerializer = new MarathonSerializer();
-        Assert.True(RunUntil(() => pack.IsLoaded && MarathonManager.OwnMarathonSerializer.IsReady));
+        Assert.True(RunUntil(() => MarathonManager.OwnMarathonSerializer.IsReady));
 
         // The menu: the panel and its full-marathon div, whose seed answer comes from the server (unreachable here: the answer is given as it arrives).
         GameObject menu = new GameObject("Marathon");
@@ -65,27 +51,19 @@ public class MarathonTests : GameTest
         Assert.Equal(new[] { "a", "b" }, record.LevelIDs);
 
         div.OnPlay();
-        Assert.True(MarathonManager.MARATHON_ACTIVE);
-        Assert.Equal("a", GameManager.ActiveLevel.LevelUniqueID);
-
-        // Each level, as its marathon behaviour runs it: recording begun, the time counted, the end handing on to the next level.
-        GameObject scene = new GameObject("Level");
-        scene.SetActive(false);
-        LevelManager level = scene.AddComponent<LevelManager>();
-        level.Player = scene.AddComponent<PlayerController>();
-        level.Player.PlayerCam = scene.AddComponent<Camera>();
-        MarathonManager.CheckNeedRecordPlayer(level.Player);
-        MarathonManager.MarathonTime = 20f;
-        new LevelBehavior_Marathon(level).EndLoop();
-        Assert.Equal("b", GameManager.ActiveLevel.LevelUniqueID);
-        MarathonManager.CheckNeedRecordPlayer(level.Player);
-        MarathonManager.MarathonTime = 45.5f;
-        Assert.False(MarathonManager.TryProcessNextLevel(level)); // the last level's end, before its victory screen (whose scene is not built here)
-
+        float endA = RunToTheDoor("a");
+        float endB = RunToTheDoor("b");
+        Assert.True(RunUntil(() => Animate(() => PauseManager.Instance.VictoryIsOpen)));
+        Assert.InRange(endB - endA, 1f, 1.05f); // the second level's second of play added to the first's time
+        Assert.Equal(endB, record.BestTime, 3);
         ReplayData replay = MarathonManager.ActiveMarathonReplayData;
-        Assert.Equal(new[] { "a", "b" }, replay.LevelIDList);
-        Assert.Equal("MarathonSeed-Beta", replay.MarathonSeed);
         Assert.Equal("b", replay.RecordHistory.Single(r => !string.IsNullOrEmpty(r.NextLevelToLoadID)).NextLevelToLoadID);
-        Assert.Equal(20f, replay.RecordHistory.First(r => r.IsWin).TimeStamp);
+
+        PauseManager.Instance.ReturnToMainMenu(); // the victory screen's menu button
+        Assert.False(MarathonManager.MARATHON_ACTIVE);
+        MarathonSerializer saved = new MarathonSerializer();
+        saved.Init();
+        Assert.True(saved.TryGetSerializedData("MarathonSeed-Beta", "1.0", out MarathonSerializedData found));
+        Assert.Equal(endB, found.BestTime, 3);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -100,5 +101,50 @@ public class ReplayTests : GameTest
         Assert.Equal(recorded.Select(r => (r.TimeStamp, r.PlayerPos[0], r.CameraRotation[1], r.IsJumping)),
             loaded.RecordHistory.Select(r => (r.TimeStamp, r.PlayerPos[0], r.CameraRotation[1], r.IsJumping)));
         Assert.Contains(loaded.RecordHistory, r => r.IsJumping);
+    }
+}
+
+// A recorded run launched from the replay menu's field plays back in the level's replay behaviour, moving the player along the recorded positions to the victory screen.
+public class ReplayPlaybackTests : LevelSceneTest
+{
+    public override void Dispose()
+    {
+        GameManager.IsInReplay = false;
+        GameManager.ReplayDataActive = null;
+        base.Dispose();
+    }
+
+    [Fact]
+    public void ReplayLaunchedFromItsField_MovesThePlayerAlongTheRecordedPositions_ThenOpensTheVictoryScreen()
+    {
+        SO_Level level = Level("a");
+        StartManagers(Pack(level), typeof(BrainCloud.BrainCloudWrapper), typeof(BrainCloudManager));
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        for (int i = 1; i <= 30; i++) // the run, as the level records it: along x
+        {
+            _player.transform.position = new Vector3(i, 2f, 0f);
+            RunFrames(1);
+        }
+        _door.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
+        RunFrames(2);
+        ReplayData replay = _level.LevelDataSO.SerializedData.GetLastReplay();
+        Assert.Equal(30f, replay.RecordHistory.Last().PlayerPos[0]);
+
+        // The replay menu's field, filled with the replay as the local div fills it, and its play button.
+        GameObject go = new GameObject("Field");
+        go.SetActive(false);
+        ReplayField field = ReplayTests.Fill(go.AddComponent<ReplayField>());
+        go.SetActive(true);
+        field.Init(_level.LevelDataSO, replay, null);
+        field.LaunchReplay();
+        Assert.True(GameManager.IsInReplay);
+        Assert.True(RunUntil(() => Animate(() => _level.ActiveBehavior is LevelBehavior_Replay && _player.transform.position.x > 1f)));
+        var seen = new List<float>();
+        Assert.True(RunUntil(() => { seen.Add(_player.transform.position.x); return Animate(() => PauseManager.Instance.VictoryIsOpen); }));
+        Assert.Equal(seen.OrderBy(x => x), seen);
+        Assert.InRange(seen.Last(), 29f, 30f);
+        Assert.Equal(2f, _player.transform.position.y);
+        Assert.False(_player.AllowInput);
     }
 }
