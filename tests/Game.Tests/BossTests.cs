@@ -69,7 +69,7 @@ public class BossTests : SceneTest
         Set(Player, "_bossHelperSpawner", helper);
         scene.SetActive(true);
         Assert.True(RunUntil(() => LevelManager.IsReady));
-        Level.gameObject.SendMessage("OnStartCameraAnimationDone");
+        LevelInstance.gameObject.SendMessage("OnStartCameraAnimationDone");
 
         for (int i = 0; i < 3; i++)
         {

@@ -43,7 +43,7 @@ public class DroneTests : SceneTest
     {
         StartManagers(ScriptableObject.CreateInstance<Levelpack>());
         GameObject scene = BuildLevel(nameof(LevelBehavior_Default));
-        Level.SpawnPoint.position = Player.transform.position = new Vector3(0, 0, 500);
+        LevelInstance.SpawnPoint.position = Player.transform.position = new Vector3(0, 0, 500);
         EnemyDronController drone = Drone(scene, path);
         scene.SetActive(true);
         Assert.True(RunUntil(() => LevelManager.IsReady));

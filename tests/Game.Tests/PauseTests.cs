@@ -37,11 +37,11 @@ public class PauseTests : SceneTest
         board.SetActive(true);
 
         GameObject scene = BuildLevel(nameof(LevelBehavior_Default));
-        Level.LevelDataSO = data;
+        LevelInstance.LevelDataSO = data;
         scene.SetActive(true);
         Assert.True(RunUntil(() => LevelManager.IsReady && PauseManager.CanPause));
         // The level's intro camera animation ends (its animation event).
-        Level.gameObject.SendMessage("OnStartCameraAnimationDone");
+        LevelInstance.gameObject.SendMessage("OnStartCameraAnimationDone");
         RunFrames(30);
 
         Rewired.Player input = Rewired.ReInput.players.GetPlayer("Player");
@@ -56,9 +56,9 @@ public class PauseTests : SceneTest
         // Unpausing plays the level's countdown; the game goes on when it ends (the countdown animation's event).
         Press(input, "UnPause");
         Assert.False(pause.GetComponentInChildren<Animator>().GetBool("Open"));
-        Assert.True(Level.LevelAnimator.GetBool("CountDown"));
+        Assert.True(LevelInstance.LevelAnimator.GetBool("CountDown"));
         Assert.True(PauseManager.IsPaused);
-        Level.OnCountDownOver();
+        LevelInstance.OnCountDownOver();
         RunFrames(30);
         Assert.False(PauseManager.IsPaused);
         Assert.True(Player.HudCam.enabled);

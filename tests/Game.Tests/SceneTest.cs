@@ -11,7 +11,7 @@ using Xunit;
 public abstract class SceneTest : GameTest
 {
     protected readonly Transform Prefabs;
-    protected LevelManager Level;
+    protected LevelManager LevelInstance;
     protected PlayerController Player;
     protected DronBehavior Dron;
     protected readonly DialogSpeaker Speaker = ScriptableObject.CreateInstance<DialogSpeaker>();
@@ -112,20 +112,20 @@ public abstract class SceneTest : GameTest
     {
         GameObject scene = new GameObject("Scene");
         scene.SetActive(false);
-        Level = Make<LevelManager>("LevelInstanceManager", scene.transform);
-        Level.gameObject.AddComponent<Animator>();
-        Level.LevelCamera = Make<Camera>("Level Camera", Level);
-        Level.LevelCamera.gameObject.AddComponent<StudioListener>();
-        Level.LevelSpline = Make<FluffyUnderware.Curvy.CurvySpline>("Spline", Level);
-        Level.LevelNameText = Make<StringParser>("Level Name", Level);
-        Level.SpawnPoint = Make<Transform>("Spawn", Level);
-        Level.LevelSoundList = new SoundList();
-        Level.EnvPostProcess = Level.gameObject.AddComponent<PostProcessLayer>();
-        Level.LevelCanvas = Make<Canvas>("Canvas", Level);
-        Level.DefaultLevelBehavior = ScriptableObject.CreateInstance<ScriptableObject>();
-        Level.DefaultLevelBehavior.name = behavior;
-        MusicVariableChanger music = Make<MusicVariableChanger>("Music", Level);
-        music.TargetEmitter = Make<StudioEventEmitter>("world_music", Level);
+        LevelInstance = Make<LevelManager>("LevelInstanceManager", scene.transform);
+        LevelInstance.gameObject.AddComponent<Animator>();
+        LevelInstance.LevelCamera = Make<Camera>("Level Camera", LevelInstance);
+        LevelInstance.LevelCamera.gameObject.AddComponent<StudioListener>();
+        LevelInstance.LevelSpline = Make<FluffyUnderware.Curvy.CurvySpline>("Spline", LevelInstance);
+        LevelInstance.LevelNameText = Make<StringParser>("Level Name", LevelInstance);
+        LevelInstance.SpawnPoint = Make<Transform>("Spawn", LevelInstance);
+        LevelInstance.LevelSoundList = new SoundList();
+        LevelInstance.EnvPostProcess = LevelInstance.gameObject.AddComponent<PostProcessLayer>();
+        LevelInstance.LevelCanvas = Make<Canvas>("Canvas", LevelInstance);
+        LevelInstance.DefaultLevelBehavior = ScriptableObject.CreateInstance<ScriptableObject>();
+        LevelInstance.DefaultLevelBehavior.name = behavior;
+        MusicVariableChanger music = Make<MusicVariableChanger>("Music", LevelInstance);
+        music.TargetEmitter = Make<StudioEventEmitter>("world_music", LevelInstance);
         music.MusicStepsArray = new[] { new MusicStep() };
 
         Player = Make<PlayerController>("Player", scene.transform);
@@ -155,7 +155,7 @@ public abstract class SceneTest : GameTest
         Make<StudioEventEmitter>("character_timewarp", Player);
         Set(Player, "_dangerUIEffect", Make<Image>("Danger", Player));
         Set(Player, "_characterStatesRefs", new CharacterState[0]);
-        Level.Player = Player;
+        LevelInstance.Player = Player;
 
         Dron = Make<DronBehavior>("Dron", scene.transform);
         Dron.gameObject.AddComponent<Animator>();
@@ -178,7 +178,7 @@ public abstract class SceneTest : GameTest
         hub.PlayerTarget = Player;
         hub._stageSelectorCrystal = Make<LevelCrystal>("Crystal", hub);
         hub._miniNumeroRef = new GameObject("Mini Numero");
-        hub.SceneReferences = new SerializableDictionaryStringGameObject { { "LevelInstanceManagerRef", Level.gameObject }, { "PlayerRef", Player.gameObject }, { "DronRef", Dron.gameObject } };
+        hub.SceneReferences = new SerializableDictionaryStringGameObject { { "LevelInstanceManagerRef", LevelInstance.gameObject }, { "PlayerRef", Player.gameObject }, { "DronRef", Dron.gameObject } };
         scene.SetActive(true);
         return hub;
     }

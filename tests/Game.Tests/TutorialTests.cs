@@ -42,7 +42,7 @@ public class TutorialTests : SceneTest
         Assert.Same(section.CustomRespawnPoint, Player.CharacterData._respawnPoint);
         Assert.True(Player.PlayerData._allowTimeWarp);
         Rewired.ReInput.players.GetPlayer("Player").SetButton("Timewarp", true);
-        Assert.True(RunUntil(() => Level.MusicVariableChanger.StepValue == 1));
+        Assert.True(RunUntil(() => LevelInstance.MusicVariableChanger.StepValue == 1));
         Rewired.ReInput.players.GetPlayer("Player").SetButton("Timewarp", false);
         Assert.False(section.SafetyBlockingZone.enabled || section.DronBlockingZone.enabled);
         Assert.Equal(1, SaveLoadManager.LoadGameDataFromDisk().TutorialPhaseDone);
