@@ -668,6 +668,7 @@ public class BrainCloudManager
             else
             {
                 Debug.LogWarning("Failed getting leaderboard with code => " + LB_code + " - " + jsonError);
+                return; // the server was not reached: the caller keeps its local time
             }
             callback.Invoke(-1, "");
         };

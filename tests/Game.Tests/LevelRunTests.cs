@@ -48,6 +48,25 @@ public class LevelRunTests : LevelSceneTest
         Assert.True(System.IO.File.Exists(SaveLoadManager.SavePath + SaveLoadManager.LevelSaveFullPath.Replace("{0}", LevelData.LevelDataString("a"))));
     }
 
+    // Offline, the leaderboard's failed answer leaves the saved best time as it is: a slower run does not replace it.
+    [Fact]
+    public void LevelRunOffline_KeepsTheSavedBestTime_WhichASlowerRunDoesNotBeat()
+    {
+        SO_Level asset = Level("a");
+        asset.RecordPlayer = true;
+        StartManagers(Pack(asset), typeof(BrainCloud.BrainCloudWrapper), typeof(BrainCloudManager));
+        SO_Level level = GenericSingleton<GameManager>.Instance.LevelPack.GetLevelFromID("a");
+        level.SerializedData.BestTime = 1f;
+        level.SerializedData.Save();
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput)));
+        RunUntil(() => Animate(() => false), 240);
+
+        _door.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
+        RunFrames(5);
+        Assert.Equal(1f, level.SerializedData.BestTime);
+    }
+
     // Past a checkpoint, a kill zone's kill puts the player back there and the run's time goes on; the player's double
     // reset puts them back at the start and the time starts again.
     [Theory]
