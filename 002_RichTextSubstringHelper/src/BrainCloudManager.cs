@@ -668,7 +668,7 @@ public class BrainCloudManager
             else
             {
                 Debug.LogWarning("Failed getting leaderboard with code => " + LB_code + " - " + jsonError);
-                return; // the server was not reached: the caller keeps its local time
+                return; // no answer about the time (offline or a server error): the caller keeps its local time
             }
             callback.Invoke(-1, "");
         };
