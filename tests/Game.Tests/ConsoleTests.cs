@@ -29,9 +29,7 @@ public class ConsoleTests : GameTest
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
         managers.AddComponent<SaveLoadManager>();
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = ScriptableObject.CreateInstance<Levelpack>();
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        AddGameManager(managers, ScriptableObject.CreateInstance<Levelpack>());
         Set(managers.AddComponent<LanguageManager>(), "Languages", new[] { Language("en"), Language("fr") });
         new GameObject("EventSystem").AddComponent<EventSystem>();
 

@@ -68,6 +68,14 @@ public abstract class GameTest : IDisposable
 
     protected static void RunFrames(int count) => RunUntil(() => false, count);
 
+    // The managers scene's game manager, whose selector asset gives the pack it loads.
+    protected static GameManager AddGameManager(GameObject managers, Levelpack pack)
+    {
+        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
+        selector.ActiveLevelPack = pack;
+        return Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+    }
+
     // Sets a serialized field that the scene or asset file would hold.
     protected static T Set<T>(T target, string field, object value)
     {

@@ -34,9 +34,7 @@ public class LeaderboardTests : GameTest
         SO_Level level = Level("w0-l1");
         Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
         pack.LocalWorldList.Add(new WorldDetail(0, new[] { level }));
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = pack;
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        AddGameManager(managers, pack);
         managers.SetActive(true);
         OptionManager.LoadGameData(true);
         Assert.True(RunUntil(() => pack.IsLoaded));

@@ -28,9 +28,7 @@ public class LevelImportTests : GameTest
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
         managers.AddComponent<SaveLoadManager>();
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = _pack;
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        AddGameManager(managers, _pack);
         managers.AddComponent<BundleManager>();
         MainManager main = managers.AddComponent<MainManager>();
         main.LoaderScenePath = "Loader Scene";

@@ -137,9 +137,7 @@ public abstract class LevelSceneTest : GameTest
         managers.SetActive(false);
         managers.AddComponent<SaveLoadManager>();
         Add<OptionManager>(managers);
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = pack;
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        AddGameManager(managers, pack);
         MainManager main = managers.AddComponent<MainManager>();
         main.LoaderScenePath = "Loader Scene";
         managers.AddComponent<BundleManager>();

@@ -26,9 +26,7 @@ public class LevelpackTests : GameTest
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
         managers.AddComponent<SaveLoadManager>();
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = pack;
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        AddGameManager(managers, pack);
         managers.SetActive(true);
         RunUntilLoaded(pack);
     }

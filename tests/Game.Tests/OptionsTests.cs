@@ -78,7 +78,7 @@ public class OptionsTests : GameTest
         PostProcessProfile world = SaveLoadTests.StartManagers();
         GameObject game = new GameObject("Game");
         game.SetActive(false);
-        Set(game.AddComponent<GameManager>(), "LevelPackSelector", Set(ScriptableObject.CreateInstance<LevelpackHelper>(), "ActiveLevelPack", ScriptableObject.CreateInstance<Levelpack>()));
+        AddGameManager(game, ScriptableObject.CreateInstance<Levelpack>());
         game.SetActive(true);
         OptionPanel_Dynamic panel = OptionsMenu();
         Assert.True(RunUntil(() => panel.FirstSelected != null));

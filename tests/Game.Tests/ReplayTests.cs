@@ -44,9 +44,7 @@ public class ReplayTests : GameTest
         managers.AddComponent<SaveLoadManager>();
         Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
         pack.LocalWorldList.Add(new WorldDetail(0, new[] { level }));
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = pack;
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        AddGameManager(managers, pack);
         managers.SetActive(true);
         Assert.True(RunUntil(() => pack.IsLoaded));
 

@@ -36,9 +36,7 @@ public abstract class SceneTest : GameTest
         managers.SetActive(false);
         managers.AddComponent<SaveLoadManager>();
         Set(managers.AddComponent<OptionManager>(), "_iconUpdaters", new TextInputIconUpdater[0]);
-        LevelpackHelper selector = ScriptableObject.CreateInstance<LevelpackHelper>();
-        selector.ActiveLevelPack = pack;
-        Set(managers.AddComponent<GameManager>(), "LevelPackSelector", selector);
+        AddGameManager(managers, pack);
         managers.AddComponent<MainManager>();
         managers.AddComponent<AchievementManager>().AchievementArray = new AchievementUnlock[0];
         PauseManager pause = managers.AddComponent<PauseManager>();
