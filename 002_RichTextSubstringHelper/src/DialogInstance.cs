@@ -217,6 +217,10 @@ public class DialogInstance : MonoBehaviour
             {
                 yield return null;
             }
+            if (textLine.IsBlocking && !_skipLine)
+            {
+                yield return null; // the Submit that ended the wait is not seen again by the next line
+            }
         }
         _skipLine = false;
     }

@@ -33,12 +33,16 @@ public class DialogTests : GameTest
     }
 
     [Fact]
-    public void Dialog_OfTwoLines_HoldsOnTheBlockingLine_ThenPlaysToItsEndEventAndCloses()
+    public void Dialog_OfTwoLines_HoldsOnTheBlockingLine_ThenTheSubmitTypesTheNextOneToItsEndEventAndCloses()
     {
+        GameObject managers = new GameObject("Managers");
+        managers.SetActive(false);
+        AddGameManager(managers, ScriptableObject.CreateInstance<Levelpack>());
+        managers.SetActive(true);
         DialogSpeaker speaker = ScriptableObject.CreateInstance<DialogSpeaker>();
         speaker.TypingSoundEvents = new DialogSpeaker.TypingData[0];
         DialogLine first = Line(speaker, "Hello", true);
-        first.NextLines = new[] { Line(speaker, "World", false, "Done") };
+        first.NextLines = new[] { Line(speaker, "Press <sprite=0> to go", false, "Done") };
 
         GameObject box = new GameObject("Dialog");
         GameObject textObject = new GameObject("Text", typeof(RectTransform));
@@ -59,10 +63,15 @@ public class DialogTests : GameTest
         Assert.Equal("Hello", text.text);
         Assert.Equal(5, dialog.CharacterCount);
 
-        dialog.ForceNextLine();
+        // The player's Submit ends the wait; the next line is typed out, not shown whole, up to its sprite and last letter.
+        GameManager.ActiveRewiredPlayer.SetButton("Submit", true);
+        RunFrames(2);
+        GameManager.ActiveRewiredPlayer.SetButton("Submit", false);
+        Assert.Equal("Press <sprite=0> to go", text.text);
+        Assert.InRange(dialog.CharacterCount, 0, 2);
         RunFrames(120);
-        Assert.Equal("World", text.text);
         Assert.True(hasEnded);
+        Assert.Equal(text.textInfo.characterCount, dialog.CharacterCount);
         Assert.False(speaker.IsInDialog);
     }
 }

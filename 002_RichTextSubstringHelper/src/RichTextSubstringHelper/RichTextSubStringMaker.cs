@@ -1,6 +1,7 @@
 /*
  * Steps through a rich text one visible character at a time, copying the tags met on the way and
- * keeping those still open, so the text taken so far can be closed into valid rich text.
+ * keeping those still open, so the text taken so far can be closed into valid rich text. A sprite tag is
+ * drawn as one character and has no closing tag.
  */
 using System.Collections.Generic;
 using System.Text;
@@ -25,7 +26,7 @@ namespace RichTextSubstringHelper
         }
 
         /// <summary>
-        /// Steps over the tags ahead and takes the next visible character; false when only tags were left.
+        /// Steps over the tags ahead and takes the next visible character (or sprite); false when only tags were left.
         /// </summary>
         public bool Consume()
         {
@@ -47,6 +48,10 @@ namespace RichTextSubstringHelper
                     {
                         _openTags.RemoveAt(openIndex);
                     }
+                }
+                else if (tag.Split('=', ' ')[0] == "sprite")
+                {
+                    return true;
                 }
                 else
                 {
