@@ -20,7 +20,7 @@ public class Tutorial_sect_02_behavior : Tutorial_sequence
 
         StartPhase(0);
 
-        if(GenericSingleton<SaveLoadManager>.IsInstantiated)
+        if(OptionManager.GameDataIsLoaded)
         {
             OptionManager.GameDataLoaded.TutorialPhaseDone = 1;
             OptionManager.SaveGameData();

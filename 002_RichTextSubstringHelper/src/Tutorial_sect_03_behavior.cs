@@ -16,7 +16,7 @@ public class Tutorial_sect_03_behavior : Tutorial_sequence
 
         StartPhase(0);
 
-        if (GenericSingleton<SaveLoadManager>.IsInstantiated)
+        if (OptionManager.GameDataIsLoaded)
         {
             OptionManager.GameDataLoaded.TutorialPhaseDone = 2;
             GenericSingleton<StoryManager>.Instance.GetActiveStoryProgression().SetStoryRequestedNShown(-1, -1); // Prevent the story requirements to be shown

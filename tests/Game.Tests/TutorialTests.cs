@@ -4,6 +4,35 @@ using Xunit;
 
 public class TutorialTests : SceneTest
 {
+    // The sections wait for the game data through a static event: later tests start without it.
+    public override void Dispose()
+    {
+        OptionManager.OnGameDataLoaded = null;
+        base.Dispose();
+    }
+
+    // A section entered while the game still loads its data (its loading screen up) saves its phase once the data is loaded.
+    [Theory]
+    [InlineData(typeof(Tutorial_sect_02_behavior), 1)]
+    [InlineData(typeof(Tutorial_sect_03_behavior), 2)]
+    public void Section_EnteredWhileTheDataLoads_SavesItsTutorialPhaseOnceItIsLoaded(System.Type type, int phase)
+    {
+        LoadingInstance.IsLoading = true;
+        StartManagers(ScriptableObject.CreateInstance<Levelpack>());
+        GameObject scene = new GameObject("Scene");
+        scene.SetActive(false);
+        if (scene.AddComponent(type) is Tutorial_sect_02_behavior section)
+        {
+            section.PreviousLevel = Level("previous");
+            section.JudgmentIntroLine = Line("Your run");
+        }
+        scene.SetActive(true);
+        Assert.False(OptionManager.GameDataIsLoaded);
+
+        Assert.True(RunUntil(() => OptionManager.GameDataIsLoaded));
+        Assert.Equal(phase, SaveLoadManager.LoadGameDataFromDisk().TutorialPhaseDone);
+    }
+
     [Fact]
     public void SectionTwo_JudgesThePreviousRun_TeachesTheTimeWarp_AndSavesItsTutorialPhase()
     {
