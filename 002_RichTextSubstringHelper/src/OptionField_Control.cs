@@ -195,11 +195,6 @@ public class OptionField_Control : OptionFieldUI<Button>
             return false;
         }
         
-        if (KeyBlackList.Contains(info.keyboardKey))
-        {
-            return false;
-        }
-        
         if (info.keyboardKey == KeyCode.Backspace)
         {
             for (int i = 0; i < _allMappers.Length; i++)
@@ -223,6 +218,11 @@ public class OptionField_Control : OptionFieldUI<Button>
 
             StopAllMappers();
             UpdateDisplayedValue();
+            return false;
+        }
+        
+        if (KeyBlackList.Contains(info.keyboardKey))
+        {
             return false;
         }
         

@@ -1,4 +1,5 @@
-// Stand-in for Rewired.Player: reads the per-action input state that the host sets; its controller maps are kept in memory.
+// Stand-in for Rewired.Player: reads the per-action input state that the host sets, else the keys and mouse buttons held in
+// UnityEngine.Input that its enabled keyboard and mouse maps bind; its controller maps are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -143,9 +144,27 @@ namespace Rewired
             }
         }
 
+        // The element maps of the enabled keyboard and mouse maps: keys and mouse buttons by their KeyCode.
+        IEnumerable<ActionElementMap> KeyMaps => controllers.maps.AllMaps.Where(m => m.enabled && m.controllerType != ControllerType.Joystick).SelectMany(m => m.AllMaps);
+
+        IEnumerable<string> Actions => _actions.Keys.Union(KeyMaps.Select(e => e.action.name)).ToArray();
+
+        // What the host set, else the first key bound to the action that is held (this frame, or the frame before), by its pole.
         ActionState Get(string action)
         {
-            return _actions.TryGetValue(action, out ActionState state) ? state : new ActionState();
+            ActionState set = _actions.TryGetValue(action, out ActionState state) ? state : new ActionState();
+            int id = ReInput.mapping.GetAction(action).id;
+            ActionElementMap[] keys = KeyMaps.Where(e => e.actionId == id).ToArray();
+            ActionElementMap held = keys.FirstOrDefault(e => Input.GetKey((KeyCode)e.elementIdentifierId));
+            ActionElementMap before = keys.FirstOrDefault(e => Input.GetKey((KeyCode)e.elementIdentifierId) && !Input.GetKeyDown((KeyCode)e.elementIdentifierId) || Input.GetKeyUp((KeyCode)e.elementIdentifierId));
+            bool fromKeys = set.value == 0f && held != null;
+            return new ActionState
+            {
+                value = fromKeys ? (held.axisContribution == Pole.Negative ? -1f : 1f) : set.value,
+                previous = set.previous == 0f && before != null ? (before.axisContribution == Pole.Negative ? -1f : 1f) : set.previous,
+                lastPress = set.lastPress,
+                source = !fromKeys ? set.source : held.controllerMap.controllerType == ControllerType.Mouse ? ReInput.controllers.Mouse : ReInput.controllers.Keyboard
+            };
         }
 
         public bool GetButton(string action)
@@ -172,12 +191,12 @@ namespace Rewired
 
         public bool GetAnyButtonDown()
         {
-            return _actions.Values.Any(s => s.value > 0f && s.previous <= 0f);
+            return Actions.Select(Get).Any(s => s.value > 0f && s.previous <= 0f);
         }
 
         public bool GetAnyNegativeButtonDown()
         {
-            return _actions.Values.Any(s => s.value < 0f && s.previous >= 0f);
+            return Actions.Select(Get).Any(s => s.value < 0f && s.previous >= 0f);
         }
 
         public float GetAxis(string action)
@@ -203,19 +222,23 @@ namespace Rewired
         // Called by ReInput.Tick at the end of each frame.
         internal void EndFrame()
         {
-            foreach (KeyValuePair<string, ActionState> pair in _actions.ToArray())
+            foreach (string action in Actions)
             {
-                ActionState state = pair.Value;
+                ActionState state = Get(action);
                 bool held = state.value > 0f, wasHeld = state.previous > 0f;
-                Send(pair.Key, state, InputActionEventType.ButtonJustPressed, held && !wasHeld);
-                Send(pair.Key, state, InputActionEventType.ButtonPressed, held);
-                Send(pair.Key, state, InputActionEventType.ButtonJustReleased, !held && wasHeld);
-                Send(pair.Key, state, InputActionEventType.AxisActiveOrJustInactive, state.value != 0f || state.previous != 0f);
+                Send(action, state, InputActionEventType.ButtonJustPressed, held && !wasHeld);
+                Send(action, state, InputActionEventType.ButtonPressed, held);
+                Send(action, state, InputActionEventType.ButtonJustReleased, !held && wasHeld);
+                Send(action, state, InputActionEventType.AxisActiveOrJustInactive, state.value != 0f || state.previous != 0f);
+                if (!_actions.TryGetValue(action, out ActionState set))
+                {
+                    _actions[action] = set = new ActionState();
+                }
                 if (held && !wasHeld)
                 {
-                    state.lastPress = Time.unscaledTime;
+                    set.lastPress = Time.unscaledTime;
                 }
-                state.previous = state.value;
+                set.previous = set.value;
             }
         }
 

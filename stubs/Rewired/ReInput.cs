@@ -1,4 +1,4 @@
-// Stand-in for Rewired's ReInput: players, actions, categories and controllers kept in memory; no device is read.
+// Stand-in for Rewired's ReInput: players, actions, categories and controllers kept in memory; no device but UnityEngine.Input is read.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -240,6 +240,12 @@ namespace Rewired
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
+
+        // A new start of the game (host and tests): each player is made again when next named, with the maps saved for it.
+        public static void Reset()
+        {
+            players.AllPlayers.Clear();
+        }
 
         // The host calls this once per frame, after the engine's frame: the first call finishes initialising;
         // each call sends the players' input events of the frame, closes their button edges and lets listening input mappers poll the keys.

@@ -14,7 +14,7 @@ public class OptionsTests : GameTest
         base.Dispose();
     }
 
-    static T Child<T>(Transform parent, string name = null) where T : Component
+    internal static T Child<T>(Transform parent, string name = null) where T : Component
     {
         GameObject child = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
         child.transform.SetParent(parent);
@@ -24,7 +24,7 @@ public class OptionsTests : GameTest
     static StringParser Label(Transform parent) => Child<TextMeshProUGUI>(parent).gameObject.AddComponent<StringParser>();
 
     // A row prefab of the options menu: its title, the row's button and the control it edits.
-    static TRow Row<TRow, TControl>(Transform assets) where TRow : OptionFieldUI<TControl> where TControl : Selectable
+    internal static TRow Row<TRow, TControl>(Transform assets) where TRow : OptionFieldUI<TControl> where TControl : Selectable
     {
         TRow row = Child<TRow>(assets);
         row.TitleStringParser = Label(row.transform);
@@ -34,7 +34,7 @@ public class OptionsTests : GameTest
     }
 
     // The options menu as the main menu scene holds it, with the prefabs of its generated sub-panels and rows.
-    static OptionPanel_Dynamic OptionsMenu()
+    internal static OptionPanel_Dynamic OptionsMenu()
     {
         Transform assets = new GameObject("Assets").transform;
         assets.gameObject.SetActive(false);
