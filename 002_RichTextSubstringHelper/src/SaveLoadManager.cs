@@ -57,8 +57,8 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
     public int MaxReplayDataAtPath()
     {
-        if (_replayDatasPathFound.ContainsKey(SavePath + ReplaySaveFolderPath)) 
-            return _replayDatasPathFound[SavePath + ReplaySaveFolderPath].Count;
+        if (_replayDatasPathFound.ContainsKey(ReplaySaveRoot + ReplaySaveFolderPath)) 
+            return _replayDatasPathFound[ReplaySaveRoot + ReplaySaveFolderPath].Count;
         
         return -1;
     }

@@ -100,6 +100,51 @@ public class ReplayTests : GameTest
             loaded.RecordHistory.Select(r => (r.TimeStamp, r.PlayerPos[0], r.CameraRotation[1], r.IsJumping)));
         Assert.Contains(loaded.RecordHistory, r => r.IsJumping);
     }
+
+    [Fact]
+    public void MoreReplaysSavedThanAPageHolds_TheReplayMenuShowsLoadMore()
+    {
+        SO_Level level = Level("a");
+        OptionManager.GameDataLoaded = new GameData { DisplayedName = "Runner" };
+        GameObject managers = new GameObject("Managers");
+        managers.SetActive(false);
+        managers.AddComponent<SaveLoadManager>();
+        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
+        pack.LocalWorldList.Add(new WorldDetail(0, new[] { level }));
+        AddGameManager(managers, pack);
+        managers.SetActive(true);
+        Assert.True(RunUntil(() => pack.IsLoaded));
+        GameObject scene = new GameObject("Level");
+        scene.SetActive(false);
+        PlayerController player = scene.AddComponent<PlayerController>();
+        player.PlayerCam = scene.AddComponent<Camera>();
+        LevelManager.Instance = scene.AddComponent<LevelManager>();
+        LevelManager.Instance.LevelDataSO = level;
+        PauseManager pause = Set(scene.AddComponent<PauseManager>(), "VictoryAnimator", scene.AddComponent<Animator>());
+
+        // 51 runs, each saved from the victory screen: one more than the menu's page of 50.
+        for (int run = 0; run < 51; run++)
+        {
+            level.SerializedData.BeginRecord(player);
+            level.SerializedData.RecordPlayer(player, 1f, true);
+            level.SerializedData.EndRecording();
+            pause.SaveReplay();
+        }
+
+        GameObject menu = new GameObject("Local");
+        menu.SetActive(false);
+        menu.AddComponent<Animator>();
+        new GameObject("Scroll").AddComponent<ScrollRect>().transform.SetParent(menu.transform);
+        LocalSaveDiv div = menu.AddComponent<LocalSaveDiv>();
+        div.ScrollBarSelectAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        div.ReplayFieldPrefab = Fill(new GameObject("Field").AddComponent<ReplayField>());
+        Fill(div).ActivatorButton.gameObject.AddComponent<Animator>();
+        menu.SetActive(true);
+        div.CheckNeedPopulate();
+        // The page's fields and, past them, "Load more" are added together once the files are read.
+        Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return div.BodyDiv.GetComponentInChildren<ReplayField>() != null; }, 3000));
+        Assert.Contains(div.BodyDiv.Cast<Transform>(), child => child.name.StartsWith(nameof(div.LoadMoreObj)));
+    }
 }
 
 // A recorded run launched from the replay menu's field plays back in the level's replay behaviour, moving the player along the recorded positions to the victory screen.
