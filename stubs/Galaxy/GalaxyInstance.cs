@@ -1,5 +1,8 @@
-// Stand-in for the GOG Galaxy SDK: the Galaxy client cannot be reached here, so Init fails with GalaxyInstance.Error and the SDK stays uninitialised; any later call fails the same way.
+// Stand-in for the GOG Galaxy SDK, a sign-in and stats service that is not rebuilt: Init starts it; sign-in (as the local user), the request for the user's
+// stats and achievements, and their storing answer success to their listeners at the next ProcessData, as the SDK's listeners are called; the stats are
+// kept in memory while the SDK runs and read back, and the unlocked achievements kept beside them. Any call before Init or after Shutdown fails with GalaxyInstance.Error.
 using System;
+using System.Collections.Generic;
 
 namespace Galaxy.Api
 {
@@ -14,15 +17,68 @@ namespace Galaxy.Api
 
         private static Error NotInitialized() => new Error("Galaxy SDK is not initialized");
 
-        public static void Init(InitParams initParams) => throw new Error("Galaxy client is not available");
+        private static LocalUser s_User;
+        private static LocalStats s_Stats;
+        private static readonly Queue<Action> s_Answers = new Queue<Action>();
 
-        public static IUser User() => throw NotInitialized();
+        public static void Init(InitParams initParams)
+        {
+            s_Answers.Clear();
+            s_User = new LocalUser();
+            s_Stats = new LocalStats();
+        }
 
-        public static IStats Stats() => throw NotInitialized();
+        public static IUser User() => s_User ?? throw NotInitialized();
 
-        public static void ProcessData() => throw NotInitialized();
+        public static IStats Stats() => s_Stats ?? throw NotInitialized();
 
-        public static void Shutdown(bool unloadModule) => throw NotInitialized();
+        // Calls the listeners of the requests made so far.
+        public static void ProcessData()
+        {
+            User();
+            for (int count = s_Answers.Count; count > 0; count--) s_Answers.Dequeue()();
+        }
+
+        public static void Shutdown(bool unloadModule)
+        {
+            User();
+            s_User = null;
+            s_Stats = null;
+            s_Answers.Clear();
+        }
+
+        private class LocalUser : IUser
+        {
+            private readonly GalaxyID _id = new GalaxyID();
+            private bool _signedIn;
+
+            public override void SignInGalaxy(bool requireOnline, IAuthListener listener) => s_Answers.Enqueue(() =>
+            {
+                _signedIn = true;
+                listener.OnAuthSuccess();
+            });
+
+            public override GalaxyID GetGalaxyID() => _id;
+            public override bool SignedIn() => _signedIn;
+            public override bool IsLoggedOn() => _signedIn;
+        }
+
+        private class LocalStats : IStats
+        {
+            private readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
+            private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
+            private readonly HashSet<string> _achievements = new HashSet<string>();
+
+            public override void RequestUserStatsAndAchievements(GalaxyID userID, IUserStatsAndAchievementsRetrieveListener listener) =>
+                s_Answers.Enqueue(() => listener.OnUserStatsAndAchievementsRetrieveSuccess(userID));
+
+            public override void SetAchievement(string name) => _achievements.Add(name);
+            public override void StoreStatsAndAchievements(IStatsAndAchievementsStoreListener listener) => s_Answers.Enqueue(listener.OnUserStatsAndAchievementsStoreSuccess);
+            public override void SetStatInt(string name, int value) => _ints[name] = value;
+            public override void SetStatFloat(string name, float value) => _floats[name] = value;
+            public override int GetStatInt(string name) => _ints.TryGetValue(name, out int value) ? value : 0;
+            public override float GetStatFloat(string name) => _floats.TryGetValue(name, out float value) ? value : 0f;
+        }
     }
 
     public class InitParams

@@ -1,57 +1,50 @@
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class AchievementTests : GameTest
+public class AchievementTests : LevelSceneTest
 {
-    // The managers scene: the achievement list as the asset holds it, the GOG stats client, saves; then the game data loads.
-    private static AchievementManager StartManagers()
-    {
-        GameObject managers = new GameObject("Managers");
-        managers.SetActive(false);
-        managers.AddComponent<SaveLoadManager>();
-        managers.AddComponent<GogGalaxyManager>();
-        AchievementManager manager = managers.AddComponent<AchievementManager>();
-        manager.AchievementArray = new[] { new AchievementUnlock { Name = "ACH_CUBES_10", VariableName = "cubes_destroyed", VariableValue = 10 } };
-        managers.SetActive(true);
-        OptionManager.LoadGameData(true);
-        RunFrames(5);
-        return manager;
-    }
-
+    // A level run with the GOG stats client in the managers scene, by a player past the tutorial: a death, the retries (the run's start, the
+    // respawn and two double resets, which kill the player too) and a beaten personal best raise the stats the client keeps, and the level end's
+    // save unlocks the achievements whose stat reached its threshold; an unmet one stays locked.
     [Fact]
-    public void StatsUpdated_WithTheGogClientNotRunning_AreIgnored_NothingUnlocksAndNothingIsStored()
+    public void LevelRun_DeathsRetriesAndPersonalBest_RaiseTheGogStats_AndUnlockTheirAchievements()
     {
-        AchievementManager manager = StartManagers();
-        AchievementData data = AchievementData.Instance;
-        Assert.Same(data, OptionManager.GameDataLoaded.AchievementDataLoaded);
+        SO_Level asset = Level("a");
+        asset.RecordPlayer = true;
+        StartManagers(Pack(asset), typeof(GogGalaxyManager));
+        OptionManager.GameDataLoaded.TutorialPhaseDone = 3;
+        AchievementUnlock[] achievements =
+        {
+            new AchievementUnlock { Name = "ACH_DEATHS_3", VariableName = "deaths", VariableValue = 3 },
+            new AchievementUnlock { Name = "ACH_RETRIES_4", VariableName = "retry_amount", VariableValue = 4 },
+            new AchievementUnlock { Name = "ACH_PB", VariableName = "pb_beat", VariableValue = 1 },
+            new AchievementUnlock { Name = "ACH_DEATHS_10", VariableName = "deaths", VariableValue = 10 },
+        };
+        GenericSingleton<AchievementManager>.Instance.AchievementArray = achievements;
+        SO_Level level = GenericSingleton<GameManager>.Instance.LevelPack.GetLevelFromID("a");
+        level.SerializedData.BestTime = 100f;
+        level.SerializedData.Save();
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput)));
+        RunUntil(() => Animate(() => false), 60);
 
-        // A breakable cube explodes ten times, a replay of one's own is watched, and the level end saves.
-        for (int i = 0; i < 10; i++) data.AddValue("cubes_destroyed", 1, true);
-        data.UpdateValue("watch_own_replay", 1, true);
-        data.Save();
-        data.QuickStore();
+        _killZone.gameObject.SendMessage("OnTriggerStay", _player.GetComponent<Collider>());
+        Rewired.Player input = Rewired.ReInput.players.GetPlayer("Player");
+        for (int press = 0; press < 4; press++)
+        {
+            RunUntil(() => Animate(() => false), press % 2 == 0 ? 60 : 1);
+            input.SetButton("Reset", true);
+            RunFrames(1);
+            input.SetButton("Reset", false);
+        }
+        RunUntil(() => Animate(() => false), 60);
+        _door.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
         RunFrames(5);
 
-        Assert.Equal(0, data.cubes_destroyed);
-        Assert.Equal(0, data.watch_own_replay);
-        Assert.False(manager.AchievementArray[0].IsUnlocked);
-        Assert.Contains("Can't use Steam stats, cancelling achievement save!", Log);
-        Assert.Contains("Can't store gog stats", Log);
-        Assert.False(File.Exists(SaveLoadManager.SavePath + AchievementData.GetSerializationPath()));
-    }
-
-    // The rule the stats client hands each stat it sets to: an achievement unlocks once its own stat reaches the threshold.
-    [Theory]
-    [InlineData("cubes_destroyed", 9.5f, false)]
-    [InlineData("cubes_destroyed", 10f, true)]
-    [InlineData("deaths", 50f, false)]
-    public void CheckAchievements_UnlocksWhenItsStatReachesTheThreshold_AndStaysUnlocked(string stat, float value, bool unlocked)
-    {
-        AchievementManager manager = StartManagers();
-        manager.CheckAchievements(stat, value);
-        manager.CheckAchievements(stat, 0f);
-        Assert.Equal(unlocked, manager.AchievementArray[0].IsUnlocked);
+        Assert.Equal(3, GogGalaxyManager.GetStat("deaths", out int _));
+        Assert.Equal(4, GogGalaxyManager.GetStat("retry_amount", out int _));
+        Assert.Equal(1, GogGalaxyManager.GetStat("pb_beat", out int _));
+        Assert.Equal(new[] { true, true, true, false }, System.Array.ConvertAll(achievements, a => a.IsUnlocked));
+        Assert.Contains("Success storing GOG stats", Log);
     }
 }
