@@ -69,10 +69,10 @@ using TMPro;
 
             if (loadDependency)
             {
-                LoadDependenciesAsync(bundleName, (AssetBundle assetBundle) =>
+                yield return StartCoroutine(LoadDependenciesAsync(bundleName, (AssetBundle assetBundle) =>
                 {
                     tempLoadedBundles.Add(assetBundle);
-                });
+                }));
 
                 string[] dependencies = null;
 
