@@ -35,13 +35,13 @@ namespace Galaxy.Api
         // Calls the listeners of the requests made so far.
         public static void ProcessData()
         {
-            User();
+            if (s_User == null) throw NotInitialized();
             for (int count = s_Answers.Count; count > 0; count--) s_Answers.Dequeue()();
         }
 
         public static void Shutdown(bool unloadModule)
         {
-            User();
+            if (s_User == null) throw NotInitialized();
             s_User = null;
             s_Stats = null;
             s_Answers.Clear();
