@@ -68,6 +68,7 @@ public class LeaderboardEntry : MonoBehaviour
     public void Init(int rank, Sprite icon, string playername, string time, string flagKey, string replayURL)
     {
         Rank.text = rank.ToString();
+        LB_Global_Rank = LB_Country_Rank = rank;
 
         Icon.gameObject.SetActive(icon != null);
         Icon.sprite = icon;
