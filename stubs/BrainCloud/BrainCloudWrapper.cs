@@ -1,6 +1,10 @@
-// Stand-in for the brainCloud client and its wrapper component. No server is reachable: every call fails as when offline (status 900, reason 90001, a network timeout), through its failure callback on the wrapper's next Update, as the client runs its callbacks.
+// Stand-in for the brainCloud client and its wrapper component. No server here: the client keeps in memory what the game sends in this run (sign-ins, names, the times posted to the levels' boards, uploaded files, written under the user-data folder) and answers the game's reads from it, or fails with the server's reason code when it has nothing; each answer comes through its callback on the wrapper's next Update, as the client runs its callbacks. The player's country is BRAINCLOUD_COUNTRY ("US" when unset). With BRAINCLOUD_OFFLINE set, every call fails as when offline (status 900, reason 90001, a network timeout).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace BrainCloud
@@ -22,9 +26,17 @@ namespace BrainCloud
         {
         }
 
+        // The user id's profile, made on its first sign-in.
         public void AuthenticateUniversal(string userId, string password, bool forceCreate, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            Client.Fail(failure, cbObject);
+            Client.Answer(success, failure, cbObject, () =>
+            {
+                if (!Client.Profiles.TryGetValue(userId, out string profileId))
+                    Client.Profiles[userId] = profileId = Guid.NewGuid().ToString();
+                Client.ProfileId = profileId;
+                Client.Names.TryGetValue(profileId, out string playerName);
+                return new { profileId, countryCode = BrainCloudClient.Country, server_time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), playerName = playerName ?? "" };
+            });
         }
 
         // No profile id is stored here.
@@ -40,11 +52,19 @@ namespace BrainCloud
 
     public class BrainCloudClient
     {
-        public const int NetworkErrorStatus = 900, NetworkTimeoutReason = 90001;
+        public const int NetworkErrorStatus = 900, NetworkTimeoutReason = 90001, BadRequestStatus = 400;
 
         private readonly Queue<Action> _callbacks = new Queue<Action>();
         private FileUploadSuccessCallback _uploadSuccess;
         private FileUploadFailedCallback _uploadFailed;
+
+        // What the server holds: profiles by user id, names by profile, boards by id with their scores from the lowest time.
+        internal readonly Dictionary<string, string> Profiles = new Dictionary<string, string>(), Names = new Dictionary<string, string>();
+        internal readonly Dictionary<string, List<Score>> Boards = new Dictionary<string, List<Score>>();
+        internal string ProfileId;
+
+        internal static string Country => Environment.GetEnvironmentVariable("BRAINCLOUD_COUNTRY") ?? "US";
+        static bool Offline => !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BRAINCLOUD_OFFLINE"));
 
         public BrainCloudClient()
         {
@@ -59,7 +79,6 @@ namespace BrainCloud
         public BrainCloudSocialLeaderboard LeaderboardService { get; }
         public BrainCloudFile FileService { get; }
 
-        // Kept, but never called: no upload ever starts.
         public void RegisterFileUploadCallback(FileUploadSuccessCallback success, FileUploadFailedCallback failure)
         {
             _uploadSuccess = success;
@@ -72,17 +91,53 @@ namespace BrainCloud
             _uploadFailed = null;
         }
 
-        internal void Fail(FailureCallback failure, object cbObject)
+        // Handles the request now and queues its answer: the data that the handler gives, or the failure it refuses with.
+        internal void Answer(SuccessCallback success, FailureCallback failure, object cbObject, Func<object> handle)
         {
-            if (failure != null)
-                _callbacks.Enqueue(() => failure(NetworkErrorStatus, NetworkTimeoutReason, "{\"status\":900,\"reason_code\":90001,\"status_message\":\"Network error\"}", cbObject));
+            int status = NetworkErrorStatus, reason = NetworkTimeoutReason;
+            if (!Offline)
+            {
+                try
+                {
+                    string json = JsonConvert.SerializeObject(new { data = handle(), status = 200 });
+                    if (success != null) _callbacks.Enqueue(() => success(json, cbObject));
+                    return;
+                }
+                catch (Refusal refusal)
+                {
+                    status = BadRequestStatus;
+                    reason = refusal.Reason;
+                }
+            }
+            string error = JsonConvert.SerializeObject(new { status, reason_code = reason, status_message = status == NetworkErrorStatus ? "Network error" : "Refused" });
+            if (failure != null) _callbacks.Enqueue(() => failure(status, reason, error, cbObject));
         }
+
+        internal void Uploaded(string fileUploadId, string json) => _callbacks.Enqueue(() => _uploadSuccess?.Invoke(fileUploadId, json));
 
         public void RunCallbacks()
         {
             for (int i = _callbacks.Count; i > 0; i--)
                 _callbacks.Dequeue()();
         }
+    }
+
+    internal class Refusal : Exception
+    {
+        // The reason codes the game tells apart: no such board, no score of the player there; and a script the server does not have.
+        public const int NoBoard = 40499, NoScore = 40528, NoScript = 40400;
+        public readonly int Reason;
+
+        public Refusal(int reason) => Reason = reason;
+    }
+
+    // A player's time (ms) on a board, and its rank in an answer.
+    internal class Score
+    {
+        public string playerId;
+        public long score;
+        public int rank;
+        public JObject data;
     }
 
     public abstract class BrainCloudService
@@ -93,8 +148,16 @@ namespace BrainCloud
         {
             _client = client;
         }
+
+        // The board (null when nobody posted to it) and the player's place on it, from 0; -1 when they have no score there.
+        private protected int Place(string leaderboardId, out List<Score> board)
+        {
+            _client.Boards.TryGetValue(leaderboardId, out board);
+            return board == null ? -1 : board.FindIndex(s => s.playerId == _client.ProfileId);
+        }
     }
 
+    // The game's server scripts: a posted time goes on the level's global board and its country's, each keeping a player's lowest time.
     public class BrainCloudScript : BrainCloudService
     {
         public BrainCloudScript(BrainCloudClient client) : base(client)
@@ -103,7 +166,44 @@ namespace BrainCloud
 
         public void RunScript(string scriptName, string jsonScriptData, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            _client.Fail(failure, cbObject);
+            _client.Answer(success, failure, cbObject, () =>
+            {
+                JObject args = JObject.Parse(jsonScriptData);
+                string levelID = (string)args["levelID"], country = (string)args["countryCode"];
+                switch (scriptName)
+                {
+                    case "Custom_Post_Score":
+                        var data = new JObject { ["playerName"] = args["playerName"], ["replayUrl"] = args["replayUrl"], ["country"] = country };
+                        Post("CH_Global_" + levelID, (long)args["time"], data);
+                        Post("CH_Country_" + levelID + "_" + country, (long)args["time"], data);
+                        return new { response = new { rankData = Ranks(levelID, country) } };
+                    case "GetLBRanks":
+                        return new { response = Ranks(levelID, country) };
+                    case "SendMail":
+                        return new { response = new { } };
+                    default:
+                        throw new Refusal(Refusal.NoScript);
+                }
+            });
+        }
+
+        void Post(string leaderboardId, long time, JObject data)
+        {
+            int place = Place(leaderboardId, out List<Score> board);
+            if (board == null)
+                _client.Boards[leaderboardId] = board = new List<Score>();
+            if (place >= 0 && board[place].score <= time) return;
+            if (place >= 0) board.RemoveAt(place);
+            int at = board.FindIndex(s => s.score > time);
+            board.Insert(at < 0 ? board.Count : at, new Score { playerId = _client.ProfileId, score = time, data = data });
+        }
+
+        object Ranks(string levelID, string country) => new { levelID, global = Rank("CH_Global_" + levelID), country = Rank("CH_Country_" + levelID + "_" + country) };
+
+        object Rank(string leaderboardId)
+        {
+            int place = Place(leaderboardId, out List<Score> board);
+            return place < 0 ? null : new { rank = place + 1, max_rank = board.Count, score = board[place].score };
         }
     }
 
@@ -115,12 +215,13 @@ namespace BrainCloud
 
         public void UpdateName(string userName, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            _client.Fail(failure, cbObject);
+            _client.Answer(success, failure, cbObject, () => new { playerName = _client.Names[_client.ProfileId] = userName });
         }
 
+        // Nothing reads the attributes back.
         public void UpdateAttributes(string jsonAttributes, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            _client.Fail(failure, cbObject);
+            _client.Answer(success, failure, cbObject, () => new { });
         }
     }
 
@@ -136,19 +237,42 @@ namespace BrainCloud
         {
         }
 
+        // The player's entry with the given count of entries ranked before and after it.
         public void GetGlobalLeaderboardView(string leaderboardId, SortOrder sort, int beforeCount, int afterCount, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            _client.Fail(failure, cbObject);
+            _client.Answer(success, failure, cbObject, () =>
+            {
+                int place = Place(leaderboardId, out List<Score> board);
+                if (place < 0) throw new Refusal(board == null ? Refusal.NoBoard : Refusal.NoScore);
+                return new { leaderboard = Entries(board, sort).Where(e => e.rank >= place + 1 - beforeCount && e.rank <= place + 1 + afterCount) };
+            });
         }
 
+        // The entries from the start index to the end index, in the order asked.
         public void GetGlobalLeaderboardPage(string leaderboardId, SortOrder sort, int startIndex, int endIndex, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            _client.Fail(failure, cbObject);
+            _client.Answer(success, failure, cbObject, () =>
+            {
+                Place(leaderboardId, out List<Score> board);
+                if (board == null) throw new Refusal(Refusal.NoBoard);
+                return new { leaderboard = Entries(board, sort).Skip(startIndex).Take(endIndex - startIndex + 1) };
+            });
         }
 
         public void GetPlayerScore(string leaderboardId, int versionId, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            _client.Fail(failure, cbObject);
+            _client.Answer(success, failure, cbObject, () =>
+            {
+                int place = Place(leaderboardId, out List<Score> board);
+                if (place < 0) throw new Refusal(Refusal.NoScore);
+                return new { score = Entries(board, SortOrder.LOW_TO_HIGH).ElementAt(place) };
+            });
+        }
+
+        static IEnumerable<Score> Entries(List<Score> board, SortOrder sort)
+        {
+            var entries = board.Select((s, i) => new Score { playerId = s.playerId, score = s.score, rank = i + 1, data = s.data });
+            return sort == SortOrder.LOW_TO_HIGH ? entries : entries.Reverse();
         }
     }
 
@@ -158,10 +282,19 @@ namespace BrainCloud
         {
         }
 
-        // The upload is refused before it starts, so the file-upload callbacks are not called.
+        // The file is kept under the user-data folder; its download address is that file's.
         public void UploadFileFromMemory(string cloudPath, string cloudFilename, bool shareable, bool replaceIfExists, byte[] fileData, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            _client.Fail(failure, cbObject);
+            _client.Answer(success, failure, cbObject, () =>
+            {
+                string folder = Path.Combine(Application.persistentDataPath, "BrainCloud", _client.ProfileId, cloudPath);
+                Directory.CreateDirectory(folder);
+                string path = Path.Combine(folder, cloudFilename), uploadId = Guid.NewGuid().ToString();
+                File.WriteAllBytes(path, fileData);
+                var fileDetails = new { cloudPath, cloudFilename, fileSize = fileData.Length, downloadUrl = new Uri(path).AbsoluteUri };
+                _client.Uploaded(uploadId, JsonConvert.SerializeObject(new { data = new { fileDetails }, status = 200 }));
+                return new { fileDetails = new { uploadId, cloudPath, cloudFilename } };
+            });
         }
     }
 }

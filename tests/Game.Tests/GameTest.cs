@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
         ClearStatics();
         Environment.SetEnvironmentVariable("GAME_USERDATA", Folder);
         Environment.SetEnvironmentVariable("HOME", Folder);
+        Environment.SetEnvironmentVariable("BRAINCLOUD_OFFLINE", null); // the brainCloud stand-in answers, from the player's default country
+        Environment.SetEnvironmentVariable("BRAINCLOUD_COUNTRY", null);
         // The user's documents folder, where the replays go: without it the documents path is empty.
         Directory.CreateDirectory(Path.Combine(Folder, "Documents"));
         Application.logMessageReceived += OnLog;
@@ -38,6 +40,7 @@ public abstract class GameTest : IDisposable
     private static void ClearStatics()
     {
         OptionManager.GameDataLoaded = null;
+        BrainCloudManager.IsReady = false;
         LevelManager.IsReady = LoadingInstance.IsLoading = MainManager.IsBaseInit = false;
         StoryManager.CheckStoryUpdate = null;
         GameManager.OnStarCountChange = null;

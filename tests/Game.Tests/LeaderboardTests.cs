@@ -1,12 +1,22 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using BrainCloud;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class LeaderboardTests : GameTest
+public class LeaderboardTests : LevelSceneTest
 {
-    private static Leaderboard NewLeaderboard(string name, Transform parent, Leaderboard.LeaderboardType type)
+    public override void Dispose()
+    {
+        GameManager.IsInReplay = false;
+        GameManager.ReplayDataActive = null;
+        base.Dispose();
+    }
+
+    private static Leaderboard NewLeaderboard(string name, Transform parent, Leaderboard.LeaderboardType type, LeaderboardEntry prefab = null)
     {
         GameObject lbObject = new GameObject(name, typeof(RectTransform), typeof(Animator));
         lbObject.transform.SetParent(parent);
@@ -18,12 +28,84 @@ public class LeaderboardTests : GameTest
         lb.InternetConnectObject = new GameObject("No Internet");
         lb.InternetConnectObject.AddComponent<Button>();
         lb.ParentSelectable = lbObject.AddComponent<Toggle>();
+        lb.EntryPrefab = prefab;
         return lb;
+    }
+
+    // The level detail's long leaderboards with their entry prefab, and the detail's short ranks; its leaderboard button wired as in the scene file.
+    private static LevelDetail NewDetail()
+    {
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        LeaderboardEntry prefab = (LeaderboardEntry)Child(prefabs.transform, "Entry", typeof(LeaderboardEntry));
+        Fill(prefab);
+        GameObject detailObject = new GameObject("Level Detail", typeof(Animator));
+        detailObject.SetActive(false);
+        LevelDetail detail = detailObject.AddComponent<LevelDetail>();
+        detail.StageSelectAnimator = detail.GetComponent<Animator>();
+        detail.GlobalLeaderboard = NewLeaderboard("Global", detail.transform, Leaderboard.LeaderboardType.Global, prefab);
+        detail.CountryLeaderboard = NewLeaderboard("Country", detail.transform, Leaderboard.LeaderboardType.Country, prefab);
+        Fill(detail).ButtonLeaderboard.onClick.AddListener(detail.OpenLeaderboard);
+        detailObject.SetActive(true);
+        return detail;
+    }
+
+    [Fact]
+    public void FinishedRun_PostsItsTimeAndShowsItsRanks_TheLevelsBoardListsIt_AndItsReplayDownloadsAndPlays()
+    {
+        Environment.SetEnvironmentVariable("BRAINCLOUD_COUNTRY", "FR");
+        SO_Level asset = Level("a");
+        asset.RecordPlayer = true;
+        StartManagers(Pack(asset, Level("b")), typeof(BrainCloudWrapper), typeof(BrainCloudManager));
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        Assert.True(RunUntil(() => BrainCloudManager.IsReady));
+        Sprite france = Sprite.Create(null, new Rect(0, 0, 16, 11), Vector2.zero); // the flag atlas is not among the stand-in's resources
+        france.name = "fr";
+        ((Dictionary<string, Sprite>)typeof(CountriesFlags).GetField("_flags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[france.name] = france;
+        SO_Level level = GameManager.Instance.LevelPack.GetLevelFromID("a");
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput)));
+        RunUntil(() => Animate(() => false), 120);
+        float time = _level.TimeSinceStart;
+        _door.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
+
+        // The victory screen shows the ranks the posted time got.
+        LeaderboardContainer victory = PauseManager.Instance.LBContainer;
+        Assert.True(RunUntil(() => Animate(() => PauseManager.Instance.VictoryIsOpen && victory.GlobalRank.text == "1")));
+        Assert.Equal(new[] { "1", "1", "1" }, new[] { victory.GlobalMaxRank.text, victory.CountryRank.text, victory.CountryMaxRank.text });
+        PauseManager.Instance.ReturnToMainMenu();
+        Assert.True(RunUntil(() => Animate(() => !PauseManager.IsPaused)));
+
+        // The stage select: a level nobody posted to has an empty board; the run's level lists the run.
+        LevelDetail detail = NewDetail();
+        detail.ChangeTargetLevel(GameManager.Instance.LevelPack.GetLevelFromID("b"), null);
+        detail.ButtonLeaderboard.onClick.Invoke();
+        Assert.True(RunUntil(() => detail.GlobalLeaderboard.GetComponent<Animator>().GetBool("IsLoaded")));
+        Assert.Contains("Leaderboard doesn't exist yet", Log);
+        Assert.Empty(detail.GlobalLeaderboard.GetComponentsInChildren<LeaderboardEntry>(true));
+        detail.CloseLeaderboard();
+        RunFrames(30);
+        detail.ChangeTargetLevel(level, null);
+        detail.ButtonLeaderboard.onClick.Invoke();
+        Assert.True(RunUntil(() => detail.GlobalLeaderboard.GetComponent<Animator>().GetBool("IsLoaded")));
+        LeaderboardEntry entry = Assert.Single(detail.GlobalLeaderboard.GetComponentsInChildren<LeaderboardEntry>(true));
+        string Text(string field) => entry.transform.Find(field).GetComponent<TextMeshProUGUI>().text;
+        Assert.Equal(new[] { "1", OptionManager.GameDataLoaded.DisplayedName, time.ToTimerString() }, new[] { Text("Rank"), Text("PlayerName"), Text("Time") });
+        Assert.Same(france, entry.transform.Find("CountryFlag").GetComponent<Image>().sprite);
+
+        // Its first click downloads the replay, the second plays it (the button wired as in the prefab: the stand-in's events keep only listeners added at run time).
+        entry.ButtonSelf.onClick.AddListener(entry.OnClickAction);
+        entry.ButtonSelf.onClick.Invoke();
+        Assert.True(RunUntil(() => entry.ViewButton.activeSelf));
+        entry.ButtonSelf.onClick.Invoke();
+        Assert.True(RunUntil(() => Animate(() => _level != null && _level.ActiveBehavior is LevelBehavior_Replay)));
+        Assert.Equal(time, GameManager.ReplayDataActive.FinalTime, 3);
     }
 
     [Fact]
     public void LevelLeaderboard_Offline_ShowsNoEntries_RetriesSignIn_AndKeepsTheLocalTime()
     {
+        Environment.SetEnvironmentVariable("BRAINCLOUD_OFFLINE", "1");
         // The managers scene: saves, achievements (the game data loads its stats), brainCloud with its wrapper.
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);

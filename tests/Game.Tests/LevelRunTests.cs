@@ -52,6 +52,7 @@ public class LevelRunTests : LevelSceneTest
     [Fact]
     public void LevelRunOffline_KeepsTheSavedBestTime_WhichASlowerRunDoesNotBeat()
     {
+        Environment.SetEnvironmentVariable("BRAINCLOUD_OFFLINE", "1");
         SO_Level asset = Level("a");
         asset.RecordPlayer = true;
         StartManagers(Pack(asset), typeof(BrainCloud.BrainCloudWrapper), typeof(BrainCloudManager));

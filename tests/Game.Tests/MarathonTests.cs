@@ -25,6 +25,7 @@ public class MarathonTests : LevelSceneTest
     [Fact]
     public void MarathonStartedFromTheMenu_RunsItsLevelsInOrder_AndSavesTheWholeRunsTimeInItsRecord()
     {
+        System.Environment.SetEnvironmentVariable("BRAINCLOUD_OFFLINE", "1");
         SO_Level a = Level("a"), b = Level("b");
         Levelpack pack = Pack(a, b);
         pack.MarathonSelectWorld = new WorldDetail(42, new[] { a, b });
