@@ -58,7 +58,7 @@ public class LeaderboardTests : LevelSceneTest
         asset.RecordPlayer = true;
         StartManagers(Pack(asset, Level("b")), typeof(BrainCloudWrapper), typeof(BrainCloudManager));
         new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-        Assert.True(RunUntil(() => BrainCloudManager.IsReady));
+        Assert.True(RunUntil(() => BrainCloudManager.TestInternetCo())); // signed in, and the manager's connection check (every 5 s) sees the network
         Sprite france = Sprite.Create(null, new Rect(0, 0, 16, 11), Vector2.zero); // the flag atlas is not among the stand-in's resources
         france.name = "fr";
         ((Dictionary<string, Sprite>)typeof(CountriesFlags).GetField("_flags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[france.name] = france;
@@ -92,6 +92,7 @@ public class LeaderboardTests : LevelSceneTest
         string Text(string field) => entry.transform.Find(field).GetComponent<TextMeshProUGUI>().text;
         Assert.Equal(new[] { "1", OptionManager.GameDataLoaded.DisplayedName, time.ToTimerString() }, new[] { Text("Rank"), Text("PlayerName"), Text("Time") });
         Assert.Same(france, entry.transform.Find("CountryFlag").GetComponent<Image>().sprite);
+        Assert.Same(entry.ButtonSelf, detail.GlobalLeaderboard.ParentSelectable.navigation.selectOnDown);
 
         // Its first click downloads the replay, the second plays it (the button wired as in the prefab: the stand-in's events keep only listeners added at run time).
         entry.ButtonSelf.onClick.AddListener(entry.OnClickAction);
