@@ -71,7 +71,7 @@ public class DroneTests : SceneTest
         Assert.Equal(1, Player.ThreatDetectorPlayer.transform.childCount);
         EnemyDronBullet shot = null;
         Assert.True(RunUntil(() => (shot = Object.FindObjectOfType<EnemyDronBullet>()) != null, 150));
-        RunFrames(5);
+        RunFrames(2); // it flies at 4 m a step, past a player with nothing to stop it
         Assert.True(Vector3.Distance(shot.transform.position, Player.transform.position) < Vector3.Distance(drone.transform.position, Player.transform.position));
     }
 

@@ -84,7 +84,7 @@ public class LevelRunTests : LevelSceneTest
         Vector3 expected = reset ? _level.SpawnPoint.position : _checkPoint.RespawnPoint.position;
         Assert.True(RunUntil(() => Animate(() => _player.transform.position == expected)));
         RunUntil(() => Animate(() => false), 60);
-        Assert.Equal(expected, _player.transform.position);
+        Assert.InRange(Vector3.Distance(expected, _player.transform.position), 0f, 5f); // nothing below the point: the player falls from it
         Assert.Equal(reset, _level.TimeSinceStart < before);
         Assert.Equal(reset, !_level.HasCheckPoint);
     }
@@ -102,14 +102,14 @@ public class LevelRunTests : LevelSceneTest
         Assert.False(_player.Hook.IsLocked);
     }
 
-    // Nothing below the player: the airborne state's gravity speeds the fall, and the speed gauge fills with the speed.
+    // Nothing below the player: the airborne state's gravity speeds the fall against its drag, and the speed gauge fills with the speed.
     [Fact]
     public void AirbornePlayer_FallsUnderGravity_AndTheSpeedGaugeShowsItsSpeed()
     {
         StartLevel();
         RunUntil(() => Animate(() => false), 60);
         float speed = _player.RigidbodyRef.velocity.magnitude;
-        Assert.InRange(-_player.RigidbodyRef.velocity.y, 9f, 11f);
+        Assert.InRange(-_player.RigidbodyRef.velocity.y, 5.5f, 6.5f);
         var gauge = (UnityEngine.UI.Image)typeof(SpeedCounter).GetField("TargetFillImage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_player.SpeedCounterRef);
         float shown = Mathf.Lerp(0.1f, 0.9f, speed / 30f); // the gauge eases toward it
         Assert.InRange(gauge.fillAmount, shown - 0.05f, shown);

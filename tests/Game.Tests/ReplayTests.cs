@@ -141,8 +141,8 @@ public class ReplayPlaybackTests : LevelSceneTest
         var seen = new List<float>();
         Assert.True(RunUntil(() => { seen.Add(_player.transform.position.x); return Animate(() => PauseManager.Instance.VictoryIsOpen); }));
         Assert.Equal(seen.OrderBy(x => x), seen);
-        Assert.InRange(seen.Last(), 29f, 30f);
-        Assert.Equal(2f, _player.transform.position.y);
+        Assert.InRange(seen.Last(), 29f, 31.5f); // the last recorded speed carries the player on for a step, falling a little
+        Assert.InRange(_player.transform.position.y, 1.8f, 2f);
         Assert.False(_player.AllowInput);
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for the engine's player loop: runs one frame of the scripts at a time, called by the host and the tests.
 using System.Collections;
+using System.Collections.Concurrent;
+using System.Threading;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -7,9 +9,24 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        // One frame: input edges, web requests, time step, scene loads, Start, FixedUpdate steps, Update, invokes, coroutines, LateUpdate, end of frame, delayed destroys.
+        // The main thread's synchronization context: await continuations posted to it run during the frame, as Unity's do.
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            internal readonly ConcurrentQueue<(SendOrPostCallback, object)> m_Posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) => m_Posted.Enqueue((d, state));
+            internal void Run()
+            {
+                for (int n = m_Posted.Count; n > 0 && m_Posted.TryDequeue(out var posted); n--)
+                    try { posted.Item1(posted.Item2); } catch (System.Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        static readonly MainThreadContext s_Context = new MainThreadContext();
+
+        // One frame: input edges, web requests, time step, scene loads, Start, FixedUpdate steps and rigidbody moves, Update, invokes, coroutines, await continuations, LateUpdate, end of frame, delayed destroys.
         public static void RunFrame()
         {
+            SynchronizationContext.SetSynchronizationContext(s_Context);
             Input.NextFrame();
             Networking.UnityWebRequest.NextFrame();
             Time.NextFrame();
@@ -23,11 +40,13 @@ namespace UnityEngine
             while (Time.NextFixedStep())
             {
                 Send(b => b.magic.FixedUpdate);
+                Rigidbody.Step();
                 Coroutine.Run(Coroutine.Phase.FixedUpdate);
             }
             Send(b => b.magic.Update);
             MonoBehaviour.RunInvokes();
             Coroutine.Run(Coroutine.Phase.Update);
+            s_Context.Run();
             Send(b => b.magic.LateUpdate);
             Coroutine.Run(Coroutine.Phase.EndOfFrame);
             Object.DestroyDue();
@@ -54,6 +73,7 @@ namespace UnityEngine
             Object.DestroyDue(true);
             Coroutine.s_Running.Clear();
             MonoBehaviour.s_Invokes.Clear();
+            s_Context.m_Posted.Clear();
             Time.Reset();
             SceneManager.Reset();
         }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Rigidbody: keeps its velocities and flags, moves through its transform; forces change velocity, nothing is simulated.
+// Stand-in for UnityEngine.Rigidbody: keeps its velocities and flags, moves through its transform; forces change velocity, and each fixed step
+// moves a non-kinematic body by its velocity, slowed by its drag (no gravity of its own and no collision response: contacts are raised by the scene).
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -21,6 +22,19 @@ namespace UnityEngine
         {
             if (mode == ForceMode.Force || mode == ForceMode.Impulse) force /= mass;
             velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
+        }
+
+        // The physics step after FixedUpdate.
+        internal static void Step()
+        {
+            foreach (GameObject go in GameObject.s_All.ToArray())
+                if (go && go.activeInHierarchy)
+                    foreach (Rigidbody body in go.GetComponents<Rigidbody>())
+                        if (!body.isKinematic)
+                        {
+                            body.velocity *= Mathf.Max(0f, 1f - body.drag * Time.fixedDeltaTime);
+                            body.position += body.velocity * Time.fixedDeltaTime;
+                        }
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
