@@ -446,8 +446,8 @@ public class PlayerController : ACharacterController, ISoundList, IPreventChildS
 
         if (PlayerData._currentGravZones.Count != 0)
         {
-            PlayerData._currentGravZones.Last().Active = true;
-            ChangeGravity(PlayerData._currentGravZones.Last().GravityModifier, PlayerData._currentGravZones.Last().transform.up);
+            PlayerData._currentGravZones[0].Active = true;
+            ChangeGravity(PlayerData._currentGravZones[0].GravityModifier, PlayerData._currentGravZones[0].transform.up);
         }
         else
         {

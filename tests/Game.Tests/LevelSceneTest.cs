@@ -87,6 +87,18 @@ public abstract class LevelSceneTest : GameTest
         _player.PlayerShakes = ScriptableObject.CreateInstance<ShakePack>();
         _player.StartingState = states[0];
         _player.CharacterData = Fill(ScriptableObject.CreateInstance<SO_PlayerData>());
+        // The states' and the player data's values, as the scene and asset hold them (the fields' own initialisers; speed curves from a walk to a run).
+        PlayerGroundedState grounded = (PlayerGroundedState)states[2];
+        (grounded.JumpSpeed, grounded.GroundedSpeed, grounded.GroundBrakeMultiplier, grounded.CoyoteTime) = (8f, 10f, 2f, 0.4f);
+        (grounded.GroundSpeedCurve, grounded.ReverseGroundSpeedCurve) = (AnimationCurve.Linear(0f, 5f, 1f, 15f), AnimationCurve.Linear(5f, 0f, 15f, 1f));
+        PlayerAirborneState airborne = (PlayerAirborneState)states[1];
+        (airborne.AirSpeed, airborne.MaxAirDashYSpeed, airborne.MaxHookJumpYSpeed, airborne.AirBrakeMultiplier) = (8f, 10f, 22f, 3f);
+        (airborne.AirDashVector, airborne.HookJumpVector, airborne.AirJumpImpactCurve) = (new Vector2(3f, 10f), new Vector2(2f, 6f), AnimationCurve.Linear(0f, 1f, 30f, 0f));
+        (airborne.GravityIncreaseRangeUp, airborne.GravityIncreaseRangeDown, airborne.MaxGravityIncrease) = (0.3f, 1f, 1f);
+        PlayerWallRideState wallRide = (PlayerWallRideState)states[3];
+        (wallRide.WallRideLockoutDelay, wallRide.WallAttractIntensity, wallRide.WallRideDrag) = (0.25f, 0.1f, 0.05f);
+        ((SO_PlayerData)_player.CharacterData).PullSpeedCurve = AnimationCurve.Linear(0f, 10f, 1f, 30f);
+        ((SO_PlayerData)_player.CharacterData).GravityRotationCurve = AnimationCurve.EaseInOut(0f, 0f, 0.3f, 1f);
         Transform head = Child(_player, "Head", typeof(Transform)).transform; // the hook rests there
         _player.Hook = (GrapplingHook)Child(head, "Hook", typeof(GrapplingHook));
         _player.Hook.HeadAnchor = head;
@@ -115,10 +127,12 @@ public abstract class LevelSceneTest : GameTest
 
         _door = (LevelEndDoor)Child(_level, "End", typeof(LevelEndDoor));
         _door._colliderRef = _door.gameObject.AddComponent<BoxCollider>();
+        _door._colliderRef.isTrigger = true;
         _checkPoint = Fill((CheckPoint)Child(_level, "CheckPoint", typeof(CheckPoint)));
-        Child(_checkPoint, "Door", typeof(BoxCollider));
+        ((Collider)Child(_checkPoint, "Door", typeof(BoxCollider))).isTrigger = true;
         _checkPoint.RespawnPoint.position = new Vector3(0f, 10f, 50f);
         _killZone = (KillZone)Child(_level, "Kill", typeof(BoxCollider), typeof(KillZone));
+        _killZone.GetComponent<Collider>().isTrigger = true;
     }
 
     // The levels' pack, which the managers load, and the levels' bundle names, as their assets hold them.
