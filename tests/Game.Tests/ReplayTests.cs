@@ -100,6 +100,50 @@ public class ReplayTests : GameTest
             loaded.RecordHistory.Select(r => (r.TimeStamp, r.PlayerPos[0], r.CameraRotation[1], r.IsJumping)));
         Assert.Contains(loaded.RecordHistory, r => r.IsJumping);
     }
+
+    // Two runs saved from the victory screen: the replay menu lists both, each file read into its own slot.
+    [Fact]
+    public void TwoRunsSaved_AreBothListedByTheReplayMenu()
+    {
+        SO_Level level = Level("a");
+        OptionManager.GameDataLoaded = new GameData { DisplayedName = "Runner" };
+        GameObject managers = new GameObject("Managers");
+        managers.SetActive(false);
+        managers.AddComponent<SaveLoadManager>();
+        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
+        pack.LocalWorldList.Add(new WorldDetail(0, new[] { level }));
+        AddGameManager(managers, pack);
+        managers.SetActive(true);
+        Assert.True(RunUntil(() => pack.IsLoaded));
+        GameObject scene = new GameObject("Level");
+        PlayerController player = scene.AddComponent<PlayerController>();
+        player.PlayerCam = new GameObject("Cam").AddComponent<Camera>();
+        LevelManager.Instance = scene.AddComponent<LevelManager>();
+        LevelManager.Instance.LevelDataSO = level;
+        PauseManager pause = Set(scene.AddComponent<PauseManager>(), "VictoryAnimator", scene.AddComponent<Animator>());
+        foreach (float time in new[] { 0.5f, 0.4f })
+        {
+            level.SerializedData.BeginRecord(player);
+            RunFrames(1);
+            level.SerializedData.RecordPlayer(player, time, true);
+            level.SerializedData.EndRecording();
+            pause.SaveReplay();
+        }
+
+        GameObject menu = new GameObject("Local");
+        menu.SetActive(false);
+        menu.AddComponent<Animator>();
+        new GameObject("Scroll").AddComponent<ScrollRect>().transform.SetParent(menu.transform);
+        LocalSaveDiv div = menu.AddComponent<LocalSaveDiv>();
+        div.ScrollBarSelectAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        div.ReplayFieldPrefab = Fill(new GameObject("Field").AddComponent<ReplayField>());
+        Fill(div).ActivatorButton.gameObject.AddComponent<Animator>();
+        menu.SetActive(true);
+        div.CheckNeedPopulate();
+        Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return div.BodyDiv.GetComponentInChildren<ReplayField>() != null; }));
+        RunFrames(10);
+        Assert.Equal(new[] { 0.4f, 0.5f }, div.BodyDiv.GetComponentsInChildren<ReplayField>().Select(f => f.LoadedReplay.FinalTime).OrderBy(t => t));
+    }
 }
 
 // A recorded run launched from the replay menu's field plays back in the level's replay behaviour, moving the player along the recorded positions to the victory screen.
