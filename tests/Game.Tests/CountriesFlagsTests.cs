@@ -1,29 +1,34 @@
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
+// The flags, as the Resources folder holds them, loaded when the save manager starts: a leaderboard entry shows its country's flag.
 public class CountriesFlagsTests : GameTest
 {
     [Fact]
-    public void LoadFlag_FindsAFlagWhateverTheCodesCase_AndGivesNullForNullEmptyOrUnknownCodes()
+    public void LeaderboardEntry_ShowsItsCountrysFlagWhateverTheCodesCase_AndNoneForNoOrAnUnknownCode()
     {
-        CountriesFlags.LoadSpriteAtlas();
-        Assert.Null(CountriesFlags.LoadFlag("fr"));
-
-        // The flag atlas is not among the stand-in's resources: the one flag the test needs is put in its place.
         Sprite france = Sprite.Create(null, new Rect(0, 0, 16, 11), Vector2.zero);
         france.name = "fr";
-        var flags = (Dictionary<string, Sprite>)typeof(CountriesFlags).GetField("_flags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        flags[france.name] = france;
+        Resources.Add("Flags/fr", france);
+        new GameObject("Managers").AddComponent<SaveLoadManager>();
+        RunFrames(1);
+        GameObject go = new GameObject("Entry", typeof(RectTransform));
+        go.SetActive(false);
+        LeaderboardEntry entry = ReplayTests.Fill(go.AddComponent<LeaderboardEntry>());
+        go.SetActive(true);
+        Image flag = entry.transform.Find("CountryFlag").GetComponent<Image>();
 
-        Assert.Same(france, CountriesFlags.LoadFlag("fr"));
-        Assert.Same(france, CountriesFlags.LoadFlag("FR"));
-        Assert.Same(france, CountriesFlags.LoadFlag("Fr"));
-        Assert.Null(CountriesFlags.LoadFlag(null));
-        Assert.Null(CountriesFlags.LoadFlag(""));
-        Assert.Null(CountriesFlags.LoadFlag("zz"));
-        Assert.Null(CountriesFlags.LoadFlag("fra"));
-        CountriesFlags.LoadSpriteAtlas();
+        foreach (string code in new[] { "fr", "FR", "Fr" })
+        {
+            entry.Init(1, null, "Runner", "0:10.00", code, "");
+            Assert.Same(france, flag.sprite);
+            Assert.True(flag.gameObject.activeSelf);
+        }
+        foreach (string code in new[] { null, "", "zz", "fra" })
+        {
+            entry.Init(1, null, "Runner", "0:10.00", code, "");
+            Assert.False(flag.gameObject.activeSelf);
+        }
     }
 }
