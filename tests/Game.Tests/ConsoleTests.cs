@@ -93,6 +93,17 @@ public class ConsoleTests : GameTest
         Assert.Equal("en", LanguageManager.Instance.LanguageKey);
     }
 
+    // The player has a log file: the console exports what it shows to the user's desktop.
+    [Fact]
+    public void ExportConsole_WritesTheConsoleToTheDesktop()
+    {
+        Press(KeyCode.Tilde);
+        Submit("changeLanguage fr");
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Folder, "Desktop"));
+        Assert.Contains("Exported console to", Submit("ExportConsole"));
+        Assert.Contains("Language locale changed to => fr", System.IO.File.ReadAllText(System.IO.Path.Combine(Folder, "Desktop", "Console_export.txt")));
+    }
+
     [Fact]
     public void ListCommands_ShowsOnlyTheReleaseCommandsInPreview()
     {

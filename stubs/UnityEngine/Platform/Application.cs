@@ -35,8 +35,8 @@ namespace UnityEngine
         public static string persistentDataPath => UserDataPath;
         public static string streamingAssetsPath => Folder(Path.Combine(UserDataPath, "Data", "StreamingAssets"));
         public static string temporaryCachePath => Folder(Path.Combine(UserDataPath, "Temp"));
-        // No log file is written: the log goes to the console only, as in a build without one.
-        public static string consoleLogPath => "";
+        // The player's log file, which Debug writes to.
+        public static string consoleLogPath => UserDataPath + "/Player.log";
 
         public static bool isPlaying => true;
         public static bool isEditor => false;

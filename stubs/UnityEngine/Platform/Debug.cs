@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.Debug and UnityEngine.StackTraceUtility: writes the log to the console and raises Application.logMessageReceived; drawing calls draw nothing.
+// Stand-in for UnityEngine.Debug and UnityEngine.StackTraceUtility: writes the log to the console and to the log file at Application.consoleLogPath
+// (a new one each run, as the player starts one) and raises Application.logMessageReceived; drawing calls draw nothing.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -9,11 +11,25 @@ namespace UnityEngine
     {
         public static bool isDebugBuild => false;
 
+        static readonly object s_Lock = new object();
+        static string s_LogFile;
+
+        static void ToLogFile(string line)
+        {
+            lock (s_Lock)
+            {
+                string path = Application.consoleLogPath;
+                if (path != s_LogFile) File.WriteAllText(s_LogFile = path, "");
+                File.AppendAllText(path, line + Environment.NewLine);
+            }
+        }
+
         static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
             string stackTrace = type == LogType.Error ? Environment.StackTrace : "";
             Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            ToLogFile(type == LogType.Log ? text : type + ": " + text);
             Application.RaiseLog(text, stackTrace, type);
         }
 
@@ -35,6 +51,7 @@ namespace UnityEngine
         {
             string text = exception.GetType().Name + ": " + exception.Message;
             Console.WriteLine("Exception: " + exception);
+            ToLogFile("Exception: " + exception);
             Application.RaiseLog(text, exception.StackTrace ?? "", LogType.Exception);
         }
 
