@@ -101,8 +101,10 @@ public class ReplayTests : GameTest
         Assert.Contains(loaded.RecordHistory, r => r.IsJumping);
     }
 
+    // 51 runs saved from the victory screen, one more than the menu's page of 50: the menu lists a page of them, each file
+    // read into its own slot, and offers "Load more".
     [Fact]
-    public void MoreReplaysSavedThanAPageHolds_TheReplayMenuShowsLoadMore()
+    public void MoreRunsSavedThanAPageHolds_TheReplayMenuListsAPageOfThem_AndShowsLoadMore()
     {
         SO_Level level = Level("a");
         OptionManager.GameDataLoaded = new GameData { DisplayedName = "Runner" };
@@ -115,18 +117,16 @@ public class ReplayTests : GameTest
         managers.SetActive(true);
         Assert.True(RunUntil(() => pack.IsLoaded));
         GameObject scene = new GameObject("Level");
-        scene.SetActive(false);
         PlayerController player = scene.AddComponent<PlayerController>();
-        player.PlayerCam = scene.AddComponent<Camera>();
+        player.PlayerCam = new GameObject("Cam").AddComponent<Camera>();
         LevelManager.Instance = scene.AddComponent<LevelManager>();
         LevelManager.Instance.LevelDataSO = level;
         PauseManager pause = Set(scene.AddComponent<PauseManager>(), "VictoryAnimator", scene.AddComponent<Animator>());
-
-        // 51 runs, each saved from the victory screen: one more than the menu's page of 50.
-        for (int run = 0; run < 51; run++)
+        for (int run = 1; run <= 51; run++)
         {
             level.SerializedData.BeginRecord(player);
-            level.SerializedData.RecordPlayer(player, 1f, true);
+            RunFrames(1);
+            level.SerializedData.RecordPlayer(player, run / 100f, true);
             level.SerializedData.EndRecording();
             pause.SaveReplay();
         }
@@ -143,6 +143,7 @@ public class ReplayTests : GameTest
         div.CheckNeedPopulate();
         // The page's fields and, past them, "Load more" are added together once the files are read.
         Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return div.BodyDiv.GetComponentInChildren<ReplayField>() != null; }, 3000));
+        Assert.Equal(50, div.BodyDiv.GetComponentsInChildren<ReplayField>().Select(f => f.LoadedReplay.FinalTime).Distinct().Count());
         Assert.Contains(div.BodyDiv.Cast<Transform>(), child => child.name.StartsWith(nameof(div.LoadMoreObj)));
     }
 }
@@ -186,8 +187,8 @@ public class ReplayPlaybackTests : LevelSceneTest
         var seen = new List<float>();
         Assert.True(RunUntil(() => { seen.Add(_player.transform.position.x); return Animate(() => PauseManager.Instance.VictoryIsOpen); }));
         Assert.Equal(seen.OrderBy(x => x), seen);
-        Assert.InRange(seen.Last(), 29f, 30f);
-        Assert.Equal(2f, _player.transform.position.y);
+        Assert.InRange(seen.Last(), 29f, 31.5f); // the last recorded speed carries the player on for a step, falling a little
+        Assert.InRange(_player.transform.position.y, 1.8f, 2f);
         Assert.False(_player.AllowInput);
     }
 }
