@@ -717,6 +717,7 @@ public abstract class ALevelBehavior
         // UNLOCK IF NEXT EXIST
         // RETURN WHETHER A CHANGE WAS MADE, IF ITS NOT ACTIVE, THEN WE CAN SAVE
 
+        bool isChanged = !LevelDataSO.SerializedData.IsComplete || !LevelDataSO.SerializedData.IsUnlocked;
         LevelDataSO.SerializedData.IsComplete = true;
         LevelDataSO.SerializedData.IsUnlocked = true;
 
@@ -735,7 +736,7 @@ public abstract class ALevelBehavior
             Debug.Log($"No NextLevel Found for => {gameObject.scene.name}. Can't unlock level");
         }
 
-        return !LevelDataSO.SerializedData.IsComplete || !LevelDataSO.SerializedData.IsUnlocked;
+        return isChanged;
     }
 
     /// <summary>

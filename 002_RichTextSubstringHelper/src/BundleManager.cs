@@ -186,7 +186,7 @@ using TMPro;
         public IEnumerator LevelBundleSwitch(SO_Level sourceLevel, SO_Level targetLevel)
         {
             //Unload current bundle and used dependencies to free memory
-            if (sourceLevel != null && targetLevel != null && sourceLevel != targetLevel)
+            if (MainManager.USING_ASSETBUNDLES && sourceLevel != null && targetLevel != null && sourceLevel != targetLevel)
             {
 
                 //Unload bundle

@@ -72,6 +72,11 @@ public class CheckPoint : BaseLevelObject, ILevelDynamic
 		_LIMRef.SetCheckPoint(this);
 	}
 
+	void OnTriggerEnter(Collider other)
+	{
+		if (other.GetComponent<PlayerController>()) ActivateCheckPoint();
+	}
+
 	public void Restart(bool isHardReset)
 	{
 		if (!isHardReset)

@@ -2,17 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // A level launched from its SO_Level: loader, managers, pause and level scenes built as the scene files hold them.
 public class LevelRunTests : LevelSceneTest
 {
     // The stage select's play button launches the level: the loading screen, the level and pause scenes, the intro and countdown.
-    private SO_Level StartLevel()
+    private SO_Level StartLevel(bool record = true)
     {
         SO_Level level = Level("a");
         level.Stars = new[] { 60f, 45f, 1f };
-        StartManagers(Pack(level));
+        level.RecordPlayer = record;
+        StartManagers(Pack(level, Level("b")));
         Assert.True(level.Launch());
         Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
         return level;
@@ -31,7 +33,7 @@ public class LevelRunTests : LevelSceneTest
     }
 
     [Fact]
-    public void LevelLaunched_RunsCountdownAndTimer_AndTheEndDoorRecordsTheBestTimeAndStars()
+    public void LevelLaunched_RunsCountdownAndTimer_AndTheEndDoorRecordsTheBestTimeAndStars_ThenNextLevelStartsLevelB()
     {
         SO_Level level = StartLevel();
         RunUntil(() => Animate(() => false), 120);
@@ -46,6 +48,31 @@ public class LevelRunTests : LevelSceneTest
         Assert.Equal(2, data.StarsHighest);
         Assert.True(PauseManager.IsPaused);
         Assert.True(System.IO.File.Exists(SaveLoadManager.SavePath + SaveLoadManager.LevelSaveFullPath.Replace("{0}", LevelData.LevelDataString("a"))));
+
+        // The victory screen's "Next Level" button, which the pause scene wires to the pause manager, loads level b.
+        PauseManager pause = UnityEngine.Object.FindObjectOfType<PauseManager>();
+        UnityEngine.UI.Button next = (UnityEngine.UI.Button)Child(pause.NormalMenuVictory.transform, "Next Level", typeof(UnityEngine.UI.Button));
+        next.onClick.AddListener(pause.LoadNextLevel);
+        next.onClick.Invoke();
+        Assert.True(RunUntil(() => Animate(() => _level.LevelDataSO.LevelUniqueID == "b" && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        Assert.Equal("b", GameManager.ActiveLevel.LevelUniqueID);
+        Assert.False(SceneManager.GetSceneByName("Level_a").isLoaded);
+        Assert.False(LoadingInstance.IsLoading);
+    }
+
+    // A level whose run is not recorded is saved complete all the same, with its time and stars.
+    [Fact]
+    public void UnrecordedLevel_IsSavedCompleteWithItsTimeAndStars()
+    {
+        SO_Level level = StartLevel(false);
+        RunUntil(() => Animate(() => false), 120);
+        float time = _level.TimeSinceStart;
+        _door.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
+        RunFrames(5);
+        GenericSingleton<SaveLoadManager>.Instance.LoadLevelData(level);
+        Assert.True(level.SerializedData.IsComplete);
+        Assert.Equal(time, level.SerializedData.BestTime, 3);
+        Assert.Equal(2, level.SerializedData.StarsHighest);
     }
 
     // Offline, the leaderboard's failed answer leaves the saved best time as it is: a slower run does not replace it.
@@ -67,7 +94,7 @@ public class LevelRunTests : LevelSceneTest
         Assert.Equal(1f, level.SerializedData.BestTime);
     }
 
-    // Past a checkpoint, a kill zone's kill puts the player back there and the run's time goes on; the player's double
+    // Past a checkpoint, which the player's contact activates, a kill zone's kill puts the player back there and the run's time goes on; the player's double
     // reset puts them back at the start and the time starts again.
     [Theory]
     [InlineData(false)]
@@ -76,7 +103,7 @@ public class LevelRunTests : LevelSceneTest
     {
         StartLevel();
         RunUntil(() => Animate(() => false), 60);
-        _checkPoint.ActivateCheckPoint();
+        _checkPoint.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
         _player.transform.position = new Vector3(0f, -50f, 0f);
         float before = _level.TimeSinceStart;
         if (reset) Press("Reset", 2);
