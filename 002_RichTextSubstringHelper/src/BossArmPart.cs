@@ -150,7 +150,7 @@ public class BossArmPart : MonoBehaviour
         for (float eT = 0; eT < 1; eT += Time.deltaTime)
         {
             {
-                var testIndex = (_artContainerRigidbody.Length / eT);
+                var testIndex = (_artContainerRigidbody.Length * eT);
                 for (int i = indexExploded; i <= Mathf.Min(Mathf.FloorToInt(testIndex), _artContainerRigidbody.Length - 1); i++)
                 {
 

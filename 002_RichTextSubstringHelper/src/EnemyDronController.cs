@@ -91,7 +91,7 @@ public class EnemyDronController : ACharacterController, ISoundList, IPreventChi
     }
 
     private IEnumerator Start() {
-	    yield return new WaitForManager<LevelManager>();
+	    yield return new WaitUntil(() => LevelManager.Instance != null);
 	    yield return new WaitUntil(() => LevelManager.IsReady);
 	    
         LevelManager.Instance.AddDynamicObject(this);

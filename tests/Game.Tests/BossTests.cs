@@ -121,6 +121,37 @@ public class BossTests : SceneTest
         Assert.IsType<NumeroBossIdleState>(boss.GetNextPattern());
     }
 
+    // The boss arm's part, as the arm opens it when its hand is shot, lets its art cubes go one after another over one second.
+    [Fact]
+    public void ArmPartOpening_ReleasesItsArtCubesOverOneSecond()
+    {
+        StartManagers(ScriptableObject.CreateInstance<Levelpack>());
+        GameObject scene = BuildLevel(nameof(LevelBehavior_Default));
+        scene.SetActive(true);
+        GameObject go = new GameObject("Arm Part");
+        go.SetActive(false);
+        BossArmPart arm = go.AddComponent<BossArmPart>();
+        arm.AnimPositionCurve = arm.AnimRotationCurve = arm.AnimScaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        foreach (string container in new[] { "OpenLDContainer", "CloseLDContainer", "ArtContainer" }) Set(arm, container, Make<Transform>(container, arm));
+        Transform art = go.transform.Find("ArtContainer");
+        for (int i = 0; i < 24; i++)
+        {
+            CubeMaterial cube = Make<MeshRenderer>("Cube" + i, art).gameObject.AddComponent<CubeMaterial>();
+            cube.CubeDisplayState.HasCustomMat = true;
+            cube.transform.localPosition = new Vector3(0, 0, i);
+        }
+        go.SetActive(true);
+        RunFrames(1);
+        Rigidbody[] cubes = art.GetComponentsInChildren<Rigidbody>();
+
+        arm.OpenArm();
+        var released = new System.Collections.Generic.List<int>();
+        for (int frame = 0; frame <= 60; frame++, RunFrames(1)) released.Add(System.Array.FindAll(cubes, c => !c.isKinematic).Length);
+        Assert.Equal(1, released[0]);
+        Assert.InRange(released[30], 11, 13);
+        Assert.Equal(24, released[60]);
+    }
+
     // The last phase loses health to each of the player's hits as its damage curve gives; the hit after its health is spent ends the phase.
     [Fact]
     public void PhaseThree_LosesHealthToTheHits_AndTheFinalHitEndsThePhase()

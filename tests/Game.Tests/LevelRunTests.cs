@@ -116,6 +116,32 @@ public class LevelRunTests : LevelSceneTest
         Assert.Equal(reset, !_level.HasCheckPoint);
     }
 
+    // A drone spawned once the level has started (as the boss and the swarm spawn theirs) registers with the level:
+    // shot down, it comes back at the player's restart.
+    [Fact]
+    public void DroneSpawnedDuringTheLevel_ComesBackAtTheRestart()
+    {
+        StartLevel();
+        GameObject go = new GameObject("Drone");
+        go.SetActive(false);
+        EnemyDronController drone = go.AddComponent<EnemyDronController>();
+        drone.HitBox = go.AddComponent<SphereCollider>();
+        drone.CharacterData = ScriptableObject.CreateInstance<SO_EnemyDronData>();
+        CharacterState[] states = { go.AddComponent<EnemyDronSpawningState>(), go.AddComponent<EnemyDronIdleState>(), go.AddComponent<EnemyDronKillState>() };
+        foreach (CharacterState state in states) state.enabled = false;
+        Set(Fill(drone), "_characterStatesRefs", states).StartingState = states[0];
+        drone.PatrolPath = null;
+        foreach (string sound in new[] { "Spawn", "Engine", "Idle" }) Child(drone, "EnemyDron " + sound, typeof(FMODUnity.StudioEventEmitter));
+        go.SetActive(true);
+        Assert.True(RunUntil(() => drone.ActiveState is EnemyDronIdleState));
+        drone.BulletActivation(new RayCastCollisionCustom { gameObject = _player.gameObject });
+        Assert.False(drone.HitBox.enabled);
+
+        Press("Reset", 2);
+        Assert.True(RunUntil(() => Animate(() => drone.ActiveState is EnemyDronIdleState)));
+        Assert.True(drone.HitBox.enabled);
+    }
+
     // The hook shot at nothing (no hit in reach) flies out, comes back and is ready again.
     [Fact]
     public void HookInput_ShootsTheHook_WhichMissesRetractsAndIsIdleAgain()
