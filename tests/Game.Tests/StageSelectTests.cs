@@ -1,58 +1,60 @@
-using BrainCloud;
+using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class StageSelectTests : GameTest
+// The stage select panel as the hub opens it, over the hub's level: instantiated from its prefab, it builds a world
+// button and a tile per level; a tile's click shows its level in the detail, whose play button launches the level.
+public class StageSelectTests : LevelSceneTest
 {
-    public class TilePanel : StageSelectPanel
-    {
-        public UILevelDiv NewTile() => CreateNewLevelDiv<UILevelDiv>(null, transform);
-    }
-
-    public class Tile : UILevelDiv
-    {
-        public void Show(SO_Level level) => _targetLevel = level;
-    }
-
     [Fact]
-    public void LevelTile_ClickOpensItsLevelInTheDetail_AndSelectionShowsTheTilesDetail()
+    public void StageSelect_ShowsAWorldTilePerLevel_WhoseClickShowsItsDetail_AndPlayLaunchesTheLevel()
     {
-        BrainCloudManager.BCRef = new GameObject("BrainCloud").AddComponent<BrainCloudWrapper>();
-        TilePanel panel = new GameObject("Stage Select", typeof(RectTransform), typeof(Animator)).AddComponent<TilePanel>();
-        panel.ScrollrectContainer = panel.gameObject.AddComponent<ScrollRect>();
-        LevelDetail detail = new GameObject("Level Detail").AddComponent<LevelDetail>();
-        detail.StageSelectAnimator = detail.gameObject.AddComponent<Animator>();
-        detail.StageSelectAnimator.SetBool("Detail IsOpen", true);
-        panel.TargetLevelDetail = detail;
-        panel.enabled = detail.enabled = false;
+        SO_Level a = Level("a"), b = Level("b"), hub = Level("hub");
+        a.IsAlwaysUnlocked = true; // the first level, which opens the world
+        Levelpack pack = Pack(a, b);
+        pack.HubWorld = hub;
+        hub.AssetBundleName = "levels/hub";
+        SceneManager.RegisterBuildScene("Level_hub");
+        StartManagers(pack, typeof(BrainCloud.BrainCloudWrapper), typeof(BrainCloudManager));
+        Assert.True(hub.Launch()); // the hub's level scene, built as a level
+        Assert.True(RunUntil(() => Animate(() => LevelManager.IsReady)));
+        new GameObject("EventSystem").AddComponent<EventSystem>();
 
-        Tile prefab = new GameObject("Level Tile", typeof(RectTransform)).AddComponent<Tile>();
-        prefab.TargetButton = new GameObject("Button", typeof(RectTransform)).AddComponent<Button>();
-        prefab.TargetButton.transform.SetParent(prefab.transform);
-        SentSenderLevelDiv relay = prefab.TargetButton.gameObject.AddComponent<SentSenderLevelDiv>();
-        relay.OnSelectEvent = new UnityEvent();
-        relay.OnDeSelectEvent = new UnityEvent();
-        prefab.DetailAnimator = prefab.gameObject.AddComponent<Animator>();
-        prefab.LockedDiv = new GameObject("Locked");
-        prefab.LockedDiv.SetActive(false);
-        panel.LevelDivPrefab = prefab;
+        // The panel's prefab, and the prefabs of its world buttons and level tiles.
+        Transform prefabs = new GameObject("Prefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        GameObject prefab = new GameObject("Stage Select", typeof(RectTransform), typeof(GraphicRaycaster), typeof(Animator));
+        prefab.transform.SetParent(prefabs);
+        StageSelectPanel panel = prefab.AddComponent<StageSelectPanel>();
+        panel.WorldButtonPrefab = Fill((WorldButton)Child(prefabs, "World", typeof(Button), typeof(Animator), typeof(WorldButton)));
+        Child(panel.WorldButtonPrefab, "Name", typeof(TextMeshProUGUI), typeof(StringParser));
+        UILevelDiv tile = (UILevelDiv)Child(prefabs, "Tile", typeof(UILevelDiv));
+        tile.TargetTime = (TextMeshProUGUI)Child(Child(tile, "Target", typeof(Transform)), "Time", typeof(TextMeshProUGUI)); // the boxes it shows or hides
+        tile.GlobalRank = (TextMeshProUGUI)Child(Child(tile, "Rank", typeof(Transform)), "Global", typeof(TextMeshProUGUI));
+        panel.LevelDivPrefab = Fill(tile);
+        panel.ScrollBarSelectAnimation = AnimationCurve.Linear(0, 0, 0.5f, 1);
+        Fill(panel, 3);
 
-        Tile tile = (Tile)panel.NewTile();
-        SO_Level level = ScriptableObject.CreateInstance<SO_Level>();
-        level.SerializedData = new LevelData(level.LevelUniqueID);
-        tile.Show(level);
-        for (int i = 0; i < 30; i++) EngineLoop.RunFrame();
+        panel = Object.Instantiate(prefab).GetComponentInChildren<StageSelectPanel>(true);
+        LevelDetail detail = panel.TargetLevelDetail;
+        detail.ButtonPlay.onClick.AddListener(detail.LoadLevel); // as the prefab wires it: the stand-in's events keep only listeners added at run time
+        panel.Open();
+        Assert.True(RunUntil(() => panel.IsOpen && panel.GetComponentsInChildren<UILevelDiv>(true).Length == 2));
+        UILevelDiv[] tiles = panel.GetComponentsInChildren<UILevelDiv>();
+        Assert.Equal(new[] { "a", "b" }, System.Array.ConvertAll(tiles, t => t.TargetLevel.LevelUniqueID));
+        Assert.Equal(new[] { false, true }, System.Array.ConvertAll(tiles, t => t.IsLocked));
+        Assert.Single(panel.GetComponentsInChildren<WorldButton>());
 
-        tile.TargetButton.onClick.Invoke();
-        Assert.Same(level, detail.TargetLevel);
-        Assert.True(detail.StageSelectAnimator.GetBool("Detail Reload"));
+        RunFrames(60);
+        Assert.True(panel.StageSelectAnimator.GetBool("WorldIsOpen"));
 
-        tile.TargetButton.GetComponent<SentSenderLevelDiv>().OnSelect(null);
-        Assert.True(tile.DetailAnimator.GetBool("DetailOpen"));
-        Assert.Same(tile.TargetButton, UILevelDiv.LastSelected);
-        tile.TargetButton.GetComponent<SentSenderLevelDiv>().OnDeselect(null);
-        Assert.False(tile.DetailAnimator.GetBool("DetailOpen"));
+        tiles[0].TargetButton.onClick.Invoke();
+        Assert.Same(tiles[0].TargetLevel, detail.TargetLevel);
+        Assert.True(detail.StageSelectAnimator.GetBool("Detail IsOpen"));
+        detail.ButtonPlay.onClick.Invoke();
+        Assert.True(RunUntil(() => Animate(() => _level.LevelDataSO.LevelUniqueID == "a" && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
     }
 }
