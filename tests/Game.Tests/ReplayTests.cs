@@ -33,10 +33,9 @@ public class ReplayTests : GameTest
         base.Dispose();
     }
 
-    [Fact]
-    public void RunRecorded_SavedFromTheVictoryScreen_IsListedByTheReplayMenuWithTheSameFrames()
+    // The managers with the level's pack loaded, and the level scene as far as the recorder and the victory screen read it.
+    private PauseManager LevelScene(SO_Level level, out PlayerController player)
     {
-        SO_Level level = Level("a");
         Assert.StartsWith(Folder, SaveLoadManager.ReplaySaveRoot);
         OptionManager.GameDataLoaded = new GameData { DisplayedName = "Runner" };
         GameObject managers = new GameObject("Managers");
@@ -48,15 +47,39 @@ public class ReplayTests : GameTest
         managers.SetActive(true);
         Assert.True(RunUntil(() => pack.IsLoaded));
 
-        // The level scene, as far as the recorder and the victory screen read it.
         GameObject scene = new GameObject("Level");
         scene.SetActive(false);
-        PlayerController player = scene.AddComponent<PlayerController>();
+        player = scene.AddComponent<PlayerController>();
         player.PlayerCam = new GameObject("Cam").AddComponent<Camera>();
         player.PlayerCam.transform.SetParent(scene.transform);
         LevelManager.Instance = scene.AddComponent<LevelManager>();
         LevelManager.Instance.LevelDataSO = level;
-        PauseManager pause = Set(scene.AddComponent<PauseManager>(), "VictoryAnimator", scene.AddComponent<Animator>());
+        return Set(scene.AddComponent<PauseManager>(), "VictoryAnimator", scene.AddComponent<Animator>());
+    }
+
+    // The replay menu's local div, as the menu scene holds it, populated when the menu opens; true once its fields are there.
+    private static bool OpenReplayMenu(out LocalSaveDiv div)
+    {
+        GameObject menu = new GameObject("Local");
+        menu.SetActive(false);
+        menu.AddComponent<Animator>();
+        new GameObject("Scroll").AddComponent<ScrollRect>().transform.SetParent(menu.transform);
+        LocalSaveDiv local = div = menu.AddComponent<LocalSaveDiv>();
+        div.ScrollBarSelectAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        div.ReplayFieldPrefab = Fill(new GameObject("Field").AddComponent<ReplayField>());
+        Fill(div).ActivatorButton.gameObject.AddComponent<Animator>();
+        menu.SetActive(true);
+        div.CheckNeedPopulate();
+        // The files are read by tasks on the thread pool, which the frames wait for; the page's fields and, past them,
+        // "Load more" are added together once all are read.
+        return RunUntil(() => { System.Threading.Thread.Sleep(2); return local.BodyDiv.GetComponentInChildren<ReplayField>() != null; }, 3000);
+    }
+
+    [Fact]
+    public void RunRecorded_SavedFromTheVictoryScreen_IsListedByTheReplayMenuWithTheSameFrames()
+    {
+        SO_Level level = Level("a");
+        PauseManager pause = LevelScene(level, out PlayerController player);
 
         // The run: begun, a frame recorded each level update (one jump), ended at the door.
         LevelData data = level.SerializedData;
@@ -76,19 +99,7 @@ public class ReplayTests : GameTest
         pause.SaveReplay();
         Assert.Single(Directory.GetFiles(SaveLoadManager.ReplaySaveRoot + SaveLoadManager.ReplaySaveFolderPath, "*.shr"));
 
-        // The replay menu's local div, as the menu scene holds it, populated when the menu opens.
-        GameObject menu = new GameObject("Local");
-        menu.SetActive(false);
-        menu.AddComponent<Animator>();
-        new GameObject("Scroll").AddComponent<ScrollRect>().transform.SetParent(menu.transform);
-        LocalSaveDiv div = menu.AddComponent<LocalSaveDiv>();
-        div.ScrollBarSelectAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        div.ReplayFieldPrefab = Fill(new GameObject("Field").AddComponent<ReplayField>());
-        Fill(div).ActivatorButton.gameObject.AddComponent<Animator>();
-        menu.SetActive(true);
-        div.CheckNeedPopulate();
-        // The files are read by tasks on the thread pool, which the frames wait for.
-        Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return div.BodyDiv.GetComponentInChildren<ReplayField>() != null; }));
+        Assert.True(OpenReplayMenu(out LocalSaveDiv div));
 
         ReplayField field = div.BodyDiv.GetComponentInChildren<ReplayField>();
         ReplayData loaded = field.LoadedReplay;
@@ -107,21 +118,7 @@ public class ReplayTests : GameTest
     public void MoreRunsSavedThanAPageHolds_TheReplayMenuListsAPageOfThem_AndShowsLoadMore()
     {
         SO_Level level = Level("a");
-        OptionManager.GameDataLoaded = new GameData { DisplayedName = "Runner" };
-        GameObject managers = new GameObject("Managers");
-        managers.SetActive(false);
-        managers.AddComponent<SaveLoadManager>();
-        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
-        pack.LocalWorldList.Add(new WorldDetail(0, new[] { level }));
-        AddGameManager(managers, pack);
-        managers.SetActive(true);
-        Assert.True(RunUntil(() => pack.IsLoaded));
-        GameObject scene = new GameObject("Level");
-        PlayerController player = scene.AddComponent<PlayerController>();
-        player.PlayerCam = new GameObject("Cam").AddComponent<Camera>();
-        LevelManager.Instance = scene.AddComponent<LevelManager>();
-        LevelManager.Instance.LevelDataSO = level;
-        PauseManager pause = Set(scene.AddComponent<PauseManager>(), "VictoryAnimator", scene.AddComponent<Animator>());
+        PauseManager pause = LevelScene(level, out PlayerController player);
         for (int run = 1; run <= 51; run++)
         {
             level.SerializedData.BeginRecord(player);
@@ -131,18 +128,7 @@ public class ReplayTests : GameTest
             pause.SaveReplay();
         }
 
-        GameObject menu = new GameObject("Local");
-        menu.SetActive(false);
-        menu.AddComponent<Animator>();
-        new GameObject("Scroll").AddComponent<ScrollRect>().transform.SetParent(menu.transform);
-        LocalSaveDiv div = menu.AddComponent<LocalSaveDiv>();
-        div.ScrollBarSelectAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        div.ReplayFieldPrefab = Fill(new GameObject("Field").AddComponent<ReplayField>());
-        Fill(div).ActivatorButton.gameObject.AddComponent<Animator>();
-        menu.SetActive(true);
-        div.CheckNeedPopulate();
-        // The page's fields and, past them, "Load more" are added together once the files are read.
-        Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return div.BodyDiv.GetComponentInChildren<ReplayField>() != null; }, 3000));
+        Assert.True(OpenReplayMenu(out LocalSaveDiv div));
         Assert.Equal(50, div.BodyDiv.GetComponentsInChildren<ReplayField>().Select(f => f.LoadedReplay.FinalTime).Distinct().Count());
         Assert.Contains(div.BodyDiv.Cast<Transform>(), child => child.name.StartsWith(nameof(div.LoadMoreObj)));
     }
