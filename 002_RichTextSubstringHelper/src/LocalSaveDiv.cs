@@ -17,7 +17,7 @@ public class LocalSaveDiv : ReplayDivNew {
         return maxIndex != -1;
     }
 
-    protected override System.Threading.Tasks.Task AskForObjectLoad() => SaveLoadManager.Instance.LoadLocalReplayDataPack(0, 50);
+    protected override System.Threading.Tasks.Task AskForObjectLoad() => SaveLoadManager.Instance.LoadLocalReplayDataPack(lastLoadedIndex, lastLoadedIndex + 50);
 
     protected override void OnPopulateReady() {
         base.OnPopulateReady();

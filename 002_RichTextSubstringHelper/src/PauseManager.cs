@@ -578,7 +578,7 @@ public class PauseManager : GenericSingleton<PauseManager> {
             if (ConsoleV.ActiveCheats.ForceStarsDisplay) PBTime.text = testTime.ToTimerString();
             TargetTimeText.text = dataToTest.Stars[Mathf.Clamp(newStars, 0, 2)].ToTimerString();
 
-            if (Mathf.Clamp(newStars, 0, 2) == 2 && !GameManager.IsInReplay) {
+            if (newStars == 3 && !GameManager.IsInReplay) {
                 AchievementData.Instance.UpdateValue("got_3_stars", 1, false);
                 AchievementData.Instance.QuickStore();
             }
@@ -599,7 +599,7 @@ public class PauseManager : GenericSingleton<PauseManager> {
         if (ConsoleV.ActiveCheats.ForceStarsDisplay) PBTime.text = testTime.ToTimerString();
         TargetTimeText.text = dataToTest.Stars[Mathf.Clamp(newStars, 0, 2)].ToTimerString();
 
-        if (Mathf.Clamp(newStars, 0, 2) == 2 && !GameManager.IsInReplay) AchievementData.Instance.UpdateValue("got_3_stars", 1, false);
+        if (newStars == 3 && !GameManager.IsInReplay) AchievementData.Instance.UpdateValue("got_3_stars", 1, false);
 
     }
 

@@ -47,4 +47,30 @@ public class AchievementTests : LevelSceneTest
         Assert.Equal(new[] { true, true, true, false }, System.Array.ConvertAll(achievements, a => a.IsUnlocked));
         Assert.Contains("Success storing GOG stats", Log);
     }
+
+    // The victory screen raises the 3-star stat for a run that earns the third star only: a 2-star run leaves it, a 3-star run, after the
+    // victory screen's double reset, raises it.
+    [Fact]
+    public void TwoStarRun_LeavesThe3StarStat_AndAThreeStarRunRaisesIt()
+    {
+        SO_Level asset = Level("a");
+        asset.Stars = new[] { 60f, 45f, 1f };
+        StartManagers(Pack(asset), typeof(GogGalaxyManager));
+        OptionManager.GameDataLoaded.TutorialPhaseDone = 3;
+        Assert.True(GenericSingleton<GameManager>.Instance.LevelPack.GetLevelFromID("a").Launch());
+        for (int run = 0; run < 2; run++)
+        {
+            Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && !PauseManager.IsPaused)));
+            RunUntil(() => Animate(() => false), run == 0 ? 120 : 10);
+            _door.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<Collider>());
+            RunUntil(() => Animate(() => false), 90); // the victory screen counts the stars after its first second
+            Assert.Equal(run == 0 ? 2 : 3, _level.LevelDataSO.SerializedData.StarsHighest);
+            Assert.Equal(run, AchievementData.Instance.GetInt("got_3_stars"));
+            for (int frame = 0; frame < 4; frame++) // Reset pressed twice on the victory screen restarts the level
+            {
+                Rewired.ReInput.players.GetPlayer("Player").SetButton("Reset", frame % 2 == 0);
+                RunFrames(1);
+            }
+        }
+    }
 }

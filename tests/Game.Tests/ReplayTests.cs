@@ -68,6 +68,8 @@ public class ReplayTests : GameTest
         div.ScrollBarSelectAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         div.ReplayFieldPrefab = Fill(new GameObject("Field").AddComponent<ReplayField>());
         Fill(div).ActivatorButton.gameObject.AddComponent<Animator>();
+        div.LoadMoreObj.AddComponent<Button>();
+        div.LoadMoreObj.AddComponent<LoadMoreReplays>();
         menu.SetActive(true);
         div.CheckNeedPopulate();
         // The files are read by tasks on the thread pool, which the frames wait for; the page's fields and, past them,
@@ -113,9 +115,9 @@ public class ReplayTests : GameTest
     }
 
     // 51 runs saved from the victory screen, one more than the menu's page of 50: the menu lists a page of them, each file
-    // read into its own slot, and offers "Load more".
+    // read into its own slot, and offers "Load more", which lists the one past the page.
     [Fact]
-    public void MoreRunsSavedThanAPageHolds_TheReplayMenuListsAPageOfThem_AndShowsLoadMore()
+    public void MoreRunsSavedThanAPageHolds_TheReplayMenuListsAPageOfThem_AndLoadMoreListsTheRest()
     {
         SO_Level level = Level("a");
         PauseManager pause = LevelScene(level, out PlayerController player);
@@ -130,7 +132,14 @@ public class ReplayTests : GameTest
 
         Assert.True(OpenReplayMenu(out LocalSaveDiv div));
         Assert.Equal(50, div.BodyDiv.GetComponentsInChildren<ReplayField>().Select(f => f.LoadedReplay.FinalTime).Distinct().Count());
-        Assert.Contains(div.BodyDiv.Cast<Transform>(), child => child.name.StartsWith(nameof(div.LoadMoreObj)));
+        LoadMoreReplays more = div.BodyDiv.GetComponentInChildren<LoadMoreReplays>();
+        Button button = more.GetComponent<Button>();
+        button.onClick.AddListener(more.LoadMore); // as the prefab wires it
+        button.onClick.Invoke();
+        Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return div.BodyDiv.GetComponentsInChildren<ReplayField>().Length > 50; }, 3000));
+        RunFrames(5);
+        Assert.Equal(Enumerable.Range(1, 51).Select(run => run / 100f), div.BodyDiv.GetComponentsInChildren<ReplayField>().Select(f => f.LoadedReplay.FinalTime).OrderBy(t => t));
+        Assert.Null(div.BodyDiv.GetComponentInChildren<LoadMoreReplays>());
     }
 }
 
