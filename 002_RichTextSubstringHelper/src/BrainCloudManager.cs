@@ -805,6 +805,12 @@ public class BrainCloudManager
         BCRef.ScriptService.RunScript("Custom_Post_Score", JSONdata, SC, DefaultFailureHandler);
     }
 
+    public static void SendMarathonTime(long time, string replayUrl)
+    {
+        string JSONdata = JsonUtility.ToJson(new LB_ScoreData_Marathon(time / 1000f, replayUrl, MarathonManager.MarathonSeed, PlayerCountry));
+        BCRef.ScriptService.RunScript("Custom_Post_Score", JSONdata, DefaultSuccessHandler, DefaultFailureHandler);
+    }
+
 
     /// <summary>
     /// This is the struct made to send data to server 

@@ -168,7 +168,7 @@ public class LevelBehavior_Marathon : ALevelBehavior
         RetrievedUploadURL = LevelDataSO.SerializedData.UploadURL = newUploadURL;
         MarathonManager.OwnMarathonSerializer.Save();
 
-        _timesWaitingToBeSent.Dequeue();
+        BrainCloudManager.SendMarathonTime(_timesWaitingToBeSent.Dequeue(), newUploadURL);
     }
 
     public override Type GetHubLandingPanel()

@@ -1,4 +1,4 @@
-// Stand-in for the brainCloud client and its wrapper component. No server here: the client keeps in memory what the game sends in this run (sign-ins, names, the times posted to the levels' boards, uploaded files, written under the user-data folder) and answers the game's reads from it, or fails with the server's reason code when it has nothing; each answer comes through its callback on the wrapper's next Update, as the client runs its callbacks. The player's country is BRAINCLOUD_COUNTRY ("US" when unset). With BRAINCLOUD_OFFLINE set, every call fails as when offline (status 900, reason 90001, a network timeout).
+// Stand-in for the brainCloud client and its wrapper component. No server here: the client keeps in memory what the game sends in this run (sign-ins, names, the times posted to the levels' and marathons' boards, each type's marathon of the month with the level list created for it, uploaded files, written under the user-data folder) and answers the game's reads from it, or fails with the server's reason code when it has nothing; each answer comes through its callback on the wrapper's next Update, as the client runs its callbacks. The player's country is BRAINCLOUD_COUNTRY ("US" when unset). With BRAINCLOUD_OFFLINE set, every call fails as when offline (status 900, reason 90001, a network timeout).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,9 +58,10 @@ namespace BrainCloud
         private FileUploadSuccessCallback _uploadSuccess;
         private FileUploadFailedCallback _uploadFailed;
 
-        // What the server holds: profiles by user id, names by profile, boards by id with their scores from the lowest time.
+        // What the server holds: profiles by user id, names by profile, boards by id with their scores from the lowest time, marathons by type and seed.
         internal readonly Dictionary<string, string> Profiles = new Dictionary<string, string>(), Names = new Dictionary<string, string>();
         internal readonly Dictionary<string, List<Score>> Boards = new Dictionary<string, List<Score>>();
+        internal readonly Dictionary<string, JObject> Marathons = new Dictionary<string, JObject>();
         internal string ProfileId;
 
         internal static string Country => Environment.GetEnvironmentVariable("BRAINCLOUD_COUNTRY") ?? "US";
@@ -157,7 +158,8 @@ namespace BrainCloud
         }
     }
 
-    // The game's server scripts: a posted time goes on the level's global board and its country's, each keeping a player's lowest time.
+    // The game's server scripts: a posted time goes on the global board and the country's of its level, or of its marathon's seed (with '-' as '_', as the game's board codes have it), each keeping a player's lowest time;
+    // a marathon's entry has the player's name. Each marathon type has one marathon a month, its seed the year and month, its level list empty until the game creates it.
     public class BrainCloudScript : BrainCloudService
     {
         public BrainCloudScript(BrainCloudClient client) : base(client)
@@ -169,16 +171,24 @@ namespace BrainCloud
             _client.Answer(success, failure, cbObject, () =>
             {
                 JObject args = JObject.Parse(jsonScriptData);
-                string levelID = (string)args["levelID"], country = (string)args["countryCode"];
+                string levelID = (string)args["levelID"], country = (string)args["countryCode"], seed = (string)args["marathonSeed"];
+                string global = (string)args["lb_code_global"] ?? (seed == null ? "CH_Global_" + levelID : ("CH_Marathon_" + seed).Replace('-', '_'));
+                string local = (string)args["lb_code_country"] ?? (seed == null ? "CH_Country_" + levelID : ("CH_Marathon_Country_" + seed).Replace('-', '_')) + "_" + country;
                 switch (scriptName)
                 {
                     case "Custom_Post_Score":
-                        var data = new JObject { ["playerName"] = args["playerName"], ["replayUrl"] = args["replayUrl"], ["country"] = country };
-                        Post("CH_Global_" + levelID, (long)args["time"], data);
-                        Post("CH_Country_" + levelID + "_" + country, (long)args["time"], data);
-                        return new { response = new { rankData = Ranks(levelID, country) } };
+                        var data = new JObject { ["playerName"] = args["playerName"] ?? _client.Names.GetValueOrDefault(_client.ProfileId), ["replayUrl"] = args["replayUrl"], ["country"] = country };
+                        Post(global, (long)args["time"], data);
+                        Post(local, (long)args["time"], data);
+                        return new { response = new { rankData = Ranks(levelID, global, local) } };
                     case "GetLBRanks":
-                        return new { response = Ranks(levelID, country) };
+                        return new { response = Ranks(levelID, global, local) };
+                    case "GetMarathonData":
+                        return new { response = Marathon((string)args["marathonType"]) };
+                    case "Create_new_marathon":
+                        JObject marathon = Marathon((string)args["type"]);
+                        marathon["levelList"] = args["levelList"];
+                        return new { response = marathon };
                     case "SendMail":
                         return new { response = new { } };
                     default:
@@ -198,7 +208,15 @@ namespace BrainCloud
             board.Insert(at < 0 ? board.Count : at, new Score { playerId = _client.ProfileId, score = time, data = data });
         }
 
-        object Ranks(string levelID, string country) => new { levelID, global = Rank("CH_Global_" + levelID), country = Rank("CH_Country_" + levelID + "_" + country) };
+        object Ranks(string levelID, string global, string local) => new { levelID, global = Rank(global), country = Rank(local) };
+
+        JObject Marathon(string type)
+        {
+            string seed = DateTime.Now.ToString("yyyyMM");
+            if (!_client.Marathons.TryGetValue(type + seed, out JObject marathon))
+                _client.Marathons[type + seed] = marathon = new JObject { ["date"] = DateTime.Now.ToString("yyyy-MM"), ["seed"] = seed, ["levelList"] = "", ["type"] = type };
+            return marathon;
+        }
 
         object Rank(string leaderboardId)
         {
