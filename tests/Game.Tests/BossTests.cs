@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The boss level: its first phase as the scene holds it (the boss, its states and its three crystals) run by the level's boss-fight behaviour.
+// The boss level: its first and second phases as the scene holds them (the boss, its states, and its three crystals or its arms and heart) run by the level's boss-fight behaviour.
 public class BossTests : SceneTest
 {
     private static T State<T>(Component boss) where T : CharacterState
@@ -44,22 +44,28 @@ public class BossTests : SceneTest
         return boss;
     }
 
+    // The boss level's scene of the given phase, loaded beside the managers, whose pack holds the next phase's level.
+    private GameObject StartPhase(int phase, out SO_Level next)
+    {
+        string scene = "BossPhase" + phase;
+        next = ScriptableObject.CreateInstance<SO_Level>();
+        next.name = next.LevelUniqueID = "phase" + (phase + 1);
+        next.SceneLevel = new SceneField("BossPhase" + (phase + 1));
+        SceneManager.RegisterBuildScene(scene);
+        SceneManager.RegisterBuildScene(next.SceneLevel);
+        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
+        pack.LocalWorldList.Add(new WorldDetail(0, new[] { next }));
+        StartManagers(pack);
+        SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+        Assert.True(RunUntil(() => SceneManager.GetSceneByName(scene).isLoaded && OptionManager.GameDataIsLoaded));
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName(scene));
+        return BuildLevel(nameof(LevelBehavior_BossFight));
+    }
+
     [Fact]
     public void PhaseOne_SpawnsACrystalPerHit_AndItsThirdCrystalEndsThePhase_LaunchingPhaseTwo()
     {
-        SceneManager.RegisterBuildScene("BossPhase1");
-        SceneManager.RegisterBuildScene("BossPhase2");
-        SO_Level phase2 = ScriptableObject.CreateInstance<SO_Level>();
-        phase2.name = phase2.LevelUniqueID = "phase2";
-        phase2.SceneLevel = new SceneField("BossPhase2");
-        Levelpack pack = ScriptableObject.CreateInstance<Levelpack>();
-        pack.LocalWorldList.Add(new WorldDetail(0, new[] { phase2 }));
-        StartManagers(pack);
-        SceneManager.LoadSceneAsync("BossPhase1", LoadSceneMode.Additive);
-        Assert.True(RunUntil(() => SceneManager.GetSceneByName("BossPhase1").isLoaded && OptionManager.GameDataIsLoaded));
-        SceneManager.SetActiveScene(SceneManager.GetSceneByName("BossPhase1"));
-
-        GameObject scene = BuildLevel(nameof(LevelBehavior_BossFight));
+        GameObject scene = StartPhase(1, out SO_Level phase2);
         NumeroBossControllerPhase1 boss = Phase1(scene.transform, out BossCrystalContainer[] crystals);
         // The player's parts the fight uses: its left hand and the helper that sends ghosts along the way to the crystal.
         Player.HandRoot = Make<Transform>("Hand", Player);
@@ -121,6 +127,128 @@ public class BossTests : SceneTest
         Assert.IsType<NumeroBossIdleState>(boss.GetNextPattern());
     }
 
+    // An arm's part, as the arm's prefabs hold it: its level-design and art containers.
+    private static BossArmPart ArmPart(Component parent)
+    {
+        BossArmPart part = Make<BossArmPart>("Arm Part", parent);
+        part.AnimPositionCurve = part.AnimRotationCurve = part.AnimScaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        foreach (string container in new[] { "OpenLDContainer", "CloseLDContainer", "ArtContainer" }) Set(part, container, Make<Transform>(container, part));
+        return part;
+    }
+
+    // An arm of the second phase at the given side of the boss: its parts, and its hand's blocks and crystal.
+    private BossArm Arm(Component boss, float side)
+    {
+        BossArm arm = Make<BossArm>(side < 0 ? "Left Arm" : "Right Arm", boss);
+        foreach (string part in new[] { "_backArm", "_foreArm", "_backArmPivot", "_foreArmPivot" }) Set(arm, part, Make<Transform>(part, arm));
+        BossArmPart prefab = ArmPart(Prefabs);
+        Set(Set(arm, "_backArmsPrefabs", new[] { prefab, prefab }), "_foreArmsPrefabs", new[] { prefab, prefab });
+        SkinnedMeshRenderer mesh = arm.gameObject.AddComponent<SkinnedMeshRenderer>();
+        mesh.sharedMaterial = new Material((Shader)null);
+        Set(Set(arm, "_armRenderer", mesh), "_armParticles", new ParticleSystem[0]);
+        Set(arm, "_explosionParticles", Make<ParticleSystem>("Explosion", arm));
+        // The hand's blocks burst away from the shoulder, below them.
+        CubesExplosion hand = Make<CubesExplosion>("Hand", arm);
+        Set(Set(hand, "_blocksContainer", Make<Transform>("Blocks", hand)), "_additionalExplosionsPoint", new[] { arm.transform });
+        var blocks = new Transform[2];
+        for (int i = 0; i < 2; i++)
+        {
+            MeshRenderer cube = Make<MeshRenderer>("Block" + i, hand.BlocksContainer);
+            cube.sharedMaterial = mesh.sharedMaterial;
+            CubeMaterial block = cube.gameObject.AddComponent<CubeMaterial>();
+            block.CubeDisplayState.HasCustomMat = true;
+            block.gameObject.AddComponent<BoxCollider>();
+            (blocks[i] = block.transform).localPosition = new Vector3(0, 0, i);
+        }
+        // The blocks' places, as the editor captured them in the scene.
+        var places = new CubesExplosion.CubePositionList();
+        places.CaptureObjectPosition(blocks);
+        Set(hand, "BlocksInfo", places);
+        // Placed once their children are made, which keep their place in the world.
+        hand.transform.localPosition = new Vector3(0, -2, 0);
+        arm.transform.localPosition = new Vector3(side, 0, 0);
+        BossCrystal crystal = Make<BossCrystal>("Hand Crystal", hand);
+        Set(crystal, "_animator", crystal.gameObject.AddComponent<Animator>());
+        return Set(Set(arm, "_handWeakPoint", crystal), "_handExploder", hand);
+    }
+
+    // The second phase's boss, 60 m ahead of the player, with its states, its arms, its heart (shown when an arm is open) and four sub-phases,
+    // each a heavy punch of the left arm, then of the right, in turn.
+    private NumeroBossControllerPhase2 Phase2(Transform scene, out BossArm[] arms, out BossWeakPoint heart)
+    {
+        GameObject go = new GameObject("Boss Phase 2");
+        go.SetActive(false);
+        go.transform.SetParent(scene);
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        NumeroBossControllerPhase2 boss = go.AddComponent<NumeroBossControllerPhase2>();
+        boss.AnimatorBoss = go.AddComponent<Animator>();
+        boss.CharacterData = ScriptableObject.CreateInstance<SO_NumeroBossData>();
+        Set(boss, "_LD", new GameObject("LD"));
+        Set(boss, "_hurtCinematicAnimator", Make<Animator>("Hurt Cinematic", boss));
+        Set(boss, "_impactFX", Make<Animator>("Impact FX", Prefabs));
+        Set(boss, "_playerRespawnPoint", Make<Transform>("Respawn", scene));
+        Set(boss, "_impactZone", Make<Transform>("Impact Zone", scene));
+        arms = new[] { Arm(boss, -10), Arm(boss, 10) };
+        Set(Set(boss, "_leftArm", arms[0]), "_rightArm", arms[1]);
+        heart = Make<BossWeakPoint>("Heart", Make<Transform>("Heart Root", boss));
+        heart.gameObject.AddComponent<BoxCollider>();
+        heart.transform.parent.gameObject.SetActive(false);
+        Set(boss, "_heartWeakPoint", heart);
+        var subPhases = new SO_NumeroBossSubPhaseActions[4];
+        for (int i = 0; i < 4; i++)
+        {
+            SO_NumeroBossSubPhaseHeavyPunch punch = ScriptableObject.CreateInstance<SO_NumeroBossSubPhaseHeavyPunch>();
+            punch.leftPunch = i % 2 == 0;
+            subPhases[i] = ScriptableObject.CreateInstance<SO_NumeroBossSubPhaseActions>();
+            subPhases[i].Actions = new SO_NumeroBossSubPhaseAction[] { punch };
+        }
+        Set(boss, "_subPhases", subPhases);
+        CharacterState[] states = { State<NumeroBossSpawningState>(boss), State<NumeroBossIdleState>(boss), State<NumeroBossHurtState>(boss), State<NumeroBossPreparePunchState>(boss),
+            State<NumeroBossPunchingState>(boss), State<NumeroBossHeavyPunchingState>(boss), State<NumeroBossSpawnDronsState>(boss) };
+        Set(boss, "_characterStatesRefs", states);
+        boss.StartingState = states[0];
+        go.transform.position = new Vector3(0, 0, 60);
+        go.SetActive(true);
+        return boss;
+    }
+
+    // The player's shot at the target: the game's bullet, from the player's aim.
+    private void Shoot(Bullet prefab, Transform target)
+    {
+        Player.AimTransform.LookAt(target);
+        Object.Instantiate(prefab, Player.AimTransform.position, Player.AimTransform.rotation).Shoot(Player);
+    }
+
+    // The second phase as the player plays it: each heavy punch weakens its arm's hand, the left, then the right, in turn; the player's bullet on a block
+    // of that hand opens the arm and the boss falls, showing its heart; the bullet on the heart hurts it (its hurt cinematic), and the fourth hurt launches phase 3's level.
+    [Fact]
+    public void PhaseTwo_EachWeakenedHandShotOpensItsArm_AndTheFourthShotInTheHeartLaunchesPhaseThree()
+    {
+        GameObject scene = StartPhase(2, out SO_Level phase3);
+        NumeroBossControllerPhase2 boss = Phase2(scene.transform, out BossArm[] arms, out BossWeakPoint heart);
+        Bullet bullet = Make<Bullet>("Bullet", Prefabs);
+        bullet.gameObject.AddComponent<TrailRenderer>();
+        Set(Set(bullet, "BulletCollisionMask", (LayerMask)1), "BulletDestructionMask", (LayerMask)1);
+        scene.SetActive(true);
+        Assert.True(RunUntil(() => LevelManager.IsReady));
+        LevelInstance.gameObject.SendMessage("OnStartCameraAnimationDone");
+        Animator hurt = boss.transform.Find("Hurt Cinematic").GetComponent<Animator>();
+
+        for (int i = 0; i < 4; i++)
+        {
+            Transform block = arms[i % 2].GetComponentInChildren<CubesExplosion>().Blocks[1];
+            Assert.True(RunUntil(() => block.GetComponents<BossWeakPoint>().Length == i / 2 + 1));
+            Shoot(bullet, block);
+            Assert.True(RunUntil(() => boss.IsWeak, 60));
+            Assert.True(RunUntil(() => boss.transform.position.y == -boss.NumeroBossData.HandHeight, 90));
+            Shoot(bullet, heart.transform);
+            Assert.True(RunUntil(() => hurt.gameObject.activeSelf, 90));
+            boss.EndHurtCinematic();
+        }
+        Assert.True(RunUntil(() => GameManager.ActiveLevel == phase3, 300));
+        Assert.False(SceneManager.GetSceneByName("BossPhase2").isLoaded);
+    }
+
     // The boss arm's part, as the arm opens it when its hand is shot, lets its art cubes go one after another over one second.
     [Fact]
     public void ArmPartOpening_ReleasesItsArtCubesOverOneSecond()
@@ -128,19 +256,14 @@ public class BossTests : SceneTest
         StartManagers(ScriptableObject.CreateInstance<Levelpack>());
         GameObject scene = BuildLevel(nameof(LevelBehavior_Default));
         scene.SetActive(true);
-        GameObject go = new GameObject("Arm Part");
-        go.SetActive(false);
-        BossArmPart arm = go.AddComponent<BossArmPart>();
-        arm.AnimPositionCurve = arm.AnimRotationCurve = arm.AnimScaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
-        foreach (string container in new[] { "OpenLDContainer", "CloseLDContainer", "ArtContainer" }) Set(arm, container, Make<Transform>(container, arm));
-        Transform art = go.transform.Find("ArtContainer");
+        BossArmPart arm = ArmPart(null);
+        Transform art = arm.transform.Find("ArtContainer");
         for (int i = 0; i < 24; i++)
         {
             CubeMaterial cube = Make<MeshRenderer>("Cube" + i, art).gameObject.AddComponent<CubeMaterial>();
             cube.CubeDisplayState.HasCustomMat = true;
             cube.transform.localPosition = new Vector3(0, 0, i);
         }
-        go.SetActive(true);
         RunFrames(1);
         Rigidbody[] cubes = art.GetComponentsInChildren<Rigidbody>();
 

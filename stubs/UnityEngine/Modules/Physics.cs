@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics: keeps gravity; casts and overlaps answer against the world bounds of the enabled colliders (no rotation, no shapes beyond them).
+// Stand-in for UnityEngine.Physics: keeps gravity and whether queries hit triggers; casts and overlaps answer against the world bounds of the enabled colliders (no rotation, no shapes beyond them).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -11,6 +11,7 @@ namespace UnityEngine
         const int Default = -5, All = -1;
         const QueryTriggerInteraction Global = QueryTriggerInteraction.UseGlobal;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static bool queriesHitTriggers { get; set; } = true;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Default, QueryTriggerInteraction queryTriggerInteraction = Global) => First(Cast(origin, direction, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = Default, QueryTriggerInteraction queryTriggerInteraction = Global) => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
@@ -37,10 +38,10 @@ namespace UnityEngine
             Colliders(layerMask, queryTriggerInteraction).Where(c => Touches(c.bounds, center - halfExtents, center + halfExtents)).ToArray();
         public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation, int layerMask = All, QueryTriggerInteraction queryTriggerInteraction = Global) => Copy(OverlapBox(center, halfExtents, orientation, layerMask, queryTriggerInteraction), results);
 
-        // The enabled colliders of active objects in the mask's layers; triggers only when the query asks to collide with them.
+        // The enabled colliders of active objects in the mask's layers; triggers when the query asks to collide with them, or leaves it to queriesHitTriggers.
         static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction triggers) =>
             GameObject.s_All.ToArray().Where(go => go && go.activeInHierarchy && (layerMask & 1 << go.layer) != 0).SelectMany(go => go.GetComponents<Collider>())
-                .Where(c => c.enabled && (!c.isTrigger || triggers == QueryTriggerInteraction.Collide));
+                .Where(c => c.enabled && (!c.isTrigger || triggers == QueryTriggerInteraction.Collide || triggers == Global && queriesHitTriggers));
 
         // A box of the given half size swept along the direction against each collider's bounds, nearest hit first; a collider it starts in is not hit.
         static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, Vector3 half, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
