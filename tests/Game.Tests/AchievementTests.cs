@@ -66,11 +66,7 @@ public class AchievementTests : LevelSceneTest
             RunUntil(() => Animate(() => false), 90); // the victory screen counts the stars after its first second
             Assert.Equal(run == 0 ? 2 : 3, _level.LevelDataSO.SerializedData.StarsHighest);
             Assert.Equal(run, AchievementData.Instance.GetInt("got_3_stars"));
-            for (int frame = 0; frame < 4; frame++) // Reset pressed twice on the victory screen restarts the level
-            {
-                Rewired.ReInput.players.GetPlayer("Player").SetButton("Reset", frame % 2 == 0);
-                RunFrames(1);
-            }
+            Press("Reset", 2); // Reset pressed twice on the victory screen restarts the level
         }
     }
 }

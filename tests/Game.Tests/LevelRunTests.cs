@@ -20,18 +20,6 @@ public class LevelRunTests : LevelSceneTest
         return level;
     }
 
-    private static void Press(string action, int times = 1)
-    {
-        Rewired.Player input = Rewired.ReInput.players.GetPlayer("Player");
-        for (int i = 0; i < times; i++)
-        {
-            input.SetButton(action, true);
-            RunFrames(1);
-            input.SetButton(action, false);
-            RunFrames(1);
-        }
-    }
-
     [Fact]
     public void LevelLaunched_RunsCountdownAndTimer_AndTheEndDoorRecordsTheBestTimeAndStars_ThenNextLevelStartsLevelB()
     {

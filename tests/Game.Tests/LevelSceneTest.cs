@@ -135,6 +135,19 @@ public abstract class LevelSceneTest : GameTest
         _killZone.GetComponent<Collider>().isTrigger = true;
     }
 
+    // The player's button pressed and released, a frame each, the given number of times.
+    protected static void Press(string action, int times = 1)
+    {
+        Rewired.Player input = Rewired.ReInput.players.GetPlayer("Player");
+        for (int i = 0; i < times; i++)
+        {
+            input.SetButton(action, true);
+            RunFrames(1);
+            input.SetButton(action, false);
+            RunFrames(1);
+        }
+    }
+
     // The levels' pack, which the managers load, and the levels' bundle names, as their assets hold them.
     protected static Levelpack Pack(params SO_Level[] levels)
     {
