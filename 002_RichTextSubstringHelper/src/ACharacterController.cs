@@ -79,7 +79,7 @@ public class ACharacterController : BaseLevelObject, ILevelDynamic, IBulletActiv
 
 	protected override void LevelInit() {
 		RigidbodyRef = GetComponent<Rigidbody>();
-		AimTransform = AimTransform ?? transform;
+		if (AimTransform == null) AimTransform = transform;
 
 		StartCoroutine(Init());
 	}
