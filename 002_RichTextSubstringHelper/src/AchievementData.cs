@@ -61,9 +61,9 @@ public class AchievementData
 	private IEnumerator AutoLoadWait()
 	{
 		yield return new WaitUntil(() => AchievementManager.Uploader.CanUseStats());
-		// Every public field whose name lacks _temp_ is mapped, but only int and float fields are
+		// Every public instance field whose name lacks _temp_ is mapped, but only int and float fields are
 		// assigned from the service.
-		FieldInfo[] allFields = typeof(AchievementData).GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
+		FieldInfo[] allFields = typeof(AchievementData).GetFields(BindingFlags.Instance | BindingFlags.Public);
 		for (int i = 0; i < allFields.Length; i++)
 		{
 			// If is a value to store
