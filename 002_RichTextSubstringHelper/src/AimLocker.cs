@@ -120,7 +120,7 @@ public class AimLocker : MonoBehaviour
     private void ProcessPosition()
     {
         _startPosition += _targetPlayer.RigidbodyRef.velocity *
-                          (PositionLock.IsTimeScaled ? Time.fixedDeltaTime : Time.fixedUnscaledDeltaTime);
+                          (PositionLock.IsTimeScaled ? Time.deltaTime : Time.unscaledDeltaTime);
 
         _targetPlayer.transform.position = Vector3.Lerp(_startPosition, TargetPos.position, PositionLock.GetValue());
 
