@@ -100,8 +100,18 @@ public class BaseEnv : MonoBehaviour, IPreventChildSerialization, IEnvDynamic
                     continue;
                 }
 
-                if (existingColorMaps.IndexOf(AllColors[i]) != -1)
+                var existingIndex = existingColorMaps.IndexOf(AllColors[i]);
+                if (existingIndex != -1)
+                {
+                    for (int j = 0; j < LightMapIndex.Length; j++)
+                    {
+                        if (LightMapIndex[j] == i)
+                        {
+                            existingIndexes[j] = existingIndex;
+                        }
+                    }
                     continue;
+                }
 
                 existingLightmaps.Add(new LightmapData()
                 {
