@@ -125,7 +125,14 @@ public class BossArm : MonoBehaviour
             );
 
         for (int indexBlock = _handExploder.Blocks.Length - 1; indexBlock >= 0; indexBlock--)
-            _handExploder.Blocks[indexBlock].gameObject.AddComponent<BossWeakPoint>().OnDestroyed += HandBlock_OnHit;
+        {
+            GameObject block = _handExploder.Blocks[indexBlock].gameObject;
+            if (!block.TryGetComponent(out BossWeakPoint weakPoint))
+                weakPoint = block.AddComponent<BossWeakPoint>();
+            weakPoint.ResetActivation();
+            weakPoint.OnDestroyed -= HandBlock_OnHit;
+            weakPoint.OnDestroyed += HandBlock_OnHit;
+        }
     }
 
     public void ReinforceHand()
