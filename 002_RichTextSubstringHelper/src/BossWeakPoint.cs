@@ -46,7 +46,7 @@ public class BossWeakPoint : MonoBehaviour, IBulletActivable
         for (var i = transform.childCount - 1; i >= 0; i--)
         {
             var r = transform.GetChild(i);
-            if (r != _destructionParticles.transform && r.TryGetComponent(out Renderer renderer))
+            if ((_destructionParticles == null || r != _destructionParticles.transform) && r.TryGetComponent(out Renderer renderer))
                 renderer.enabled = false;
         }
     }
