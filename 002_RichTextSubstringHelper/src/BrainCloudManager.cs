@@ -604,7 +604,7 @@ public class BrainCloudManager
         };
 
         BCRef.LeaderboardService.GetGlobalLeaderboardView(LB_Code,
-            BrainCloudSocialLeaderboard.SortOrder.HIGH_TO_LOW,
+            BrainCloudSocialLeaderboard.SortOrder.LOW_TO_HIGH,
             0,
             0,
             SC,
@@ -747,6 +747,10 @@ public class BrainCloudManager
         Debug.LogError($"Upload replay failed to complete: {fileUploadId} {statusCode} {reasonCode} {jsonResponse}");
 
         BCRef.Client.DeregisterFileUploadCallback();
+        if (_timesQueuedToSend.Count > 0)
+        {
+            _timesQueuedToSend.Dequeue();
+        }
     }
 
     /// <summary>
