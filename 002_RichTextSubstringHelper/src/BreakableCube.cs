@@ -163,12 +163,13 @@ public class BreakableCube : BaseLevelObject, IBulletActivable, ILevelDynamic, I
 		_targetRenderer.GetPropertyBlock(_matPropertyBlock);
 		_matPropertyBlock.SetFloat("_BumpAmt", DistortionCurve.Evaluate(EditorDisplayValue));
 		_matPropertyBlock.SetFloat("_DepthRange", DepthRangeCurve.Evaluate(EditorDisplayValue));
+		_matPropertyBlock.SetFloat("_Fracture", FractureCurve.Evaluate(EditorDisplayValue));
 		_targetRenderer.SetPropertyBlock(_matPropertyBlock);
 	}
 
 	public bool GetBulletActivatedState()
 	{
-		return ActiveHitPoints < 0;
+		return !_isActive;
 	}
 
 	public void OnEnvUpdate(EnvPack newPack)
