@@ -190,7 +190,7 @@ public class Bullet : MonoBehaviour
         if (_trail.emitting) return;
 
         _trail.emitting = _trailDelayActivation <= 0;
-        _trailDelayActivation -= GetDeltaTime();
+        _trailDelayActivation -= _isTimeScaled ? UnityEngine.Time.deltaTime : UnityEngine.Time.unscaledDeltaTime;
     }
 
     /// <summary>
