@@ -75,7 +75,7 @@ public class CharacterState : MonoBehaviour {
 	}
 
 	public void __InternalUpdate__() {
-		_activeSpeed = _rigidB.velocity;
+		_activeSpeed = GetUnscaledVelocity();
 		Update();
 
 		//Clamp speed
@@ -85,7 +85,7 @@ public class CharacterState : MonoBehaviour {
 	}
 
 	public void __InternalFixedUpdate__() {
-		_activeSpeed = _rigidB.velocity;
+		_activeSpeed = GetUnscaledVelocity();
 		ProcessGravity();
 		FixedUpdate();
 
@@ -102,6 +102,11 @@ public class CharacterState : MonoBehaviour {
 	public void __InternalLateUpdate__() {
 		LateUpdate();
 		ProcessNextState();
+	}
+
+	private Vector3 GetUnscaledVelocity() {
+		float multiplier = _characterData._speedMultiplier;
+		return multiplier != 0f ? _rigidB.velocity / multiplier : _activeSpeed;
 	}
 
 	public void __InternalStop__() {
