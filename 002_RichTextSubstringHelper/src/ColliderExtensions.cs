@@ -107,6 +107,6 @@ public static class ColliderExtensions
 
     public static bool Check(this SphereCollider collider, LayerMask mask, QueryTriggerInteraction triggerInteraction = QueryTriggerInteraction.UseGlobal)
     {
-        return Physics.CheckSphere(collider.transform.TransformPoint(collider.center), collider.radius, mask, triggerInteraction);
+        return Physics.CheckSphere(collider.transform.TransformPoint(collider.center), collider.transform.lossyScale.HighestAxis() * collider.radius, mask, triggerInteraction);
     }
 }
