@@ -156,7 +156,7 @@ public class ConsoleV : GenericSingleton<ConsoleV>
             }
             else if (Input.GetKeyDown(KeyCode.DownArrow))
             {
-                _historyIndex = Mathf.Max(_historyIndex - 1, -_methodsDisplayed);
+                _historyIndex = Mathf.Max(_historyIndex - 1, -Mathf.Min(_methodsDisplayed, PrevisionDiv.childCount));
                 ProcessHistory();
             }
             if (Input.GetKeyDown(KeyCode.Tab))
@@ -473,6 +473,7 @@ public class ConsoleV : GenericSingleton<ConsoleV>
         {
             Debug.Log("Stopping Level Flood");
             StopCoroutine(FloodCoroutine);
+            FloodCoroutine = null;
             return;
 
         }
@@ -497,6 +498,7 @@ public class ConsoleV : GenericSingleton<ConsoleV>
             BrainCloudManager.SendTime(targetLevel, UnityEngine.Random.Range(.5f, 1.5f) * targetLevel.Stars[1]);
             yield return new WaitForSeconds(0.25f);
         }
+        FloodCoroutine = null;
     }
 
     [ConsoleFunction(FunctionScope.None, true)]
@@ -798,6 +800,7 @@ public class ConsoleV : GenericSingleton<ConsoleV>
             if (message.HasErrors) //its an error
             {
                 Debug.LogError(message.Errors);
+                _retrievingPDP = false;
                 return;
             }
             else
@@ -1303,6 +1306,8 @@ public class ConsoleV : GenericSingleton<ConsoleV>
         _allReplaysIds?.Clear();
         replayDownloadWaiting = 0;
         leaderboardInfoWaiting = 0;
+        LevelManager.OnPreInit -= OnLevelManagerPreInitBatchReplay;
+        LevelManager.OnLevelEnd -= LoadNextBatchReplay;
 
         StopAllCoroutines();
         Debug.Log("Stopped replay batch");
@@ -1446,7 +1451,10 @@ public class ConsoleV : GenericSingleton<ConsoleV>
         float targetTime = LevelManager.Instance.LevelDataSO.Stars.Last() - 0.1f;
         if (obj.Length != 0)
         {
-            float.TryParse(obj[0], out targetTime);
+            if (float.TryParse(obj[0], out float parsedTime))
+            {
+                targetTime = parsedTime;
+            }
         }
         LevelManager.Instance.TimeSinceStart = targetTime;
         LevelManager.Instance.EndLevel();
