@@ -111,6 +111,7 @@ public class CrossHair : MonoBehaviour
         }
         else
         {
+            CrosshairGroup.alpha = Mathf.Lerp(0.6f, 1, _targetPlayer.PlayerData.ActiveTimeWarpValue);
             _rangeParamValue = Mathf.MoveTowards(_rangeParamValue, 0f, _rangeMaxDelta);
         }
 
