@@ -176,6 +176,7 @@ public class CubeMaterial : MonoBehaviour, IEnvDynamic
         }
 
         _matPropertyBlock.SetMatrix("_RotationMatrix", Matrix4x4.Rotate(Quaternion.identity));
+        _targetRenderer.SetPropertyBlock(_matPropertyBlock);
         _targetRenderer.GetPropertyBlock(_matPropertyBlock);
 
 
