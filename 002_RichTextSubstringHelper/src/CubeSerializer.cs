@@ -41,6 +41,7 @@ public class CubeSerializer : LightMappedSerialized
         mat._CornerRange = cubeObj._CornerRange;
         mat._CornerPadding = cubeObj._CornerPadding;
         mat.CubeDisplayState = cubeObj.CubeType;
+        mat.Cutout = cubeObj.Cutout;
         
 
         mat.ForceUpdate();
