@@ -100,7 +100,11 @@ public class CubeShaper : MonoBehaviour
         // The duration is scaled by the share of the full scale range still to cover. With an open
         // magnitude of 3, a closed magnitude of 1 and a current magnitude of 2, opening takes
         // |(3-2)/(3-1)| = half of _openDuration.
-        duration *= Mathf.Abs((newScale.magnitude - startScale.magnitude) / (_openLocalScale.magnitude - _closeLocalScale.magnitude));
+        float scaleRange = _openLocalScale.magnitude - _closeLocalScale.magnitude;
+        if(scaleRange != 0)
+        {
+            duration *= Mathf.Abs((newScale.magnitude - startScale.magnitude) / scaleRange);
+        }
 
         float eT = 0;
 
@@ -108,8 +112,9 @@ public class CubeShaper : MonoBehaviour
         {
             // Position always runs across the full close-open span, while scale starts from the
             // current scale.
-            transform.position = Vector3.Lerp(_closePosition, _openPosition, open ? eT / duration : 1 - eT / duration);
-            transform.localScale = Vector3.Lerp(startScale, newScale, eT / duration);
+            float ratio = duration > 0 ? eT / duration : 1f;
+            transform.position = Vector3.Lerp(_closePosition, _openPosition, open ? ratio : 1 - ratio);
+            transform.localScale = Vector3.Lerp(startScale, newScale, ratio);
             
             // The check comes after the assignments, so on the last pass the ratio is at least 1
             // and the clamped lerp lands exactly on the target.
