@@ -69,9 +69,9 @@ public class CubesExplosion : MonoBehaviour
         if (!ResetListAtStart)         InitBlocks();
         else                           ProcessBlockContainer();
         
-        Array.Sort(_blocksContainerRigidbody, (a, b) => {
+        Array.Sort(_blocksContainerRigidbody, _blocksList, Comparer<Rigidbody>.Create((a, b) => {
             return b.transform.localPosition.y.CompareTo(a.transform.localPosition.y);
-        });
+        }));
 
     }
 
@@ -117,7 +117,7 @@ public class CubesExplosion : MonoBehaviour
         {
             int blockInfoIndex;
             
-            if (_blocksList[i].transform != BlocksInfo.Transforms[i].Transform)
+            if (i >= BlocksInfo.Transforms.Length || _blocksList[i].transform != BlocksInfo.Transforms[i].Transform)
             {
                 blockInfoIndex = -1;
                 for (int j = BlocksInfo.Transforms.Length - 1; j >= 0; j--)
@@ -146,6 +146,8 @@ public class CubesExplosion : MonoBehaviour
             _blocksContainerRigidbody[i].isKinematic     = true;
             _blocksContainerRigidbody[i].velocity        = Vector3.zero;
             _blocksContainerRigidbody[i].freezeRotation  = false;
+            _blocksContainerRigidbody[i].maxAngularVelocity = Physics.defaultMaxAngularSpeed;
+            if (_disableBlocksColliders && _blocksList[i].TryGetComponent<Collider>(out Collider col)) col.isTrigger = false;
             _blocksList[i].localPosition = BlocksInfo.Transforms[blockInfoIndex].LocalPos;
             _blocksList[i].localRotation = BlocksInfo.Transforms[blockInfoIndex].LocalRot;
             _blocksList[i].localScale    = BlocksInfo.Transforms[blockInfoIndex].LocalScale;

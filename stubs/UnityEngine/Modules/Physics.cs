@@ -12,6 +12,7 @@ namespace UnityEngine
         const QueryTriggerInteraction Global = QueryTriggerInteraction.UseGlobal;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;
+        public static float defaultMaxAngularSpeed { get; set; } = 7f;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Default, QueryTriggerInteraction queryTriggerInteraction = Global) => First(Cast(origin, direction, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = Default, QueryTriggerInteraction queryTriggerInteraction = Global) => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
