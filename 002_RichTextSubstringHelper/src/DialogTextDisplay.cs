@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Linq;
 using FMODUnity;
 using TMPro;
@@ -113,7 +114,7 @@ public class DialogTextDisplay : MonoBehaviour{
 			}
 		}
 		_activeDialogLine = targetLine;
-		_typingDelay = _activeDialogLine?.Speaker.DefaultSoundDelay ?? _typingDelay;
+		_typingDelay = _activeDialogLine?.Speaker?.DefaultSoundDelay ?? _typingDelay;
 		_text.text = newText;
 		_blockEventTrigger = false;
 		RefreshTextEvents();
@@ -132,7 +133,7 @@ public class DialogTextDisplay : MonoBehaviour{
 		_previousTypingSoundTimeStamp = 0;
 		_typingEventIndex = 0;
 		if(_activeDialogLine != null){
-			_typingDelay = _activeDialogLine?.Speaker.DefaultSoundDelay ?? _typingDelay;
+			_typingDelay = _activeDialogLine?.Speaker?.DefaultSoundDelay ?? _typingDelay;
 		}
 
 		_activePage = 1;
@@ -223,7 +224,7 @@ public class DialogTextDisplay : MonoBehaviour{
 	private void ProcessTypingSound(){
 		if(Time.realtimeSinceStartup - _previousTypingSoundTimeStamp >= _typingDelay && !_blockEventTrigger){
 			_previousTypingSoundTimeStamp = Time.realtimeSinceStartup;
-			if(_activeDialogLine.Speaker != null && _typingEventIndex != -1){
+			if(_activeDialogLine?.Speaker != null && _typingEventIndex != -1){
 				if(_activeDialogLine.Speaker.TypingSoundEvents.Length == 0){
 					Debug.LogWarningFormat(_activeDialogLine.Speaker, "No typing sound event defined for Speaker \"{0}\"", _activeDialogLine.Speaker.NameKey);
 					return;
@@ -422,7 +423,7 @@ public class DialogTextDisplay : MonoBehaviour{
 
 	private void TypingSound(TextEventOld txtEvent){
 		_typingEventIndex = int.TryParse(TryAccessParam(txtEvent.Parameters, 0), out _typingEventIndex) ? _typingEventIndex : 0;
-		_typingDelay = float.TryParse(TryAccessParam(txtEvent.Parameters, 1), out _typingDelay) ? _typingDelay : 0.1f;
+		_typingDelay = float.TryParse(TryAccessParam(txtEvent.Parameters, 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _typingDelay) ? _typingDelay : 0.1f;
 	}
 
 	private void BoxShake(TextEventOld txtEvent){
@@ -450,11 +451,11 @@ public class DialogTextDisplay : MonoBehaviour{
 	}
 	private IEnumerator Shake_Enumerator(TextEventOld txtEvent){
 
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), out float intensity)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float intensity)){
 			intensity = 1f;
 		}
 
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 1), out float timeShake)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float timeShake)){
 			timeShake = -1f;
 		}
 
@@ -524,10 +525,10 @@ public class DialogTextDisplay : MonoBehaviour{
 	}
 	private IEnumerator Rainbow_Enumerator(TextEventOld txtEvent){
 		
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), out float speed)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float speed)){
 			speed = 1f;
 		}
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 1), out float characterOffset)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float characterOffset)){
 			characterOffset = 0.05f;
 		}
 		
@@ -570,13 +571,13 @@ public class DialogTextDisplay : MonoBehaviour{
 	}
 	private IEnumerator Floating_Enumerator(TextEventOld txtEvent){
 		
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), out float intensity)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float intensity)){
 			intensity = .7f;
 		}
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 1), out float speed)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float speed)){
 			speed = 1f;
 		}
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 2), out float offset)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 2), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float offset)){
 			offset = .7f;
 		}
 
@@ -638,7 +639,7 @@ public class DialogTextDisplay : MonoBehaviour{
 
 		float timeStampStart = Time.realtimeSinceStartup;
 
-		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), out float timeToWait)){
+		if(!Single.TryParse(TryAccessParam(txtEvent.Parameters, 0), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float timeToWait)){
 			timeToWait = 0.5f;
 		}
 
