@@ -159,6 +159,7 @@ public class DiscordManager : GenericSingleton<DiscordManager>
         }
 
         _discordRef.Dispose();
+        _discordRef = null;
     }
 
     #endregion Methods
