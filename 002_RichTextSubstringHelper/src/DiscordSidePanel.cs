@@ -53,6 +53,11 @@ public class DiscordSidePanel : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        DiscordManager.OnUserUpdate -= OnUserUpdate;
+    }
+
     private void OnUserUpdate(DiscordManager.UserCustom obj)
     {
         // Updates are ignored until the saved link flag is set. The subscription then stays in
@@ -96,6 +101,8 @@ public class DiscordSidePanel : MonoBehaviour
             PlayerAvatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
             PlayerAvatar.color = PlayerAvatar.color.SetAlpha(1f);
         }
+
+        www.Dispose();
     }
 
     public void OpenDiscordLink()
@@ -137,6 +144,7 @@ public class DiscordSidePanel : MonoBehaviour
     private void OnDiscordLoginSuccess(string result)
     {
         DiscordManager.OnAuthSuccess -= OnDiscordLoginSuccess;
+        DiscordManager.OnAuthFail -= OnDiscordLoginFail;
         LinkButton.interactable = false;
         Debug.Log("Success auth discord");
 
@@ -153,6 +161,7 @@ public class DiscordSidePanel : MonoBehaviour
     private void OnDiscordLoginFail(string result)
     {
         DiscordManager.OnAuthFail -= OnDiscordLoginFail;
+        DiscordManager.OnAuthSuccess -= OnDiscordLoginSuccess;
         Debug.LogWarning("Failed auth discord => " + result);
 
         LinkButton.interactable = true;
