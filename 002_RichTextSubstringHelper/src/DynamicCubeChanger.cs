@@ -95,15 +95,17 @@ public class DynamicCubeChanger : MonoBehaviour
 
 		public void RegisterCubes(Transform[] cubes)
 		{
-			Cubes = new CubeInfos[cubes.Length];
+			List<CubeInfos> infos = new List<CubeInfos>(cubes.Length);
 
 			for (int i = 0; i < cubes.Length; i++)
 			{
 				if (cubes[i].TryGetComponent<CubeMaterial>(out CubeMaterial cube))
 				{
-					Cubes[i] = new CubeInfos(cube);
+					infos.Add(new CubeInfos(cube));
 				}
 			}
+
+			Cubes = infos.ToArray();
 		}
 
 		public void ChangeCubesType(CubeMaterial.CubeType type)
@@ -218,6 +220,8 @@ public class DynamicCubeChanger : MonoBehaviour
 
 	private Coroutine _coroutine;
 
+	private Dictionary<int, Coroutine> _coroutines = new Dictionary<int, Coroutine>();
+
 	private EnvPack _env;
 
 	private Dictionary<int, CubeInfosList> _register;
@@ -248,11 +252,13 @@ public class DynamicCubeChanger : MonoBehaviour
 		// Each fade gets half the duration, so 1 second means a 0.5-second fade out and a
 		// 0.5-second fade in.
 		_coroutine = StartCoroutine(UpdateCubesMat(GetCubeInfosList(parent), type, duration / 2f));
+		_coroutines[parent.GetInstanceID()] = _coroutine;
 	}
 
 	public void ChangeCubesMat(Transform refTransform, Transform[] cubes, CubeMaterial.CubeType type, float duration)
 	{
 		_coroutine = StartCoroutine(UpdateCubesMat(GetCubeInfosList(refTransform, cubes), type, duration / 2f));
+		_coroutines[refTransform.GetInstanceID()] = _coroutine;
 	}
 
 	public void ResetCubes(Transform refTransform, bool hardReset)
@@ -263,14 +269,15 @@ public class DynamicCubeChanger : MonoBehaviour
 		
 		if (cubeInfosList != null)
 		{
-			if (_coroutine != null)
+			if (_coroutines.TryGetValue(refTransform.GetInstanceID(), out Coroutine routine) && routine != null)
 			{
-				StopCoroutine(_coroutine);
+				StopCoroutine(routine);
 			}
 
 			if(hardReset)
 			{
 				cubeInfosList.ResetCubes();
+				cubeInfosList.RemoveCubesCutout();
 			}
 			else
 			{
@@ -296,11 +303,11 @@ public class DynamicCubeChanger : MonoBehaviour
 	{
 		list.SetCubesToCutout();
 
-		yield return StartCoroutine(list.FadeCubes(false, fadeDuration));
+		yield return list.FadeCubes(false, fadeDuration);
 
 		list.ChangeCubesType(type);
 
-		yield return StartCoroutine(list.FadeCubes(true, fadeDuration));
+		yield return list.FadeCubes(true, fadeDuration);
 
 		list.RemoveCubesCutout();
 	}
