@@ -40,6 +40,7 @@ public class EnemyDronController : ACharacterController, ISoundList, IPreventChi
 
     [NonSerialized] private float _tempEditorTime;
     [NonSerialized] private float _tempEditorTF;
+    [NonSerialized] private int _tempEditorDirection;
     #endregion
     
     #region Properties
@@ -138,9 +139,10 @@ public class EnemyDronController : ACharacterController, ISoundList, IPreventChi
         if (PatrolPath != null) {
             if (Time.realtimeSinceStartup - _tempEditorTime > 1f) { 
                 _tempEditorTime = Time.realtimeSinceStartup; // Assign the first time it is rendered
+                _tempEditorDirection = PatrolDirection;
             }
 
-            Utils.DrawSphere(PatrolPath.ToWorldPosition(PatrolPath.MoveBy(ref _tempEditorTF, ref PatrolDirection, (PatrolSpeed * (Time.realtimeSinceStartup - _tempEditorTime)), PatrolClampMode, 0.002f)), 0.5f, Color.green); 
+            Utils.DrawSphere(PatrolPath.ToWorldPosition(PatrolPath.MoveBy(ref _tempEditorTF, ref _tempEditorDirection, (PatrolSpeed * (Time.realtimeSinceStartup - _tempEditorTime)), PatrolClampMode, 0.002f)), 0.5f, Color.green); 
             _tempEditorTime = Time.realtimeSinceStartup;
         }
     }
