@@ -207,7 +207,7 @@ public class EyeGlitchAnimation : MonoBehaviour, ILevelDynamic
         }
 
         transform.rotation = Quaternion.Lerp(_eyeStartRotation, lookAtQuat, Mathf.InverseLerp(0.5f, 1f, _animationTime));
-        transform.position = _eyeStartPosition + Vector3.Lerp(Vector3.zero, (_playerRef.PlayerCam.transform.position - transform.position) * 0.75f, Mathf.InverseLerp(0.5f, 3f, _animationTime));
+        transform.position = _eyeStartPosition + Vector3.Lerp(Vector3.zero, (_playerRef.PlayerCam.transform.position - _eyeStartPosition) * 0.75f, Mathf.InverseLerp(0.5f, 3f, _animationTime));
         
         if (_animationTime > _completeAnimTime)
         {
@@ -247,7 +247,7 @@ public class EyeGlitchAnimation : MonoBehaviour, ILevelDynamic
 
         _intensity = 0f;
         _animationTime = 0f;
-        _playerRef.HudGlitchCanvasGroup.alpha = 1f;
+        if (_playerRef != null) _playerRef.HudGlitchCanvasGroup.alpha = 1f;
 
         _animator?.SetBool("Open", _startsOpen);
         _animator?.SetFloat("animation_progress", 0f);
