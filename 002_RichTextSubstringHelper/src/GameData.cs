@@ -374,12 +374,12 @@ public static class GameDataUpdater
 
 		var list = new List<MethodInfo>();
 		list.AddRange(typeof(GameDataUpdater).GetMethods(BindingFlags.Static | BindingFlags.NonPublic));
-		List<MethodInfo> sorted = list;
+		List<MethodInfo> sorted = list.Where((m) => m.Name.StartsWith("UpdateTo_")).OrderBy((m) => data.GetVersionInt(m.Name.Substring("UpdateTo_".Length).Replace('_', '.'))).ToList();
 		string versionName = data.RecordedGameVersion.Replace('.', '_');
 		
 		Debug.Log("Start version => " + versionName);
 
-		var index = sorted.FindIndex((a) => { return a.Name == $"UpdateTo_{versionName}"; });
+		var index = sorted.FindLastIndex((a) => { return data.GetVersionInt(a.Name.Substring("UpdateTo_".Length).Replace('_', '.')) <= data.GetVersionInt(data.RecordedGameVersion); });
 		if (index == 0)
 		{
 			UpdateTo_0_0_0(data);
