@@ -205,7 +205,7 @@ public class GameManager : GenericSingleton<GameManager>
             return false;
         }
 
-        if (Input.GetKeyDown(KeyCode.Tilde) || Input.GetKeyDown(KeyCode.Quote))
+        if (Input.GetKeyDown(KeyCode.Tilde) || Input.GetKeyDown(KeyCode.BackQuote) || Input.GetKeyDown(KeyCode.Quote))
         {
             return true;
         }
