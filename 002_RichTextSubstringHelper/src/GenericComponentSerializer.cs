@@ -12,6 +12,7 @@ public class GenericComponentSerializer<T> : ComponentSerializer where T : Behav
 
     public GenericComponentSerializer(T obj) : base(obj)
     {
+        TargetComponentRef = obj;
         EnumerateValidFields(obj, GatherFieldOfObject);
     }
 
