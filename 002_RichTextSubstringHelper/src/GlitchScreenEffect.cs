@@ -35,6 +35,17 @@ public class GlitchScreenEffect : MonoBehaviour
         this.Intensity = 0;
     }
 
+    void OnDestroy()
+    {
+        if (matScreen == null)
+            return;
+        if (Application.isPlaying)
+            Destroy(matScreen);
+        else
+            DestroyImmediate(matScreen);
+        matScreen = null;
+    }
+
     void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
         if (Intensity == 0)
