@@ -246,7 +246,7 @@ public class GrapplingHook : MonoBehaviour
 		}
 
 		_TravelEmissionModule.enabled = _activeState == GrapplingHookState.Launching;
-		_TravelResidualEmissionModule.enabled = (_activeState & GrapplingHookState.Retracting) != 0;
+		_TravelResidualEmissionModule.enabled = _activeState == GrapplingHookState.Retracting;
 
 		_hookStateArray[(int)_activeState]();
 
@@ -437,6 +437,10 @@ public class GrapplingHook : MonoBehaviour
 
         if (_activeState != GrapplingHookState.Idle)
         {
+            StopAllCoroutines();
+            _rotationPointList.Clear();
+            _lockedCollider = null;
+            IsLocked = false;
             _activeState = GrapplingHookState.Idle;
         }
         transform.parent = null;
@@ -664,6 +668,13 @@ public class GrapplingHook : MonoBehaviour
 
 		while (_activeState == GrapplingHookState.Locked || _activeState == GrapplingHookState.Launching)
 		{
+			//remove this check if the chain is kept active when the hook is not locked anymore
+			if (_lockedCollider == null || !(_lockedCollider.enabled && _lockedCollider.gameObject.activeInHierarchy))
+			{
+				ForceRetract();
+				yield break;
+			}
+
             debugColor = Color.red;
 
 			RotationPoint possibleSplitPoint;
@@ -680,12 +691,6 @@ public class GrapplingHook : MonoBehaviour
                 Debug.DrawLine(_rotationPointList[i], _rotationPointList[i - 1], Color.green);
 			}
 			Debug.DrawLine(_rotationPointList.Last(), CenterTransf.position, Color.green);
-
-			//remove this check if the chain is kept active when the hook is not locked anymore
-			if (!(_lockedCollider.enabled && _lockedCollider.gameObject.activeInHierarchy))
-			{
-				ForceRetract();
-			}
 
 			//This should be the last statement
 			yield return new WaitForFixedUpdate();
