@@ -51,7 +51,7 @@ public class GravityZone : MonoBehaviour
         set 
         {
             // Switching the zone off clears the vignette strength of the player that entered.
-            if (!value)
+            if (!value && _vignetteEffectRef)
             {
                 _vignetteEffectRef.DistanceMultiplier = 0;
             }
