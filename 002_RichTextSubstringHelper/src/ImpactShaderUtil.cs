@@ -21,7 +21,7 @@ public static class ImpactShaderUtil
     {
         Utils.DrawCross(impactPoint, 0.1f, Color.red, 5);
 
-        if (_ImpactQueue.Count != 0)
+        if (_ImpactQueue.Count >= _tempImpactArray.Length)
         {
             _ImpactQueue.Dequeue();
         }
