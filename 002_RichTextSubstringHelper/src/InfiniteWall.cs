@@ -104,6 +104,7 @@ public class InfiniteWall : MonoBehaviour
         if (_TFCache >= 1f)
         {
             OnReachSplineEnd();
+            if (_spline == null) return;
             point = GetTargetPoint(speed - distToFFEnd);
             ProcessMovement(point);
         }
@@ -199,7 +200,7 @@ public class InfiniteWall : MonoBehaviour
     private void OnTriggerEnter(Collider other)
     {
         if (_spline != _startSpline &&
-            other.GetComponentInParent<LevelPattern>() != _spline.GetComponentInParent<LevelPattern>())
+            (_spline == null || other.GetComponentInParent<LevelPattern>() != _spline.GetComponentInParent<LevelPattern>()))
         {
             return;
         }
