@@ -23,6 +23,12 @@ public class InvertImageEffect : MonoBehaviour
 		matScreen.hideFlags = HideFlags.HideAndDontSave;
 	}
 
+	void OnDestroy()
+	{
+		if (matScreen != null)
+			Destroy(matScreen);
+	}
+
 	void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
 
