@@ -39,6 +39,10 @@ public class LDActivation : MonoBehaviour, ILevelDynamic
         {
             _childrenColliders[i].enabled=state;
         }
+        if(_childFader==null)
+        {
+            return;
+        }
         if(state==true)
         {
             _childFader.Show(0f, 0.5f);
