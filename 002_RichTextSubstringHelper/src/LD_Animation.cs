@@ -175,5 +175,6 @@ public class LD_Animation : BaseLevelObject
     private void OnDestroy()
     {
         LevelManager.OnCountdownStart -= LevelStartCallback;
+        LevelManager.OnCamAnimStart -= LevelStartCallback;
     }
 }
