@@ -305,6 +305,8 @@ public class Leaderboard : MonoBehaviour
             Destroy(entries[i].gameObject);
         }
 
+        LoadedEntries.Clear();
+
         _animator.SetBool("IsLoaded", false);
         _isLoaded = false;
         _isLoading = false;
