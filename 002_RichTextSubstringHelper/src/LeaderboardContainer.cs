@@ -86,7 +86,7 @@ public class LeaderboardContainer : MonoBehaviour
         BrainCloudManager.TestInternetCo();
 
         //Avoid multiple requests, stop last request and just use the last value
-        if (_rankUpdateCoroutine != null) StopCoroutine(_rankUpdateCoroutine);
+        if (_rankUpdateCoroutine != null && LevelManager.Instance != null) LevelManager.Instance.StopCoroutine(_rankUpdateCoroutine);
 
         if (overrideHighScore)
         {
@@ -325,6 +325,8 @@ public class LeaderboardContainer : MonoBehaviour
 
         targetRankText.text = rank.ToString();
         targetGainText.text = (gain >= 0 ? "+ " : "- ") + Mathf.Abs(gain);
+
+        if (targetRankText == GlobalRank) _globalRankGainCoroutine = null;
     }
     public void Maximize()
     {
@@ -410,7 +412,7 @@ public class LeaderboardContainer : MonoBehaviour
     {
         BrainCloudManager.OnHighScoreEvent -= HighScoreListener;
         BrainCloudManager.OnReadyUpdated -= HandleConnectionChange;
-        if (_rankUpdateCoroutine != null) StopCoroutine(_rankUpdateCoroutine);
+        if (_rankUpdateCoroutine != null && LevelManager.Instance != null) LevelManager.Instance.StopCoroutine(_rankUpdateCoroutine);
     }
     #endregion
 }
