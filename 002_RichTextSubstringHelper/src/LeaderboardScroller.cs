@@ -18,7 +18,7 @@ public class LeaderboardScroller : MonoBehaviour
 
     private void Update()
     {
-        _eventSystemTarget = _eventSystemTarget ?? UnityEngine.EventSystems.EventSystem.current;
+        _eventSystemTarget = _eventSystemTarget != null ? _eventSystemTarget : UnityEngine.EventSystems.EventSystem.current;
         if(_eventSystemTarget == null || GameManager.ActiveRewiredPlayer == null)
         {
             return;
