@@ -20,7 +20,7 @@ public class LerpFollowTarget : MonoBehaviour {
     /// </summary>
     private Transform __Internal__Target
     {
-        get { return Target ?? this.transform; }
+        get { return Target != null ? Target : this.transform; }
     }
 
     private float DeltaTimeValue
