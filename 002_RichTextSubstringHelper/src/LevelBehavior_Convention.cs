@@ -71,7 +71,7 @@ public class LevelBehavior_Convention : ALevelBehavior
         }
 
         var needSend = false;
-        var firstTime = true;
+        var firstTime = false;
 
         GenericSingleton<PauseManager>.Instance.PreviousBestTime = 0;
 
