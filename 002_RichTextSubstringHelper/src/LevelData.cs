@@ -102,6 +102,8 @@ public class LevelData
     {
         LevelUniqueID = ID;
 
+        ResetData();
+
         SO_Level targetLevel = null;
 
         if (GenericSingleton<GameManager>.IsInstantiated)
@@ -127,8 +129,6 @@ public class LevelData
 
             IsUnlocked = targetLevel.IsAlwaysUnlocked;
         }
-
-        ResetData();
     }
     public LevelData(SO_Level parentLevel)
     {
@@ -183,7 +183,8 @@ public class LevelData
         {
             GenericSingleton<SaveLoadManager>.Instance.LoadReplayAsync_Local(this, replay =>
             {
-                RecieveReplay(replay);
+                ReplayData received = RecieveReplay(replay);
+                callback?.Invoke(received);
             });
             return;
         }
