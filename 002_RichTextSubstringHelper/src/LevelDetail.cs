@@ -35,17 +35,19 @@ public class LevelDetail : MonoBehaviour
         private void Awake()
         {
             _lastLeaderboardOpened = GlobalLeaderboard;
-            if (GenericSingleton<BrainCloudManager>.IsInstantiated)
+            if (GenericSingleton<BrainCloudManager>.IsInstantiated && BrainCloudManager.IsReady)
             {
-                if (BrainCloudManager.IsReady)
-                {
-                    SetMinimizedFlag(BrainCloudManager.PlayerCountry);
-                }
+                SetMinimizedFlag(BrainCloudManager.PlayerCountry);
             }
             else
             {
                 BrainCloudManager.OnPlayerCountryUpdated += SetMinimizedFlag;
             }
+        }
+
+        private void OnDestroy()
+        {
+            BrainCloudManager.OnPlayerCountryUpdated -= SetMinimizedFlag;
         }
 
         private void Update()
@@ -126,13 +128,13 @@ public class LevelDetail : MonoBehaviour
 
         public void LoadLevel()
         {
-            SetControlsActive(false);
-
             if (_targetLevel == null)
             {
                 Debug.LogError("Error Level is null");
                 return;
             }
+
+            SetControlsActive(false);
 
             Debug.Log("Request level load => " + _targetLevel.SceneLevel?.SceneName + " + Pause scene");
 
