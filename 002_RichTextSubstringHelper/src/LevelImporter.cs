@@ -24,6 +24,7 @@ public class LevelImporter : MonoBehaviour
         if (string.IsNullOrWhiteSpace(paths[0])) return;
 
         var bundle = AssetBundle.LoadFromFile(paths[0]);
+        if (bundle == null) return;
         
         GenericSingleton<MainManager>.Instance.ChangeGameLevel(bundle.GetAllScenePaths()[0]);
     }
