@@ -338,7 +338,7 @@ public class LevelManager : BaseLevelObject, ISoundList, IPreventChildSerializat
         else
         {
             // We wait the loading screen is hidden
-            yield return new WaitUntil(() => (LoadingInstance.Instance.ActiveState == LoadingInstanceState.FadeOut) || !LoadingInstance.IsLoading || LoadingInstance.Instance == null || !GenericSingleton<MainManager>.Instance.IsLoadingLevel);
+            yield return new WaitUntil(() => LoadingInstance.Instance == null || (LoadingInstance.Instance.ActiveState == LoadingInstanceState.FadeOut) || !LoadingInstance.IsLoading || !GenericSingleton<MainManager>.Instance.IsLoadingLevel);
         }
 
         PauseManager.CanPause = true;
