@@ -216,6 +216,11 @@ public class LevelMap
 
     public void LoadLightProbes()
     {
+        if (LightProbes == null)
+        {
+            return;
+        }
+
         SphericalHarmonicsL2[] coefficients = new SphericalHarmonicsL2[LightProbes.Count];
         for (var i = 0; i < LightProbes.Count; i++)
         {
