@@ -32,7 +32,7 @@ public class LevelMetaData : BaseSerializer
     /// </summary>
     public string GetFolderNameFromLevel()
     {
-        return String.Join("_", LevelName.Split(Path.GetInvalidPathChars(), StringSplitOptions.RemoveEmptyEntries)).TrimEnd('.');
+        return String.Join("_", LevelName.Split(Path.GetInvalidFileNameChars(), StringSplitOptions.RemoveEmptyEntries)).TrimEnd('.');
     }
 
     public string ExportString()
