@@ -160,7 +160,7 @@ public class LevelPattern : MonoBehaviour
         for (int i = _endsContainer.childCount - 1; i >= 0; --i)
         {
             Transform mainEnd = _endsContainer.GetChild(i);
-            if (mainEnd.GetComponent<CurvySpline>()) continue;
+            if (mainEnd.GetComponentInChildren<CurvySpline>()) continue;
             
             CurvySpline spline = CurvySpline.Create();
             CurvySplineSegment point1 = spline.Add();
