@@ -21,13 +21,14 @@ public class LoadingInstance : MonoBehaviour
 			return;
 		}
 
-		Instance = this;
-
 		if(FindObjectsOfType<LoadingInstance>().Length != 1)
 		{
 			SceneManager.UnloadSceneAsync(gameObject.scene);
 			Debug.LogError("Multiple Loading instance detected, removing latest.");
+			return;
 		}
+
+		Instance = this;
 
 		OnLoaderInstantiated.Invoke();
 		ActiveState = LoadingInstanceState.FadeIn;
