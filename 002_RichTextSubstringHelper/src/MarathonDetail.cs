@@ -30,15 +30,19 @@ public class MarathonDetail : MonoBehaviour
 		_parentPanel = GetComponentInParent<MarathonPanel>();
 		_lastLeaderboardOpened = GlobalLeaderboard;
 
-        if (GenericSingleton<BrainCloudManager>.IsInstantiated)
+        if (GenericSingleton<BrainCloudManager>.IsInstantiated && BrainCloudManager.IsReady)
         {
-            if (BrainCloudManager.IsReady)
-                SetMinimizedFlag(BrainCloudManager.PlayerCountry);
+            SetMinimizedFlag(BrainCloudManager.PlayerCountry);
         }
         else
         {
             BrainCloudManager.OnPlayerCountryUpdated += SetMinimizedFlag;
         }
+	}
+
+	void OnDestroy()
+	{
+		BrainCloudManager.OnPlayerCountryUpdated -= SetMinimizedFlag;
 	}
 
 	public void SetMinimizedFlag(string countryKey)
