@@ -137,7 +137,7 @@ public abstract class MarathonDiv : MonoBehaviour
         {
             Debug.Log("Found local marathon => " + _retrievedMarathonData.GetID());
         }
-        else if (_retrievedMarathonData != null)
+        else if (!string.IsNullOrEmpty(obj.levelList))
         {
             Debug.Log("No data found locally for => " + _marathonSeed + ", generating data from server");
             if (MarathonManager.OwnMarathonSerializer.TryAddSerializedData(new MarathonSerializedData(obj, _marathonSeed), true))
