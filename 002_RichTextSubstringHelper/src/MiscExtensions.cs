@@ -273,7 +273,7 @@ public static class MiscExtensions
 
     public static bool HasMember(this MemberInfo member, string memberName)
     {
-        return member.DeclaringType.GetMember(memberName, BindingFlags.Public | BindingFlags.FlattenHierarchy | BindingFlags.GetProperty | BindingFlags.SetProperty) != null;
+        return member.DeclaringType.GetMember(memberName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy | BindingFlags.GetProperty | BindingFlags.SetProperty).Length > 0;
     }
 
     public static string GetAfterLast(this string sauce, string lastCharacter)
