@@ -58,6 +58,7 @@ public class MouseLook
         }
         else
         {
+            _sensiMultiplier = 1f;
             _accelerationMultiplier = 1f;
         }
 
