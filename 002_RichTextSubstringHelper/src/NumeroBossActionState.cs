@@ -97,11 +97,10 @@ public class NumeroBossActionState : NumeroBossState
     {
         for (int i = _actions.Length - 1; i >= 0; i--)
         {
-            _actions[i].ResetAction(hardReset);
-
             if (_currentActions.Contains(_actions[i]))
             {
                 _actions[i].OnFinished -= NumeroBossActionState_OnActionFinished;
+                _actions[i].OnRecovered -= NumeroBossActionState_OnActionRecovered;
                 _currentActions.Remove(_actions[i]);
                 TryAddAction(_actionsPool, _actions[i]);
                 if (!_availableActions.Contains(_actions[i]))
@@ -109,6 +108,8 @@ public class NumeroBossActionState : NumeroBossState
                     _availableActions.Add(_actions[i]);
                 }
             }
+
+            _actions[i].ResetAction(hardReset);
         }
     }
 
@@ -185,16 +186,17 @@ public class NumeroBossActionState : NumeroBossState
 
             do
             {
-                iCost = Mathf.Min(iCost, --lastIndex);
+                iCost = Mathf.Min(iCost, lastIndex);
                 cost = availableCost[iCost];
-                if (_actionsPool.TryGetValue(cost, out actionList) && actionList.Count != 0)
+                if (cost <= _actionsPoints && _actionsPool.TryGetValue(cost, out actionList) && actionList.Count != 0)
                 {
                     break;
                 }
                 availableCost.RemoveAt(iCost);
-            } while (availableCost.Count > 0 && lastIndex > 0);
+                lastIndex--;
+            } while (lastIndex >= 0);
 
-            if (actionList != null)
+            if (lastIndex >= 0)
             {
                 action = actionList[Random.Range(0, actionList.Count)];
                 _actionsPoints -= action.Cost;
