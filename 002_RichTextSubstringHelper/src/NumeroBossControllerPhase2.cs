@@ -93,11 +93,11 @@ public class NumeroBossControllerPhase2 : NumeroBossController
         AnimatorBoss.speed = 1f;
         if (_impactAC)
             _impactAC.SetTrigger("Reset");
+        if (_moveHeightCoroutine != null)
+            StopCoroutine(_moveHeightCoroutine);
         Recover(0);
         ToggleHitPreview(false);
         GetState<NumeroBossSpawnDronsState>().KillDrons();
-        if (_moveHeightCoroutine != null)
-            StopCoroutine(_moveHeightCoroutine);
         transform.rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane(PlayerRef.transform.position - transform.position, Vector3.up), Vector3.up);
         if (hardReset)
             _health = _maxHealth;
@@ -173,7 +173,7 @@ public class NumeroBossControllerPhase2 : NumeroBossController
 
         if (ForceHeavy)
         {
-            while (_actionType != _heavyPunchActionType || _actionIndex >= _subPhases[_maxHealth - _health].Actions.Length)
+            while (_actionType != _heavyPunchActionType && _actionIndex < _subPhases[_maxHealth - _health].Actions.Length - 1)
             {
                 _subPhaseAction = _subPhases[_maxHealth - _health].Actions[++_actionIndex];
                 _actionType = _subPhaseAction.GetType();
