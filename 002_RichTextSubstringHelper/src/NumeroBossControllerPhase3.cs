@@ -134,6 +134,12 @@ public class NumeroBossControllerPhase3 : NumeroBossController
             if (_health > 1)
             {
                 _Health = _health - CalculateDamageTaken();
+                if (_health <= 0)
+                {
+                    _health = 0;
+                    ChangeState<NumeroBossIdleState>();
+                    StartCoroutine(StartTransitionCoroutine());
+                }
                 SoundListBoss["sfx_boss_take_damage_light"].Play();
                 _queueHitTS.Enqueue(Time.realtimeSinceStartup);
                 if (_eyeMat != null)
@@ -168,7 +174,7 @@ public class NumeroBossControllerPhase3 : NumeroBossController
 
     private void CalculatePlayerDPS()
     {
-        for(int i = 0; i < _queueHitTS.Count; i++)
+        while (_queueHitTS.Count > 0)
         {
             if (Time.realtimeSinceStartup - _queueHitTS.Peek() > _playerDPSWindow)
                 _queueHitTS.Dequeue();
