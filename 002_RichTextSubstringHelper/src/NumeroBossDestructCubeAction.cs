@@ -31,6 +31,7 @@ public class NumeroBossDestructCubeAction : NumeroBossPowerAction
             for (int i = _destroyedCubes.Count - 1; i >= 0; --i)
             {
                 _destroyedCubes[i].gameObject.SetActive(true);
+                _destroyedCubes[i].gameObject.layer = 0;
                 _destroyedCubes[i].AssignCorrectData();
                 _destroyedCubes[i].Cutout = 0f;
                 if (_destroyedCubes[i].TryGetComponent<Collider>(out var collider))
