@@ -64,6 +64,7 @@ public class NumeroBossEnergySphere : NumeroBossPower
             yield return null;
         }
 
-        ResetPower();
+        if (targetScale == Vector3.zero)
+            ResetPower();
     }
 }
