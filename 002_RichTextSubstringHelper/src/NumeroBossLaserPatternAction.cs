@@ -10,7 +10,7 @@ public class NumeroBossLaserPatternAction : NumeroBossAction
 
     public override void ResetAction(bool hardReset = false)
     {
-        base.ResetAction(false);
+        base.ResetAction(hardReset);
         for (int i = _lasers.Length - 1; i >= 0; i--)
         {
             _lasers[i].OnFinished -= NumeroBossLaserPatternAction_OnFinished;
