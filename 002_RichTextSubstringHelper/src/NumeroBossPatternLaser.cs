@@ -39,7 +39,7 @@ public class NumeroBossPatternLaser : MonoBehaviour
     {
         _active = true;
         _laserOnTime = -_laserStartOffset;
-        transform.localRotation = Quaternion.FromToRotation(transform.forward, (LevelManager.Instance.Player.transform.position - transform.position).ZeroY().normalized);
+        transform.rotation = Quaternion.FromToRotation(transform.forward, (LevelManager.Instance.Player.transform.position - transform.position).ZeroY().normalized) * transform.rotation;
     }
 
     private void Update()
