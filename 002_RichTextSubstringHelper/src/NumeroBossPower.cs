@@ -59,6 +59,7 @@ public class NumeroBossPower : MonoBehaviour
         {
             _animator.SetTrigger("Reset");
         }
+        CancelInvoke(nameof(EnableCollider));
         SetColliderStatus(false);
         _renderer.gameObject.SetActive(false);
         Active = false;
@@ -89,6 +90,7 @@ public class NumeroBossPower : MonoBehaviour
         {
             _Particles[i].Stop();
         }
+        CancelInvoke(nameof(EnableCollider));
         SetColliderStatus(false);
 
         SoundListPower["EndSound"]?.Play();

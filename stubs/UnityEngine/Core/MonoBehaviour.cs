@@ -64,6 +64,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => s_Invokes.Add(new KeyValuePair<MonoBehaviour, KeyValuePair<string, float>>(this, new KeyValuePair<string, float>(methodName, Time.time + time)));
 
+        public void CancelInvoke(string methodName) => s_Invokes.RemoveAll(i => i.Key == this && i.Value.Key == methodName);
+
         // The frame loop calls the invokes that are due.
         internal static void RunInvokes()
         {
