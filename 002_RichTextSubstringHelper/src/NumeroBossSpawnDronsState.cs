@@ -83,7 +83,7 @@ public class NumeroBossSpawnDronsState : NumeroBossPhase2State
         float dAngle = Mathf.PI * 2 / _nDronsToSpawn;
 
         float elapsedTime = 0;
-        float dronSpawnOffset = _spawnDuration / (_nDronsToSpawn - 1);
+        float dronSpawnOffset = _nDronsToSpawn > 1 ? _spawnDuration / (_nDronsToSpawn - 1) : 0f;
         int i = 0;
 
         while (elapsedTime < _spawnDuration || i < _nDronsToSpawn)
@@ -111,7 +111,7 @@ public class NumeroBossSpawnDronsState : NumeroBossPhase2State
                     _drons.Add(dron);
                 }
 
-                float rotation = Vector3.Angle(Vector3.forward, bossForward); 
+                float rotation = Vector3.SignedAngle(Vector3.forward, bossForward, Vector3.up) * Mathf.Deg2Rad; 
                 Vector3 dronPosition = new Vector3(Random.Range(-40f, 40f), Random.Range(30f, 60f), Random.Range(0f, 20f)); 
                 float x0 = dronPosition.x;
                 dronPosition.x = x0 * Mathf.Cos(rotation) + dronPosition.z * Mathf.Sin(rotation);
@@ -198,8 +198,11 @@ public class NumeroBossSpawnDronsState : NumeroBossPhase2State
 
         for (int i = _drons.Count - 1; i >= 0; i--)
         {
-            _drons[i].OnKill -= Dron_OnKill;
-            Destroy(_drons[i].gameObject);
+            if (_drons[i] != null)
+            {
+                _drons[i].OnKill -= Dron_OnKill;
+                Destroy(_drons[i].gameObject);
+            }
             _drons.RemoveAt(i);
         }
     }
