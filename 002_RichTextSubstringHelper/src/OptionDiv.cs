@@ -42,6 +42,7 @@ public class OptionDiv : MonoBehaviour {
     }
 
     void ProcessScrollBarNavigation() {
+        if (_previousSelectable == null) return;
         _tempNav = MainScrollBar.navigation;
         _tempNav.selectOnRight = _previousSelectable.GetComponent<Selectable>();
         MainScrollBar.navigation = _tempNav;
