@@ -75,6 +75,7 @@ public abstract class OptionFieldBase : MonoBehaviour, ISelectHandler, IPointerE
                 }
             }
         }
+        OwnSelectable.onClick.RemoveListener(SelectTargetSelectable);
         OwnSelectable.onClick.AddListener(SelectTargetSelectable);
 
         // Runs last; listeners that subclasses add after base.Init are not attached yet, so this
@@ -84,7 +85,7 @@ public abstract class OptionFieldBase : MonoBehaviour, ISelectHandler, IPointerE
 
     protected virtual string GetFieldName()
     {
-        return AttributeInfo?.OptionFieldName;
+        return AttributeInfo?.OptionFieldName ?? TargetFieldInfo?.Name;
     }
 
     public abstract void UpdateDisplayedValue();
