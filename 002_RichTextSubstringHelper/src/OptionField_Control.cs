@@ -410,6 +410,6 @@ public class OptionField_Control : OptionFieldUI<Button>
         }
 
         Debug.Log("This should be a conflict => "+ actionName + " / " + conflictingAction);
-        return false;
+        return true;
     }
 }
