@@ -66,6 +66,7 @@ public class OptionPanel : MenuPanel {
     #region CALLED BY OPTION VIEW
     public void SaveChanges() {
         Debug.Log("Saving changes.");
+        _isDirty = false;
         GenericSingleton<OptionManager>.Instance.ApplyGameSettings(_tempGameData);
 
         if (_tempGameData.DisplayedName != OptionManager.GameDataLoaded.DisplayedName)
@@ -97,13 +98,18 @@ public class OptionPanel : MenuPanel {
     public void DiscardChanges() {
         _tempGameData = OptionManager.GameDataLoaded.Clone();
         _isDirty = false;
+        if (_tempGameData.Resolution < GameData.AvailableResolutions.Length)
+            Screen.SetResolution(GameData.AvailableResolutions[_tempGameData.Resolution], Mathf.FloorToInt(GameData.AvailableResolutions[_tempGameData.Resolution] * .5625f), _tempGameData.FullScreen);
+        FMODUnity.RuntimeManager.GetVCA("vca:/Master").setVolume(_tempGameData.MasterVolume / 100);
+        FMODUnity.RuntimeManager.GetVCA("vca:/Music").setVolume(_tempGameData.MusicVolume / 100);
+        FMODUnity.RuntimeManager.GetVCA("vca:/SFX").setVolume(_tempGameData.SFXVolume / 100);
     }
     #endregion
 
     #region Personalization
 
     public void SetGlobalPlayerName(string newName) {
-        newName = new System.Text.RegularExpressions.Regex("([^a-z0-9A-Z</#> _.-=])+").Replace(newName, "");
+        newName = new System.Text.RegularExpressions.Regex("([^a-z0-9A-Z</#> _.=-])+").Replace(newName, "");
         string professionalName = newName.Substring(0, Mathf.Min(newName.Length, 500));
 
         _tempGameData.DisplayedName = professionalName;
