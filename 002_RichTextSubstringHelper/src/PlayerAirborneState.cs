@@ -38,6 +38,7 @@ public class PlayerAirborneState : PlayerState
     {
         base.OnLeaveState();
         if (SnapGroundCoroutine != null) StopCoroutine(SnapGroundCoroutine);
+        SnapGroundCoroutine = null;
     }
 
     public override void Update()
@@ -82,6 +83,7 @@ public class PlayerAirborneState : PlayerState
     public override void AirDashAction()
     {
         if (SnapGroundCoroutine != null) StopCoroutine(SnapGroundCoroutine);
+        SnapGroundCoroutine = null;
         base.AirDashAction();
     }
 
@@ -124,7 +126,7 @@ public class PlayerAirborneState : PlayerState
         float gravityMultiTemp = _characterData.GravityMultiplier;
         if (!_PlayerControllerTarget.Hook.IsLocked && !IsGrounded)
         {
-            _characterData.GravityMultiplier += GravityIncreaseRange.Evaluate((_PlayerControllerTarget.transform.rotation * _rigidB.velocity).y);
+            _characterData.GravityMultiplier += GravityIncreaseRange.Evaluate((Quaternion.Inverse(_PlayerControllerTarget.transform.rotation) * _rigidB.velocity).y);
         }
 
         base.ProcessGravity();
