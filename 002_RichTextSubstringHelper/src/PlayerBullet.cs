@@ -26,7 +26,7 @@ public class PlayerBullet : Bullet
 
     protected override Vector3 GetMovementLerp()
     {
-        if (_isSeeking)
+        if (_isSeeking && _raycastSeek.transform != null)
         {
             // Both lerps use t = distance travelled / next hit distance. The aim point slides from
             // the next hit toward the target's current position plus offset, and the bullet moves
@@ -39,7 +39,7 @@ public class PlayerBullet : Bullet
 
     protected override void MoveToNextPoint()
     {
-        if (_isSeeking)
+        if (_isSeeking && _raycastSeek.transform != null)
         {
             // Once seeking, arriving always ends in a hit built from the stored sphere-cast
             // result.
