@@ -831,9 +831,10 @@ public class PlayerState : CharacterState
 
 		Vector3 _jumpAngle = _PlayerControllerTarget.PlayerCamRotationY.rotation * Quaternion.Euler(0,-90,0) * GetState<PlayerAirborneState>().HookJumpVector;
 
+		float _initialYSpeed = _activeSpeed.y;
 		_activeSpeed = _activeSpeed.Push( _jumpAngle, Mathf.Lerp( _activeSpeed.magnitude, 1000, GetState<PlayerAirborneState>().AirJumpImpactCurve.Evaluate( _activeSpeed.magnitude ) ) );
 		
-		if( _activeSpeed.y < GetState<PlayerAirborneState>().MaxHookJumpYSpeed )
+		if( _initialYSpeed < GetState<PlayerAirborneState>().MaxHookJumpYSpeed )
 		{
 			if( _activeSpeed.y > GetState<PlayerAirborneState>().MaxHookJumpYSpeed )
 			{
