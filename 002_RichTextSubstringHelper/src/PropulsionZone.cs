@@ -21,6 +21,7 @@ public class PropulsionZone : MonoBehaviour, IPreventChildSerialization, IEnvDyn
 
     private float _vignetteProgress = 0.0f;
     private bool _isPushing = false;
+    private bool _vignetteShown = true;
 
     // Start is called before the first frame update
     void Start()
@@ -50,9 +51,10 @@ public class PropulsionZone : MonoBehaviour, IPreventChildSerialization, IEnvDyn
 
         if(_playerRef != null)
         {
-            if (ApplyVignette && _propulsionZoneEffectRef != null && !_playerRef.PlayerData._isTimeWarping)
+            if (ApplyVignette && _propulsionZoneEffectRef != null && !_playerRef.PlayerData._isTimeWarping && (_vignetteProgress > 0.0f || _vignetteShown))
             {
                 _propulsionZoneEffectRef.DistanceMultiplier = Mathf.SmoothStep(0.0f, VignetteEffect, _vignetteProgress / VignetteAnimTime);
+                _vignetteShown = _vignetteProgress > 0.0f;
             }
         }
     }
@@ -81,7 +83,7 @@ public class PropulsionZone : MonoBehaviour, IPreventChildSerialization, IEnvDyn
         PushRigidB(other.attachedRigidbody);
 
         _vignetteProgress = Mathf.Min(_vignetteProgress + Time.unscaledDeltaTime, VignetteAnimTime);
-        if (transform.forward.y > 0.0f && _playerRef.GroundCheck.IsGrounded) { _playerRef.ChangeState<PlayerAirborneState>(); }
+        if (transform.forward.y > 0.0f && _playerRef != null && other.attachedRigidbody.gameObject == _playerRef.gameObject && _playerRef.GroundCheck.IsGrounded) { _playerRef.ChangeState<PlayerAirborneState>(); }
 
         if (CancelGravity)
         {
@@ -140,5 +142,9 @@ public class PropulsionZone : MonoBehaviour, IPreventChildSerialization, IEnvDyn
         newPropulzone.ProjectionMaxSpeed = ProjectionMaxSpeed;
         newPropulzone.VignetteEffect = VignetteEffect;
         newPropulzone.VignetteAnimTime = VignetteAnimTime;
+        newPropulzone.PullLerp = PullLerp;
+        newPropulzone.CancelGravity = CancelGravity;
+        newPropulzone.Sounds = Sounds;
+        newPropulzone.ApplyVignette = ApplyVignette;
     }
 }
