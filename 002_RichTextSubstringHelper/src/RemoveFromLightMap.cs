@@ -32,11 +32,12 @@ public class RemoveFromLightMap : MonoBehaviour
     public void SetToTargetLightMap()
     {
         TargetRenderers = GetComponentsInChildren<Renderer>();
+        EnsureIndexArrays();
         
         for (Int32 i = 0; i < this.TargetRenderers.Length; ++i)
         {
             this.oldLightMapIndex[i] = this.TargetRenderers[i].lightmapIndex;
-            this.TargetRenderers[i].lightmapIndex = this.oldLightMapIndex[i];
+            this.TargetRenderers[i].lightmapIndex = this.TargetLightMapIndex[i];
             this.TargetLightMapIndex[i] = oldLightMapIndex[i];
         }
     }
@@ -45,6 +46,7 @@ public class RemoveFromLightMap : MonoBehaviour
     public void RemoveLightMap()
     {
         TargetRenderers = GetComponentsInChildren<Renderer>();
+        EnsureIndexArrays();
 
         for (Int32 i = 0; i < this.TargetRenderers.Length; ++i)
         {
@@ -52,5 +54,13 @@ public class RemoveFromLightMap : MonoBehaviour
             this.TargetRenderers[i].lightmapIndex = 255;
             this.TargetLightMapIndex[i] = oldLightMapIndex[i];
         }
+    }
+
+    private void EnsureIndexArrays()
+    {
+        if (this.oldLightMapIndex == null || this.oldLightMapIndex.Length < this.TargetRenderers.Length)
+            Array.Resize(ref this.oldLightMapIndex, this.TargetRenderers.Length);
+        if (this.TargetLightMapIndex == null || this.TargetLightMapIndex.Length < this.TargetRenderers.Length)
+            Array.Resize(ref this.TargetLightMapIndex, this.TargetRenderers.Length);
     }
 }
