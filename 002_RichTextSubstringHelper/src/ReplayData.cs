@@ -113,7 +113,7 @@ public class ReplayData
 		ReplayData replayData = new ReplayData(source.LevelUniqueID);
 		if (source.BestReplay != null)
 		{
-			replayData.RecordHistory = source.BestReplay.LastRecordedHistory.ToArray();
+			replayData.RecordHistory = ((source.BestReplay.LastRecordedHistory != null) ? source.BestReplay.LastRecordedHistory.ToArray() : ((TimeStampLevelData[])source.BestReplay.RecordHistory.Clone()));
 		}
 		else
 		{
@@ -130,7 +130,7 @@ public class ReplayData
 	{
 		if (string.IsNullOrWhiteSpace(SingleLevelUniqueID))
 		{
-			throw new NullReferenceException("No LevelUniqueID found for leveldata => " + ToString());
+			throw new NullReferenceException("No LevelUniqueID found for leveldata => " + PlayerName + " " + _nameSalt);
 		}
 		return "LevelReplay # " + _nameSalt;
 	}
@@ -284,8 +284,9 @@ public class ReplayData
 		ApplyPosition(ref targetTransform, timeSinceStart, useLastRecorded, nextDataIndex);
 		ApplyRotation(ref targetPlayer.PlayerCamRotationX, timeSinceStart, useLastRecorded, nextDataIndex);
 		int num2 = ((nextDataIndex != _lastDataIndexDisplayed) ? _lastDataIndexDisplayed : (_lastDataIndexDisplayed - 1));
-		TimeStampLevelData timeStampLevelData = ((nextDataIndex == 0) ? RecordHistory[nextDataIndex] : RecordHistory[num2]);
-		TimeStampLevelData timeStampLevelData2 = RecordHistory[nextDataIndex];
+		IList<TimeStampLevelData> validRecordHistory = GetValidRecordHistory(useLastRecorded);
+		TimeStampLevelData timeStampLevelData = ((nextDataIndex == 0) ? validRecordHistory[nextDataIndex] : validRecordHistory[num2]);
+		TimeStampLevelData timeStampLevelData2 = validRecordHistory[nextDataIndex];
 		if (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp > 0f)
 		{
 			targetPlayer.GetComponent<Rigidbody>().velocity = new Vector3((timeStampLevelData2.PlayerPos[0] - timeStampLevelData.PlayerPos[0]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp), (timeStampLevelData2.PlayerPos[1] - timeStampLevelData.PlayerPos[1]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp), (timeStampLevelData2.PlayerPos[2] - timeStampLevelData.PlayerPos[2]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp));
@@ -293,67 +294,68 @@ public class ReplayData
 		}
 		for (int i = _lastDataIndexDisplayed; i < nextDataIndex; i++)
 		{
-			if (RecordHistory[i].IsShooting)
+			if (validRecordHistory[i].IsShooting)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionShoot);
 				num = i;
 			}
-			if (RecordHistory[i].IsHookLaunch)
+			if (validRecordHistory[i].IsHookLaunch)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionHook);
 				num = i;
 			}
-			if (RecordHistory[i].IsHookJumping)
+			if (validRecordHistory[i].IsHookJumping)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionHookJump);
 			}
-			if (RecordHistory[i].IsHookRetracting)
+			if (validRecordHistory[i].IsHookRetracting)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionRetract);
 			}
-			if (RecordHistory[i].IsHookPullStarting)
+			if (validRecordHistory[i].IsHookPullStarting)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionPullStart);
 			}
-			if (RecordHistory[i].IsHookPullStopping)
+			if (validRecordHistory[i].IsHookPullStopping)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionPullStop);
 			}
-			if (RecordHistory[i].IsTimeWarpStarting)
+			if (validRecordHistory[i].IsTimeWarpStarting)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionTimeWarpStart);
 			}
-			if (RecordHistory[i].IsTimeWarpStopping)
+			if (validRecordHistory[i].IsTimeWarpStopping)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionTimeWarpStop);
 			}
-			if (RecordHistory[i].IsJumping)
+			if (validRecordHistory[i].IsJumping)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionJump);
 			}
-			if (RecordHistory[i].IsAirDashing)
+			if (validRecordHistory[i].IsAirDashing)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.AirDashAction);
 			}
-			if (RecordHistory[i].IsWin)
+			if (validRecordHistory[i].IsWin)
 			{
 				_actionToForce.Add(LevelManager.Instance.EndLevel);
 			}
-			if (RecordHistory[i].IsDead)
+			if (validRecordHistory[i].IsDead)
 			{
 				_actionToForce.Add(LevelManager.Instance.ReplayKillPlayer);
 			}
-			if (!string.IsNullOrWhiteSpace(RecordHistory[i].NextLevelToLoadID))
+			if (!string.IsNullOrWhiteSpace(validRecordHistory[i].NextLevelToLoadID))
 			{
-				ForceLoadNextLevel(RecordHistory[i].NextLevelToLoadID, nextDataIndex + 1, RecordHistory[nextDataIndex + 1].TimeStamp);
+				int num3 = Mathf.Min(nextDataIndex + 1, validRecordHistory.Count - 1);
+				ForceLoadNextLevel(validRecordHistory[i].NextLevelToLoadID, num3, validRecordHistory[num3].TimeStamp);
 				return;
 			}
 		}
 		_lastDataIndexDisplayed = nextDataIndex;
 		if (num != -1)
 		{
-			targetPlayer.transform.position = new Vector3(RecordHistory[num].PlayerPos[0], RecordHistory[num].PlayerPos[1], RecordHistory[num].PlayerPos[2]);
-			targetPlayer.PlayerCamRotationX.rotation = new Quaternion(RecordHistory[num].CameraRotation[0], RecordHistory[num].CameraRotation[1], RecordHistory[num].CameraRotation[2], RecordHistory[num].CameraRotation[3]);
+			targetPlayer.transform.position = new Vector3(validRecordHistory[num].PlayerPos[0], validRecordHistory[num].PlayerPos[1], validRecordHistory[num].PlayerPos[2]);
+			targetPlayer.PlayerCamRotationX.rotation = new Quaternion(validRecordHistory[num].CameraRotation[0], validRecordHistory[num].CameraRotation[1], validRecordHistory[num].CameraRotation[2], validRecordHistory[num].CameraRotation[3]);
 		}
 		for (int j = 0; j < _actionToForce.Count; j++)
 		{
@@ -364,12 +366,12 @@ public class ReplayData
 
 	private bool CheckForNextLevelToLoad(TimeStampLevelData[] recordHistory, int startingIndex, out string levelToLoad, out int newIndex)
 	{
-		for (int i = startingIndex; i < recordHistory.Length || i > startingIndex + 100; i++)
+		for (int i = startingIndex; i < recordHistory.Length && i <= startingIndex + 100; i++)
 		{
-			if (!string.IsNullOrWhiteSpace(RecordHistory[i].NextLevelToLoadID))
+			if (!string.IsNullOrWhiteSpace(recordHistory[i].NextLevelToLoadID))
 			{
 				newIndex = i + 1;
-				levelToLoad = RecordHistory[i].NextLevelToLoadID;
+				levelToLoad = recordHistory[i].NextLevelToLoadID;
 				return true;
 			}
 		}
