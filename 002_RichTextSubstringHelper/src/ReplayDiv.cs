@@ -38,10 +38,12 @@ public class ReplayDiv : MonoBehaviour, IScrollHandler
         childBarNavigation.selectOnLeft = _childBar.FindSelectableOnLeft();
         _childBar.navigation = childBarNavigation;
 
-        if (Mathf.Abs(_targetOffsetValue - _layoutGroup.padding.top) > 0.1f)
+        var roundedTarget = Mathf.RoundToInt(_targetOffsetValue);
+        if (roundedTarget != _layoutGroup.padding.top)
         {
             UpdateTempRectOffset();
-            _tempOffset.top = Mathf.FloorToInt(Mathf.Lerp(_tempOffset.top, _targetOffsetValue, 10f * Time.deltaTime));
+            var nextTop = Mathf.Lerp(_tempOffset.top, roundedTarget, 10f * Time.deltaTime);
+            _tempOffset.top = roundedTarget > _tempOffset.top ? Mathf.CeilToInt(nextTop) : Mathf.FloorToInt(nextTop);
             _layoutGroup.padding = _tempOffset;
             _childBar.value = Mathf.InverseLerp(0, _LowestOffsetValue, _targetOffsetValue);
         }
@@ -82,6 +84,7 @@ public class ReplayDiv : MonoBehaviour, IScrollHandler
     public bool CanUnpopulate(LevelData[] replaysToAdd, int startingIndex)
     {
         var maxIndex = Array.IndexOf(replaysToAdd, null);
+        if (maxIndex < 0) maxIndex = replaysToAdd.Length;
 
         if (maxIndex <= startingIndex)
         {
@@ -110,6 +113,7 @@ public class ReplayDiv : MonoBehaviour, IScrollHandler
         }
 
         var maxIndex = Array.IndexOf(replaysToAdd, null);
+        if (maxIndex < 0) maxIndex = replaysToAdd.Length;
 
         if (maxIndex <= startingIndex)
         {
@@ -133,9 +137,10 @@ public class ReplayDiv : MonoBehaviour, IScrollHandler
             }
         }
 
-        if (createdSelectables.Length > 0  && createdSelectables[0] != null)
+        var firstCreated = Array.Find(createdSelectables, s => s != null);
+        if (createdSelectables.Length > 0  && firstCreated != null)
         {
-            _LowestOffsetValue = -(((RectTransform)createdSelectables[0].transform).sizeDelta.y + _layoutGroup.spacing) * BodyDiv.childCount + BodyDiv.GetComponent<RectTransform>().sizeDelta.y;
+            _LowestOffsetValue = -(((RectTransform)firstCreated.transform).sizeDelta.y + _layoutGroup.spacing) * BodyDiv.childCount + BodyDiv.GetComponent<RectTransform>().sizeDelta.y;
         }
 
         if (_LowestOffsetValue >= 0)
