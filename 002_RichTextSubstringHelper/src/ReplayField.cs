@@ -197,6 +197,7 @@ public class ReplayField : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
         if (TargetSO_Level == null)
         {
             Debug.LogError("No TargetSO_Level set to load Local replay in ReplayField", gameObject);
+            LoadCallBack(null);
             return;
         }
 
@@ -226,6 +227,7 @@ public class ReplayField : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
 
     private void OnStartLoading()
     {
+        _isLoading = true;
         ActivateTargetObject(LoadingSelectable);
         DetailAnimator.SetBool("ForceOpen", !_preventDetail);
     }
@@ -249,9 +251,14 @@ public class ReplayField : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
             return;
         }
 
-        if (ReplayIsLocal)
+        if (ReplayIsLocal && LoadedReplay == null)
         {
-            LoadLocalReplay();
+            if (_isLoading == false)
+            {
+                OnStartLoading();
+                LoadLocalReplay();
+            }
+            if (LoadedReplay == null) return;
         }
         
         if (LoadedReplay == null)
