@@ -94,6 +94,11 @@ public class RewiredInputListener : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (!_isInit || GameManager.ActiveRewiredPlayer == null)
+        {
+            return;
+        }
+
         GameManager.ActiveRewiredPlayer.RemoveInputEventDelegate(OnInputDown, UpdateLoopType.Update, InputActionEventType.ButtonJustPressed);
         GameManager.ActiveRewiredPlayer.RemoveInputEventDelegate(OnInputHeld, UpdateLoopType.Update, InputActionEventType.ButtonPressed);
         GameManager.ActiveRewiredPlayer.RemoveInputEventDelegate(OnInputUp, UpdateLoopType.Update, InputActionEventType.ButtonJustReleased);
