@@ -99,7 +99,7 @@ public class RotationPoint
     {
         // Reads through the world-space getters, so a dynamic source is re-localised against its
         // collider's rotation at copy time.
-        Set(copyPoint.WorldOrigin, copyPoint.Normal, copyPoint.Cross, copyPoint.Offset, copyPoint.ColliderRef);
+        Set(copyPoint.GetWorldPoint(), copyPoint.Normal, copyPoint.Cross, copyPoint.Offset, copyPoint.ColliderRef);
     }
 
     public void Set(Vector3 worldPoint, Vector3 newNormal, Vector3 newCross, Vector3 offset, Collider newColli)
