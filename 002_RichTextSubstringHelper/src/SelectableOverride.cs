@@ -124,7 +124,7 @@ public class SelectableOverride : MonoBehaviour, ISelectHandler, IDeselectHandle
         if (_interactableDependent && !_selectable.interactable)
             return;
 
-        if(LastSelectableHighActivated != this)
+        if(LastSelectableHighActivated != _selectable)
             FMODUnity.RuntimeManager.PlayOneShot(OnHoverSound);
 
         LastSelectableHighLighted = _selectable;
