@@ -52,6 +52,6 @@ public class SequenceCamGlitchEffect : MonoBehaviour
 
     public void GreenFlash()
     {
-        AutoFade.StartFade(0.075f, 0.03f, 0.5f, new Color(0f, 150f, 0f, 1f));
+        AutoFade.StartFade(0.075f, 0.03f, 0.5f, new Color(0f, 150f / 255f, 0f, 1f));
     }
 }
