@@ -35,8 +35,8 @@ public class SerializableDictionary<TStruct, TKey, TValue> : Dictionary<TKey, TV
 
     public TValue this[int index]
     {
-        get { return this[index]; }
-        set { this[index] = value; }
+        get { return structList[index].Value; }
+        set { structList[index].Value = value; base[structList[index].Key] = value; }
     }
 
 }
@@ -65,6 +65,7 @@ public class SerializableDictionaryStringFloat : SerializableDictionary<StringFl
     public SerializableDictionaryStringFloat(List<StringFloatStruct> sourceList)
     {
         structList = sourceList;
+        OnAfterDeserialize();
     }
 }
 
