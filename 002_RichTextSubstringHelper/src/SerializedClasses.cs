@@ -67,13 +67,21 @@ public class Texture2DSerialized
         // reads the bytes from that copy, so the stored bytes are in GraphExportFormat whatever
         // the source format.
         Texture2D flippableTexture = new Texture2D(targetTexture.width, targetTexture.height, GraphExportFormat, UnityEngine.Experimental.Rendering.TextureCreationFlags.MipChain);
-        UnityEngine.Graphics.CopyTexture(targetTexture, flippableTexture);
+        RenderTexture conversionTarget = RenderTexture.GetTemporary(targetTexture.width, targetTexture.height, 0, RenderTextureFormat.ARGB32);
+        UnityEngine.Graphics.Blit(targetTexture, conversionTarget);
+        RenderTexture previousActive = RenderTexture.active;
+        RenderTexture.active = conversionTarget;
+        flippableTexture.ReadPixels(new Rect(0, 0, targetTexture.width, targetTexture.height), 0, 0);
+        flippableTexture.Apply(true, false);
+        RenderTexture.active = previousActive;
+        RenderTexture.ReleaseTemporary(conversionTarget);
 
         GraphicsFormat = GraphExportFormat;
         AllPixels = flippableTexture.GetRawTextureData();
         Width = flippableTexture.width;
         Height = flippableTexture.height;
         useMipMap = (targetTexture.mipmapCount>1);
+        UnityEngine.Object.DestroyImmediate(flippableTexture);
     }
 
     /// <summary>
@@ -150,13 +158,13 @@ public class Texture2DSerialized
                 }
             }
         }
-        else
+        else if(Format==TextureFormat.RGBA32 || Format==TextureFormat.BGRA32 || Format==TextureFormat.ARGB32 || GraphicsFormat==GraphExportFormat)
         {
             // On accede uniquement à la composante alpha
-            for (int i = 3; i< AllPixels.Length-0; i+=4)
+            for (int i = (Format==TextureFormat.ARGB32 && GraphicsFormat==UnityEngine.Experimental.Rendering.GraphicsFormat.None) ? 0 : 3; i< AllPixels.Length-0; i+=4)
             {
-                // Writes indices 3, 7, 11 and so on, the fourth byte of each 4-byte group, across
-                // all mip levels in the data.
+                // Writes the alpha byte of each 4-byte group (first byte for ARGB32, fourth
+                // otherwise), across all mip levels in the data.
                 AllPixels[i]=value;
             }
         }
@@ -202,7 +210,7 @@ public class LightMapSerialized
     {
         return new LightmapData()
         {
-            lightmapColor = LightmapColor.SetExposure(255),
+            lightmapColor = LightmapColor?.SetExposure(255),
             lightmapDir = LightmapDir,
             shadowMask = ShadowMask,
         };

@@ -141,7 +141,7 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest) { if (source is Texture2D t) dest.m_Data = t.GetRawTextureData(); }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
         public static void CopyTexture(Texture src, Texture dst) => ((Texture2D)dst).LoadRawTextureData(((Texture2D)src).GetRawTextureData());
     }

@@ -3,7 +3,8 @@ using UnityEngine.Experimental.Rendering;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { ARGB32 = 5, DXT5 = 12 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, DXT5 = 12, BGRA32 = 14 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class Texture : Object
     {
@@ -11,7 +12,13 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public class RenderTexture : Texture { }
+    public class RenderTexture : Texture
+    {
+        internal byte[] m_Data = new byte[0];
+        public static RenderTexture active { get; set; }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture { width = width, height = height };
+        public static void ReleaseTemporary(RenderTexture temp) { }
+    }
 
     public class Texture2D : Texture
     {
@@ -38,6 +45,8 @@ namespace UnityEngine
         public byte[] GetRawTextureData() => (byte[])m_Data.Clone();
         public void LoadRawTextureData(byte[] data) => m_Data = (byte[])data.Clone();
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+        // Reads the bytes last blitted into the active render texture, unconverted.
+        public void ReadPixels(Rect source, int destX, int destY) => m_Data = (byte[])(RenderTexture.active?.m_Data ?? m_Data).Clone();
     }
 
     public class Sprite : Object
