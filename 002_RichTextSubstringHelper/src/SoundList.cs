@@ -68,7 +68,7 @@ public class SoundList
 
     public bool HasEvent(string emitterName)
     {
-        if (EventDico == null) { Init(_eventEmitters); }
+        if (EventDico == null || EventDico.Count == 0) { Init(_eventEmitters); }
 
         return EventDico.ContainsKey(emitterName);
     }
