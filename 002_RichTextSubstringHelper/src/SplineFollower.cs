@@ -38,7 +38,7 @@ public class SplineFollower : MonoBehaviour
         return _targetSplines.OrderBy(a =>
         {
             a.GetNearestPointTF(a.transform.worldToLocalMatrix.MultiplyPoint(transform.position), out tempDistance);
-            return (tempDistance - transform.position).sqrMagnitude;
+            return (a.ToWorldPosition(tempDistance) - transform.position).sqrMagnitude;
         }).First();
     }
 
@@ -92,7 +92,7 @@ public class SplineFollower : MonoBehaviour
         GetTF();
 
         int tempInt = 1;
-        var a = GetSplineToFollow.GetValue().MoveBy(ref _TFCache, ref tempInt, Mathf.Max((transform.position - _closestPointToSpline).magnitude, 1));
+        var a = GetSplineToFollow.GetValue().MoveBy(ref _TFCache, ref tempInt, Mathf.Max((GetSplineToFollow.GetValue().transform.worldToLocalMatrix.MultiplyPoint(transform.position) - _closestPointToSpline).magnitude, 1));
         Vector3 worldPosCache = GetSplineToFollow.GetValue().ToWorldPosition(a);
 
         Utils.DrawSphere(worldPosCache, 0.1f, Color.green, 5f);

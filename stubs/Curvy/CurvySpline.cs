@@ -64,6 +64,8 @@ namespace FluffyUnderware.Curvy
             return transform.TransformPoint(Locate(ControlPoints, tf, out Transform a, out Transform b, out float f));
         }
 
+        public Vector3 ToWorldPosition(Vector3 localPosition) => transform.TransformPoint(localPosition);
+
         public float TFToDistance(float tf, CurvyClamping clamping = CurvyClamping.Clamp)
         {
             List<Transform> points = ControlPoints;
