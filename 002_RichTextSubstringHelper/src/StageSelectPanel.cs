@@ -75,7 +75,10 @@ public class StageSelectPanel : MenuPanel
 
                 if (GenericSingleton<GameManager>.IsInstantiated)
                 {
-                    LevelManager.Instance.Player.AllowInput = false;
+                    if (LevelManager.Instance != null)
+                    {
+                        LevelManager.Instance.Player.AllowInput = false;
+                    }
                     GameManager.Instance.SetCursorVisible(true);
 
                     if (GameManager.ActiveRewiredPlayer.GetButtonDown("UnPause"))
