@@ -220,7 +220,16 @@ public class TranslatedString
         {
             // Values fill the pattern's slots by position. For example, the pattern "{0} of {1}"
             // with the values 3 and 5 gives "3 of 5".
-            _stringBuilder.AppendFormat(targetLanguage_SO.GetTranslatedKey(_localisationKey), _integratedValues.ToArray());
+            try
+            {
+                _stringBuilder.AppendFormat(targetLanguage_SO.GetTranslatedKey(_localisationKey), _integratedValues.ToArray());
+            }
+            catch (System.FormatException)
+            {
+                // Until every slot has a value, the pattern is shown as it is.
+                _stringBuilder.Clear();
+                _stringBuilder.Append(targetLanguage_SO.GetTranslatedKey(_localisationKey));
+            }
             _keyIsValid = true;
         }
         else
