@@ -52,4 +52,16 @@ public class StylizedMotionBlur : MonoBehaviour
             matScreen.SetFloat("_Intensity", this.Intensity);
         }
     }
+
+    private void OnDestroy()
+    {
+        if (matScreen != null)
+        {
+            if (Application.isPlaying)
+                Destroy(matScreen);
+            else
+                DestroyImmediate(matScreen);
+            matScreen = null;
+        }
+    }
 }
