@@ -4,7 +4,7 @@ public class Teloche : MonoBehaviour
 {
     [Space]
     public ColorMatBlock ScreenMatBlock = null;
-    [ColorUsage(false, true)] public Color ScreenColor = new Color(61f, 140f, 191f);
+    [ColorUsage(false, true)] public Color ScreenColor = new Color(61f / 255f, 140f / 255f, 191f / 255f);
 
     [Space] public ParticleSystem TVShineParticles = null;
     public RectTransform HologramTransform = null;
