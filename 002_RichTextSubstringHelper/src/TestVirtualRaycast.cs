@@ -13,6 +13,7 @@ public class TestVirtualRaycast : MonoBehaviour
     {
         _cameraCached = GetComponent<Camera>();
         var c = GetComponent<Canvas>();
+        if (_cameraCached == null) _cameraCached = c.worldCamera != null ? c.worldCamera : Camera.main;
     }
 
     // Update is called once per frame
