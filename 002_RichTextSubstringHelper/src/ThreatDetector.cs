@@ -46,7 +46,8 @@ public class ThreatDetector : MonoBehaviour
     private void Start()
     {
         // Falls back to this object's own transform when no override is assigned.
-        ThreatDetectionPositionOverride = ThreatDetectionPositionOverride ?? transform;
+        if (ThreatDetectionPositionOverride == null)
+            ThreatDetectionPositionOverride = transform;
     }
 
     private Vector3 tempDirToTarget;
