@@ -10,6 +10,11 @@ public class TrailerGoFastScripting : Tutorial_sequence
         LevelManager.OnLevelRestart += OnRestart;
     }
 
+    private void OnDestroy()
+    {
+        LevelManager.OnLevelRestart -= OnRestart;
+    }
+
     void OnRestart()
     {
         DronRef.StopLookAt();
