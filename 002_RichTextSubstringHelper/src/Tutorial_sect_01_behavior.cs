@@ -370,4 +370,9 @@ public class Tutorial_sect_01_behavior : Tutorial_sequence
 
         LevelManager.OnLevelEnd -= OnLevelEnd;
     }
+
+    private void OnDestroy()
+    {
+        LevelManager.OnLevelEnd -= OnLevelEnd;
+    }
 }
