@@ -59,11 +59,11 @@ public static class Utils
 
     public static void DrawPartCircle(Vector3 position, float angle)
     {
-        DrawPartCircle(position, Quaternion.identity, angle, 90, Color.white, 0, true);
+        DrawPartCircle(position, Quaternion.identity, angle, 1, Color.white, 0, true);
     }
     public static void DrawPartCircle(Vector3 position, Quaternion rotation, float angle)
     {
-        DrawPartCircle(position, rotation, angle, 90, Color.white, 0, true);
+        DrawPartCircle(position, rotation, angle, 1, Color.white, 0, true);
     }
     public static void DrawPartCircle(Vector3 position, Quaternion rotation, float angle, float radius)
     {
