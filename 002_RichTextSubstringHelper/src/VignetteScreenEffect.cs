@@ -20,6 +20,13 @@ public class VignetteScreenEffect : MonoBehaviour
         matScreen.hideFlags = HideFlags.HideAndDontSave;
     }
 
+    void OnDestroy()
+    {
+        if (matScreen == null) return;
+        if (Application.isPlaying) Destroy(matScreen);
+        else DestroyImmediate(matScreen);
+    }
+
     void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
 
