@@ -302,7 +302,7 @@ public class WorldDetail
  
     public SO_Level GetFirstLevelWithCollectibleLocked()
     {
-        return LevelList.Find(a => !a.IsUnlockable && !OptionManager.GameDataLoaded.UnlockedCollectiblesID.Contains(a.LevelUniqueID));
+        return LevelList.Find(a => a != null && !a.IsUnlockable && !OptionManager.GameDataLoaded.UnlockedCollectiblesID.Contains(a.LevelUniqueID));
     }
 
     private enum WorldUnlockMethod
