@@ -24,7 +24,7 @@ namespace GameSparks.Platforms{
 			// Advancing by the measured delta leaves no gap between one update's measured span and
 			// the next.
 			timeOfLastUpdate += timeSinceLastUpdate;
-			foreach (IControlledTimer timer in timers) 
+			foreach (IControlledTimer timer in timers.ToArray()) 
 			{
 				timer.Update(timeSinceLastUpdate);
 			}
