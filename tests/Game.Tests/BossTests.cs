@@ -237,7 +237,7 @@ public class BossTests : SceneTest
         for (int i = 0; i < 4; i++)
         {
             Transform block = arms[i % 2].GetComponentInChildren<CubesExplosion>().Blocks[1];
-            Assert.True(RunUntil(() => block.GetComponents<BossWeakPoint>().Length == i / 2 + 1));
+            Assert.True(RunUntil(() => block.GetComponents<BossWeakPoint>().Length == 1 && !block.GetComponent<BossWeakPoint>().GetBulletActivatedState()));
             Shoot(bullet, block);
             Assert.True(RunUntil(() => boss.IsWeak, 60));
             Assert.True(RunUntil(() => boss.transform.position.y == -boss.NumeroBossData.HandHeight, 90));
@@ -275,7 +275,7 @@ public class BossTests : SceneTest
         Assert.Equal(24, released[60]);
     }
 
-    // The last phase loses health to each of the player's hits as its damage curve gives; the hit after its health is spent ends the phase.
+    // The last phase loses health to each of the player's hits as its damage curve gives; the hit that spends its health ends the phase.
     [Fact]
     public void PhaseThree_LosesHealthToTheHits_AndTheFinalHitEndsThePhase()
     {
@@ -298,11 +298,11 @@ public class BossTests : SceneTest
         go.SetActive(true);
 
         Assert.True(RunUntil(() => boss.ActiveState == actions));
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < 3; i++)
         {
             boss.BulletActivation(null);
             RunFrames(120);
-            Assert.Equal(i < 3 ? 70 - 30 * i : 0, bar.Amount, 3);
+            Assert.Equal(70 - 30 * i, bar.Amount, 3);
         }
         Assert.True(boss.AnimatorBoss.GetBool("Hit"));
         Assert.IsType<NumeroBossActionState>(boss.ActiveState);
@@ -310,5 +310,7 @@ public class BossTests : SceneTest
         boss.BulletActivation(null);
         Assert.IsType<NumeroBossIdleState>(boss.ActiveState);
         Assert.True(RunUntil(() => ended == 1, 30));
+        RunFrames(120);
+        Assert.Equal(0, bar.Amount, 3);
     }
 }
