@@ -14,7 +14,7 @@ public class NumeroBossDronSwarmAction : NumeroBossAction
     {
         _drons = new List<EnemyDronController>();
         _endSpawnOffset = _swarmData.DronPrefab.BehaviorTimeOffset;
-        _dronSpawnOffset = _swarmData.SpawnDuration / (_swarmData.NDrons - 1);
+        _dronSpawnOffset = _swarmData.NDrons > 1 ? _swarmData.SpawnDuration / (_swarmData.NDrons - 1) : 0f;
         base.Init(phaseController);
     }
 
@@ -26,8 +26,11 @@ public class NumeroBossDronSwarmAction : NumeroBossAction
         for (int i = _drons.Count - 1; i >= 0; i--)
         {
             EnemyDronController currentDron = _drons[i];
-            currentDron.OnKill -= Dron_OnKill;
-            Destroy(currentDron.gameObject);
+            if (currentDron != null)
+            {
+                currentDron.OnKill -= Dron_OnKill;
+                Destroy(currentDron.gameObject);
+            }
 
             _drons.RemoveAt(i);
         }
