@@ -77,6 +77,10 @@ public class PlayerTests : LevelSceneTest
         Play(() => false, 30);
         _input.SetButton("Pull", false);
         Assert.True(wall.position.z - _player.transform.position.z < distance - 5f);
+        // The wall breaks while the hook holds it: the hook lets go and comes back.
+        Object.Destroy(wall.gameObject);
+        Assert.True(Play(() => _player.Hook.ActiveState == GrapplingHookState.Idle, 60));
+        Assert.False(_player.Hook.IsLocked);
 
         // Zones A, B (upside down) and C entered in turn: leaving C gives back B's gravity, the zone still around the player, then A's.
         Collider hitbox = (Collider)Child(_player, "GravityHitbox", typeof(BoxCollider));
