@@ -95,4 +95,22 @@ public class PlayerTests : LevelSceneTest
         zones[1].gameObject.SendMessage("OnTriggerExit", hitbox);
         Assert.Equal(zones[0].GravityModifier, _player.PlayerData._gravityModifier);
     }
+
+    // Falling past the lockout that leaving the ground starts, the player holding Jump beside a wall rides it.
+    [Fact]
+    public void PlayerHoldingJumpBesideAWall_RidesItOnceTheLockoutIsOver()
+    {
+        SO_Level level = Level("a");
+        StartManagers(Pack(level));
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        _player.WallRideColliders = new[] { (CapsuleCollider)Child(_player, "Side", typeof(CapsuleCollider)) };
+        _player.VaultLayerMask = LayerMask.GetMask("Default");
+        RunFrames(30);
+        Box<CubeMaterial>("Wall", _player.transform.position + new Vector3(0.5f, 0f, 0f), new Vector3(0.5f, 40f, 40f));
+        _input.SetButton("Jump", true);
+        bool rides = RunUntil(() => _player.ActiveState is PlayerWallRideState, 10);
+        _input.SetButton("Jump", false);
+        Assert.True(rides);
+    }
 }
