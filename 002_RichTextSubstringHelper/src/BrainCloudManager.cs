@@ -457,6 +457,7 @@ public class BrainCloudManager
         ServerTimeIsUpdated = true;
         OnServerTimeUpdated?.Invoke(ServerTime);
         IsReady = true;
+        OnPlayerCountryUpdated?.Invoke(PlayerCountry);
         Debug.Log("Authenticated");
 
         // if name is undefined or empty.
