@@ -79,6 +79,9 @@ public class ConsoleTests : GameTest
         Press(KeyCode.Escape);
         Assert.False(_console.IsOpen);
         Assert.Equal("", Submit("Clear"));
+
+        Press(KeyCode.BackQuote); // the same key, as most keyboards report it
+        Assert.True(_console.IsOpen);
     }
 
     [Theory]
