@@ -63,6 +63,27 @@ public class SaveLoadTests : GameTest
         Assert.Equal(4, loaded.StoryProgression.GetStory(StoryKeys.Main).RequestedIndex);
     }
 
+    // A save from a release that brought no update of its own takes only the later updates.
+    [Fact]
+    public void GameData_SavedByAReleaseWithoutItsOwnUpdate_KeepsTheNameAndProgressAtTheNextStart()
+    {
+        StartManagers();
+        GameData first = OptionManager.GameDataLoaded;
+        first.DisplayedName = "Neo";
+        first.UnlockedCollectiblesID.Add("level-a");
+        first.StoryProgression.GetStory(StoryKeys.Main).RequestedIndex = 4;
+        first.RecordedGameVersion = "1.0.7";
+        first.Save();
+
+        EngineLoop.Reset();
+        StartManagers();
+        GameData loaded = OptionManager.GameDataLoaded;
+        Assert.Equal(GameData.GameVersion, loaded.RecordedGameVersion);
+        Assert.Equal("Neo", loaded.DisplayedName);
+        Assert.Equal(new[] { "level-a" }, loaded.UnlockedCollectiblesID);
+        Assert.Equal(4, loaded.StoryProgression.GetStory(StoryKeys.Main).RequestedIndex);
+    }
+
     [Fact]
     public void MarathonRecord_UpdatedToAShorterLevelList_IsReadBackFromTheShorterSave()
     {
