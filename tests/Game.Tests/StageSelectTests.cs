@@ -57,4 +57,19 @@ public class StageSelectTests : LevelSceneTest
         detail.ButtonPlay.onClick.Invoke();
         Assert.True(RunUntil(() => Animate(() => _level.LevelDataSO.LevelUniqueID == "a" && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
     }
+
+    // Started offline: the detail panel woken before the sign-in shows the player's flag once the connection is back and the retried sign-in ends.
+    [Fact]
+    public void LevelDetail_WokenBeforeTheSignIn_ShowsThePlayersFlagOnceSignedIn()
+    {
+        Sprite us = Sprite.Create(null, new Rect(0, 0, 16, 11), Vector2.zero);
+        us.name = "us";
+        Resources.Add("Flags/us", us);
+        System.Environment.SetEnvironmentVariable("BRAINCLOUD_OFFLINE", "1");
+        StartManagers(Pack(Level("a")), typeof(BrainCloud.BrainCloudWrapper), typeof(BrainCloudManager));
+        LevelDetail detail = Add<LevelDetail>(new GameObject("Detail", typeof(RectTransform)));
+        System.Environment.SetEnvironmentVariable("BRAINCLOUD_OFFLINE", null);
+        Assert.True(RunUntil(() => BrainCloudManager.IsReady, 1200));
+        Assert.Same(us, detail.CountryFlag.sprite);
+    }
 }
