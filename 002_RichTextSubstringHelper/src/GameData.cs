@@ -51,7 +51,7 @@ public class GameData
 	/// <summary>
 	/// We need to store the DisplayName as pure string memory in order to avoid issues when displayed name is from steam (like UFO for example)
 	/// </summary>
-	[OptionString(50, "([^a-z0-9A-Z</#> _.-=])+"), OptionDynamic("Gameplay/option_player_name", OptionDynamicAttribute.ConsoleDependencyEnum.Desktop)]
+	[OptionString(50, "([^a-z0-9A-Z</#> _.=-])+"), OptionDynamic("Gameplay/option_player_name", OptionDynamicAttribute.ConsoleDependencyEnum.Desktop)]
 	public string DisplayedPlayerName = null; // null so that we overwrite it when switching between desktop and console (not needed FOR NOW, but wtv, I want it to be here)
 	[NonSerialized] // We don't care about serializing this value
 	public bool DisplayNameIsDirty = false;
