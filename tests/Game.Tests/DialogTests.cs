@@ -74,4 +74,36 @@ public class DialogTests : GameTest
         Assert.Equal(text.textInfo.characterCount, dialog.CharacterCount);
         Assert.False(speaker.IsInDialog);
     }
+
+    [Fact]
+    public void Dialog_PauseWrittenInTheLine_LastsItsTimeAlsoWhereTheSystemWritesDecimalsWithAComma()
+    {
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            GameObject managers = new GameObject("Managers");
+            managers.SetActive(false);
+            AddGameManager(managers, ScriptableObject.CreateInstance<Levelpack>());
+            managers.SetActive(true);
+            DialogSpeaker speaker = ScriptableObject.CreateInstance<DialogSpeaker>();
+            speaker.TypingSoundEvents = new DialogSpeaker.TypingData[0];
+            GameObject box = new GameObject("Dialog");
+            GameObject textObject = new GameObject("Text", typeof(RectTransform));
+            textObject.transform.SetParent(box.transform);
+            TextMeshProUGUI text = textObject.AddComponent<TextMeshProUGUI>();
+            textObject.AddComponent<DialogTextDisplay>();
+            DialogInstance dialog = box.AddComponent<DialogInstance>();
+            dialog.StartingLine = Line(speaker, "Wait<link=\"Pause(0.2)\">!</link> now", false);
+
+            // A fifth of a second's pause at the mark, then the rest is typed: all of it within the second.
+            dialog.LaunchDialog();
+            RunFrames(60);
+            Assert.Equal("Wait! now".Length, dialog.CharacterCount);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
 }
