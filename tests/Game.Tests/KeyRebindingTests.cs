@@ -25,8 +25,21 @@ public class KeyRebindingTests : GameTest
         game.SetActive(true);
     }
 
-    // The options menu with its controls tab (a prefab holding the Jump row), opened on that tab: gives the row.
-    static OptionField_Control OpenControls()
+    // A row of the controls tab binding keys to the action.
+    static void ControlRow(OptionSubPanel_Controls controls, string action)
+    {
+        OptionField_Control row = OptionsTests.Row<OptionField_Control, Button>(controls.Container);
+        row.SecondarySelectable = OptionsTests.Child<Button>(row.transform, "Secondary");
+        Set(row, "_textMeshPrimary", OptionsTests.Child<TextMeshProUGUI>(row.transform, "Primary"));
+        Set(row, "_textMeshSecondary", OptionsTests.Child<TextMeshProUGUI>(row.transform, "Secondary Text"));
+        Set(row, "_animator", row.gameObject.AddComponent<Animator>());
+        row.ActionName = action;
+        row.CategoryName = "Default";
+        controls.ChildOptionFields.Add(row);
+    }
+
+    // The options menu with its controls tab (a prefab holding the Jump row, and a row for the other action if given), opened on that tab: gives the Jump row.
+    static OptionField_Control OpenControls(string otherAction = null)
     {
         OptionPanel_Dynamic panel = OptionsTests.OptionsMenu();
         Transform assets = new GameObject("Controls Assets").transform;
@@ -37,13 +50,8 @@ public class KeyRebindingTests : GameTest
         controls.CanvasRef = controls.gameObject.AddComponent<Canvas>();
         controls.ParentButtonRef = panel.SubPanelButtonPrefab;
         controls.PanelName = "Controls";
-        OptionField_Control row = OptionsTests.Row<OptionField_Control, Button>(controls.Container);
-        row.SecondarySelectable = OptionsTests.Child<Button>(row.transform, "Secondary");
-        Set(row, "_textMeshPrimary", OptionsTests.Child<TextMeshProUGUI>(row.transform, "Primary"));
-        Set(row, "_textMeshSecondary", OptionsTests.Child<TextMeshProUGUI>(row.transform, "Secondary Text"));
-        row.ActionName = "Jump";
-        row.CategoryName = "Default";
-        controls.ChildOptionFields.Add(row);
+        ControlRow(controls, "Jump");
+        if (otherAction != null) ControlRow(controls, otherAction);
         panel.CustomPanels = new OptionSubPanel[] { controls };
         Assert.True(RunUntil(() => panel.FirstSelected != null));
 
@@ -106,5 +114,20 @@ public class KeyRebindingTests : GameTest
         Assert.True(row.TargetSelectable.interactable);
         Assert.False(JumpHeldWith(KeyCode.J));
         Assert.True(JumpHeldWith(KeyCode.K));
+    }
+
+    [Fact]
+    public void KeyOfJump_PressedOnTheHookRow_IsRefused_AndStillJumps()
+    {
+        StartGame();
+        OptionField_Control jump = OpenControls("Hook");
+        OptionField_Control hook = jump.ParentSubPanel.GetComponentsInChildren<OptionField_Control>(true).Single(r => r.ActionName == "Hook");
+        jump.TargetSelectable.OnSubmit(null);
+        Press(KeyCode.J);
+        hook.TargetSelectable.OnSubmit(null);
+        Press(KeyCode.J);
+        Assert.Equal("", hook.transform.Find("Primary").GetComponent<TextMeshProUGUI>().text);
+        Assert.True(hook.TargetSelectable.interactable);
+        Assert.True(JumpHeldWith(KeyCode.J));
     }
 }
