@@ -63,7 +63,7 @@ public class OptionsTests : GameTest
         panel.SubPanelPrefab = subPanel;
         panel.SubPanelButtonPrefab = tab;
         panel.SpacePrefab = Child<RectTransform>(assets, "Space").gameObject;
-        panel.OptionFieldsAvailable = new OptionFieldBase[] { Row<OptionField_Bool, Toggle>(assets), dropdownRow };
+        panel.OptionFieldsAvailable = new OptionFieldBase[] { Row<OptionField_Bool, Toggle>(assets), dropdownRow, Row<OptionField_String, TMP_InputField>(assets) };
         panel.CustomPanels = new OptionSubPanel[0];
         menu.SetActive(true);
         return panel;
@@ -112,5 +112,22 @@ public class OptionsTests : GameTest
         Assert.Equal(OptionEnums.AvailableLanguages.fr, OptionManager.GameDataLoaded.LanguageEnum);
         Assert.Equal("fr", LanguageManager.Instance.LanguageKey);
         Assert.False(world.GetSetting<MotionBlur>().active);
+    }
+
+    [Fact]
+    public void PlayerNameTypedInTheMenu_KeepsItsHyphens_AndLosesTheCharactersNotAllowed()
+    {
+        SaveLoadTests.StartManagers();
+        GameObject game = new GameObject("Game");
+        game.SetActive(false);
+        AddGameManager(game, ScriptableObject.CreateInstance<Levelpack>());
+        game.SetActive(true);
+        OptionPanel_Dynamic panel = OptionsMenu();
+        Assert.True(RunUntil(() => panel.FirstSelected != null));
+        panel.Open();
+
+        Field<OptionField_String>(panel, nameof(GameData.DisplayedPlayerName)).TargetSelectable.text = "Jean-Luc; the 2nd";
+        panel.ApplyModification();
+        Assert.Equal("Jean-Luc the 2nd", OptionManager.GameDataLoaded.DisplayedPlayerName);
     }
 }
