@@ -72,6 +72,7 @@ public class LevelImportTests : GameTest
         GameManager.ActiveLevel = GameManager.LastLevelPlayed = null;
         LevelManager.Instance = null;
         SteamManager.CustomLevelCache.Clear();
+        LightmapSettings.lightmaps = new LightmapData[0];
         base.Dispose();
     }
 
@@ -125,11 +126,16 @@ public class LevelImportTests : GameTest
         Light lamp = Place(new GameObject("Lamp", typeof(Light)), new Vector3(0, 8, 12), Vector3.one).GetComponent<Light>();
         (lamp.intensity, lamp.color) = (3, Color.red);
         Place(Door("Door"), new Vector3(0, 0, 24), Vector3.one);
+        // The baked lightmaps: an ARGB32 colour map (alpha first), and an entry with no colour map.
+        Texture2D colour = new Texture2D(2, 1, TextureFormat.ARGB32, false);
+        colour.LoadRawTextureData(new byte[] { 10, 200, 100, 50, 20, 30, 40, 60 });
+        LightmapSettings.lightmaps = new[] { new LightmapData { lightmapColor = colour }, new LightmapData { lightmapDir = new Texture2D(2, 1, TextureFormat.ARGB32, false) } };
         LevelMetaData meta = new LevelMetaData { LevelName = "Tower", CreatorName = "Me", _steamFileID = 7, Version = 2, TimeForStars = new[] { 50f, 40f, 30f } };
         meta.LevelSprite = Sprite.Create(new Texture2D(4, 2, TextureFormat.ARGB32, false), new Rect(0, 0, 4, 2), Vector2.zero);
         string file = Path.Combine(Folder, "tower.chcl");
         SaveLoadManager.SaveAsByteArray(file, new LevelExportObject(meta, LevelMap.ScanScene(SceneManager.GetSceneByName("Level_Src"))));
         SceneManager.UnloadSceneAsync(SceneManager.GetSceneByName("Level_Src"));
+        LightmapSettings.lightmaps = new LightmapData[0];
         RunFrames(1);
 
         Import(file);
@@ -159,6 +165,9 @@ public class LevelImportTests : GameTest
         Light light = root.Find("Lamp").GetComponent<Light>();
         Assert.Equal((3f, Color.red), (light.intensity, light.color));
         Assert.Equal(new Vector3(0, 0, 24), root.Find("Door").GetComponent<LevelEndDoor>().transform.localPosition);
+        // The colour map comes back at full exposure: its alpha bytes at 255, its colours untouched.
+        Assert.Equal(new byte[] { 255, 200, 100, 50, 255, 30, 40, 60 }, LightmapSettings.lightmaps[0].lightmapColor.GetRawTextureData());
+        Assert.Null(LightmapSettings.lightmaps[1].lightmapColor);
     }
 
     [Theory]
