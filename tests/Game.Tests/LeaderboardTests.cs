@@ -94,6 +94,14 @@ public class LeaderboardTests : LevelSceneTest
         Assert.Same(france, entry.transform.Find("CountryFlag").GetComponent<Image>().sprite);
         Assert.Same(entry.ButtonSelf, detail.GlobalLeaderboard.ParentSelectable.navigation.selectOnDown);
 
+        // Closed and opened again, the board lists the run anew, and moving down from its header reaches the new entry.
+        detail.CloseLeaderboard();
+        RunFrames(30);
+        detail.ButtonLeaderboard.onClick.Invoke();
+        Assert.True(RunUntil(() => detail.GlobalLeaderboard.GetComponent<Animator>().GetBool("IsLoaded")));
+        entry = Assert.Single(detail.GlobalLeaderboard.GetComponentsInChildren<LeaderboardEntry>(true));
+        Assert.Same(entry.ButtonSelf, detail.GlobalLeaderboard.ParentSelectable.navigation.selectOnDown);
+
         // Its first click downloads the replay, the second plays it (the button wired as in the prefab: the stand-in's events keep only listeners added at run time).
         entry.ButtonSelf.onClick.AddListener(entry.OnClickAction);
         entry.ButtonSelf.onClick.Invoke();
