@@ -122,7 +122,8 @@ public class LevelImportTests : GameTest
         new GameObject("LIM", typeof(LevelManager));
         Place(new GameObject("Player", typeof(PlayerController)), new Vector3(0, 2, -5), Vector3.one);
         Place(Cube("Floor"), new Vector3(0, -1, 10), new Vector3(10, 1, 30));
-        Place(Cube("Wall"), new Vector3(4, 3, 12), new Vector3(1, 6, 4)).GetComponent<CubeMaterial>().CubeDisplayState.CubeTypeDesired = CubeMaterial.CubeType.Kill;
+        CubeMaterial saved = Place(Cube("Wall"), new Vector3(4, 3, 12), new Vector3(1, 6, 4)).GetComponent<CubeMaterial>();
+        (saved.CubeDisplayState.CubeTypeDesired, saved.Cutout) = (CubeMaterial.CubeType.Kill, 0.5f); // a half faded-out wall
         Light lamp = Place(new GameObject("Lamp", typeof(Light)), new Vector3(0, 8, 12), Vector3.one).GetComponent<Light>();
         (lamp.intensity, lamp.color) = (3, Color.red);
         Place(Door("Door"), new Vector3(0, 0, 24), Vector3.one);
@@ -160,7 +161,7 @@ public class LevelImportTests : GameTest
         Assert.Equal(new Vector3(0, 2, -5), root.Find("Player").GetComponent<PlayerController>().transform.localPosition);
         Assert.Equal(new Vector3(10, 1, 30), root.Find("Floor").GetComponent<CubeMaterial>().transform.localScale);
         CubeMaterial wall = root.Find("Wall").GetComponent<CubeMaterial>();
-        Assert.Equal((new Vector3(4, 3, 12), CubeMaterial.CubeType.Kill), (wall.transform.localPosition, wall.CubeDisplayState.CubeTypeDesired));
+        Assert.Equal((new Vector3(4, 3, 12), CubeMaterial.CubeType.Kill, 0.5f), (wall.transform.localPosition, wall.CubeDisplayState.CubeTypeDesired, wall.Cutout));
         Assert.NotNull(wall.GetComponent<KillPlane>());
         Light light = root.Find("Lamp").GetComponent<Light>();
         Assert.Equal((3f, Color.red), (light.intensity, light.color));
