@@ -113,4 +113,22 @@ public class PlayerTests : LevelSceneTest
         _input.SetButton("Jump", false);
         Assert.True(rides);
     }
+
+    // Two of the level's propulsion zones: the player held in one, as the physics step reports it, sees that zone's vignette, which the idle zone leaves alone.
+    [Fact]
+    public void PlayerHeldInOneOfTwoPropulsionZones_SeesThatZonesVignette()
+    {
+        SO_Level level = Level("a");
+        StartManagers(Pack(level));
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        PropulsionZone[] zones = { Box<PropulsionZone>("Zone", Vector3.zero, new Vector3(4f, 40f, 4f), true), Box<PropulsionZone>("Idle Zone", new Vector3(0f, 0f, 60f), new Vector3(4f, 40f, 4f), true) };
+        Collider body = _player.GetComponent<Collider>();
+        for (int i = 0; i < 30; i++)
+        {
+            zones[0].gameObject.SendMessage("OnTriggerStay", body);
+            RunUntil(() => false, 1);
+        }
+        Assert.Equal(zones[0].VignetteEffect, _player.PropulsionZoneEffect.DistanceMultiplier, 2);
+    }
 }
