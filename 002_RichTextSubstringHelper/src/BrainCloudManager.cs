@@ -457,6 +457,7 @@ public class BrainCloudManager
         ServerTimeIsUpdated = true;
         OnServerTimeUpdated?.Invoke(ServerTime);
         IsReady = true;
+        OnPlayerCountryUpdated?.Invoke(PlayerCountry);
         Debug.Log("Authenticated");
 
         // if name is undefined or empty.
@@ -604,7 +605,7 @@ public class BrainCloudManager
         };
 
         BCRef.LeaderboardService.GetGlobalLeaderboardView(LB_Code,
-            BrainCloudSocialLeaderboard.SortOrder.HIGH_TO_LOW,
+            BrainCloudSocialLeaderboard.SortOrder.LOW_TO_HIGH,
             0,
             0,
             SC,
@@ -747,6 +748,10 @@ public class BrainCloudManager
         Debug.LogError($"Upload replay failed to complete: {fileUploadId} {statusCode} {reasonCode} {jsonResponse}");
 
         BCRef.Client.DeregisterFileUploadCallback();
+        if (_timesQueuedToSend.Count > 0)
+        {
+            _timesQueuedToSend.Dequeue();
+        }
     }
 
     /// <summary>

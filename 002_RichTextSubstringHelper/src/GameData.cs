@@ -51,7 +51,7 @@ public class GameData
 	/// <summary>
 	/// We need to store the DisplayName as pure string memory in order to avoid issues when displayed name is from steam (like UFO for example)
 	/// </summary>
-	[OptionString(50, "([^a-z0-9A-Z</#> _.-=])+"), OptionDynamic("Gameplay/option_player_name", OptionDynamicAttribute.ConsoleDependencyEnum.Desktop)]
+	[OptionString(50, "([^a-z0-9A-Z</#> _.=-])+"), OptionDynamic("Gameplay/option_player_name", OptionDynamicAttribute.ConsoleDependencyEnum.Desktop)]
 	public string DisplayedPlayerName = null; // null so that we overwrite it when switching between desktop and console (not needed FOR NOW, but wtv, I want it to be here)
 	[NonSerialized] // We don't care about serializing this value
 	public bool DisplayNameIsDirty = false;
@@ -374,12 +374,12 @@ public static class GameDataUpdater
 
 		var list = new List<MethodInfo>();
 		list.AddRange(typeof(GameDataUpdater).GetMethods(BindingFlags.Static | BindingFlags.NonPublic));
-		List<MethodInfo> sorted = list;
+		List<MethodInfo> sorted = list.Where((m) => m.Name.StartsWith("UpdateTo_")).OrderBy((m) => data.GetVersionInt(m.Name.Substring("UpdateTo_".Length).Replace('_', '.'))).ToList();
 		string versionName = data.RecordedGameVersion.Replace('.', '_');
 		
 		Debug.Log("Start version => " + versionName);
 
-		var index = sorted.FindIndex((a) => { return a.Name == $"UpdateTo_{versionName}"; });
+		var index = sorted.FindLastIndex((a) => { return data.GetVersionInt(a.Name.Substring("UpdateTo_".Length).Replace('_', '.')) <= data.GetVersionInt(data.RecordedGameVersion); });
 		if (index == 0)
 		{
 			UpdateTo_0_0_0(data);

@@ -72,6 +72,7 @@ public class LevelImportTests : GameTest
         GameManager.ActiveLevel = GameManager.LastLevelPlayed = null;
         LevelManager.Instance = null;
         SteamManager.CustomLevelCache.Clear();
+        LightmapSettings.lightmaps = new LightmapData[0];
         base.Dispose();
     }
 
@@ -121,15 +122,21 @@ public class LevelImportTests : GameTest
         new GameObject("LIM", typeof(LevelManager));
         Place(new GameObject("Player", typeof(PlayerController)), new Vector3(0, 2, -5), Vector3.one);
         Place(Cube("Floor"), new Vector3(0, -1, 10), new Vector3(10, 1, 30));
-        Place(Cube("Wall"), new Vector3(4, 3, 12), new Vector3(1, 6, 4)).GetComponent<CubeMaterial>().CubeDisplayState.CubeTypeDesired = CubeMaterial.CubeType.Kill;
+        CubeMaterial saved = Place(Cube("Wall"), new Vector3(4, 3, 12), new Vector3(1, 6, 4)).GetComponent<CubeMaterial>();
+        (saved.CubeDisplayState.CubeTypeDesired, saved.Cutout) = (CubeMaterial.CubeType.Kill, 0.5f); // a half faded-out wall
         Light lamp = Place(new GameObject("Lamp", typeof(Light)), new Vector3(0, 8, 12), Vector3.one).GetComponent<Light>();
         (lamp.intensity, lamp.color) = (3, Color.red);
         Place(Door("Door"), new Vector3(0, 0, 24), Vector3.one);
+        // The baked lightmaps: an ARGB32 colour map (alpha first), and an entry with no colour map.
+        Texture2D colour = new Texture2D(2, 1, TextureFormat.ARGB32, false);
+        colour.LoadRawTextureData(new byte[] { 10, 200, 100, 50, 20, 30, 40, 60 });
+        LightmapSettings.lightmaps = new[] { new LightmapData { lightmapColor = colour }, new LightmapData { lightmapDir = new Texture2D(2, 1, TextureFormat.ARGB32, false) } };
         LevelMetaData meta = new LevelMetaData { LevelName = "Tower", CreatorName = "Me", _steamFileID = 7, Version = 2, TimeForStars = new[] { 50f, 40f, 30f } };
         meta.LevelSprite = Sprite.Create(new Texture2D(4, 2, TextureFormat.ARGB32, false), new Rect(0, 0, 4, 2), Vector2.zero);
         string file = Path.Combine(Folder, "tower.chcl");
         SaveLoadManager.SaveAsByteArray(file, new LevelExportObject(meta, LevelMap.ScanScene(SceneManager.GetSceneByName("Level_Src"))));
         SceneManager.UnloadSceneAsync(SceneManager.GetSceneByName("Level_Src"));
+        LightmapSettings.lightmaps = new LightmapData[0];
         RunFrames(1);
 
         Import(file);
@@ -154,11 +161,14 @@ public class LevelImportTests : GameTest
         Assert.Equal(new Vector3(0, 2, -5), root.Find("Player").GetComponent<PlayerController>().transform.localPosition);
         Assert.Equal(new Vector3(10, 1, 30), root.Find("Floor").GetComponent<CubeMaterial>().transform.localScale);
         CubeMaterial wall = root.Find("Wall").GetComponent<CubeMaterial>();
-        Assert.Equal((new Vector3(4, 3, 12), CubeMaterial.CubeType.Kill), (wall.transform.localPosition, wall.CubeDisplayState.CubeTypeDesired));
+        Assert.Equal((new Vector3(4, 3, 12), CubeMaterial.CubeType.Kill, 0.5f), (wall.transform.localPosition, wall.CubeDisplayState.CubeTypeDesired, wall.Cutout));
         Assert.NotNull(wall.GetComponent<KillPlane>());
         Light light = root.Find("Lamp").GetComponent<Light>();
         Assert.Equal((3f, Color.red), (light.intensity, light.color));
         Assert.Equal(new Vector3(0, 0, 24), root.Find("Door").GetComponent<LevelEndDoor>().transform.localPosition);
+        // The colour map comes back at full exposure: its alpha bytes at 255, its colours untouched.
+        Assert.Equal(new byte[] { 255, 200, 100, 50, 255, 30, 40, 60 }, LightmapSettings.lightmaps[0].lightmapColor.GetRawTextureData());
+        Assert.Null(LightmapSettings.lightmaps[1].lightmapColor);
     }
 
     [Theory]

@@ -77,6 +77,10 @@ public class PlayerTests : LevelSceneTest
         Play(() => false, 30);
         _input.SetButton("Pull", false);
         Assert.True(wall.position.z - _player.transform.position.z < distance - 5f);
+        // The wall breaks while the hook holds it: the hook lets go and comes back.
+        Object.Destroy(wall.gameObject);
+        Assert.True(Play(() => _player.Hook.ActiveState == GrapplingHookState.Idle, 60));
+        Assert.False(_player.Hook.IsLocked);
 
         // Zones A, B (upside down) and C entered in turn: leaving C gives back B's gravity, the zone still around the player, then A's.
         Collider hitbox = (Collider)Child(_player, "GravityHitbox", typeof(BoxCollider));
@@ -90,5 +94,41 @@ public class PlayerTests : LevelSceneTest
         Assert.True(zones[1].GravityModifier.y > 0.99f);
         zones[1].gameObject.SendMessage("OnTriggerExit", hitbox);
         Assert.Equal(zones[0].GravityModifier, _player.PlayerData._gravityModifier);
+    }
+
+    // Falling past the lockout that leaving the ground starts, the player holding Jump beside a wall rides it.
+    [Fact]
+    public void PlayerHoldingJumpBesideAWall_RidesItOnceTheLockoutIsOver()
+    {
+        SO_Level level = Level("a");
+        StartManagers(Pack(level));
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        _player.WallRideColliders = new[] { (CapsuleCollider)Child(_player, "Side", typeof(CapsuleCollider)) };
+        _player.VaultLayerMask = LayerMask.GetMask("Default");
+        RunFrames(30);
+        Box<CubeMaterial>("Wall", _player.transform.position + new Vector3(0.5f, 0f, 0f), new Vector3(0.5f, 40f, 40f));
+        _input.SetButton("Jump", true);
+        bool rides = RunUntil(() => _player.ActiveState is PlayerWallRideState, 10);
+        _input.SetButton("Jump", false);
+        Assert.True(rides);
+    }
+
+    // Two of the level's propulsion zones: the player held in one, as the physics step reports it, sees that zone's vignette, which the idle zone leaves alone.
+    [Fact]
+    public void PlayerHeldInOneOfTwoPropulsionZones_SeesThatZonesVignette()
+    {
+        SO_Level level = Level("a");
+        StartManagers(Pack(level));
+        Assert.True(level.Launch());
+        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        PropulsionZone[] zones = { Box<PropulsionZone>("Zone", Vector3.zero, new Vector3(4f, 40f, 4f), true), Box<PropulsionZone>("Idle Zone", new Vector3(0f, 0f, 60f), new Vector3(4f, 40f, 4f), true) };
+        Collider body = _player.GetComponent<Collider>();
+        for (int i = 0; i < 30; i++)
+        {
+            zones[0].gameObject.SendMessage("OnTriggerStay", body);
+            RunUntil(() => false, 1);
+        }
+        Assert.Equal(zones[0].VignetteEffect, _player.PropulsionZoneEffect.DistanceMultiplier, 2);
     }
 }
