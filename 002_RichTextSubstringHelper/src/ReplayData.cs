@@ -163,8 +163,8 @@ public class ReplayData
 		TimeStampLevelData item = new TimeStampLevelData(targetPlayer, timeSinceStart);
 		if (!importantRecord && !item.HasActionThisFrame)
 		{
-			float num = 1f / 15f;
-			if (timeSinceStart - LastRecordedHistory.Last().TimeStamp < num)
+			float minRecordInterval = 1f / 15f;
+			if (timeSinceStart - LastRecordedHistory.Last().TimeStamp < minRecordInterval)
 			{
 				return;
 			}
@@ -174,18 +174,18 @@ public class ReplayData
 
 	public void ResetAt(PlayerController targetPlayer, float timeSinceStart)
 	{
-		int num = -1;
+		int cutIndex = -1;
 		for (int i = 0; i < LastRecordedHistory.Count; i++)
 		{
 			if (LastRecordedHistory[i].TimeStamp > timeSinceStart)
 			{
-				num = i;
+				cutIndex = i;
 				break;
 			}
 		}
-		if (num != -1)
+		if (cutIndex != -1)
 		{
-			LastRecordedHistory.RemoveRange(num, LastRecordedHistory.Count - num);
+			LastRecordedHistory.RemoveRange(cutIndex, LastRecordedHistory.Count - cutIndex);
 		}
 		else
 		{
@@ -247,12 +247,12 @@ public class ReplayData
 			Debug.Log("Can't find valid next Data Index");
 			return;
 		}
-		int num = ((nextDataIndex != _lastDataIndexDisplayed) ? _lastDataIndexDisplayed : (_lastDataIndexDisplayed - 1));
+		int previousDataIndex = ((nextDataIndex != _lastDataIndexDisplayed) ? _lastDataIndexDisplayed : (_lastDataIndexDisplayed - 1));
 		IList<TimeStampLevelData> validRecordHistory = GetValidRecordHistory(useLastRecorded);
-		TimeStampLevelData timeStampLevelData = ((nextDataIndex == 0) ? validRecordHistory[nextDataIndex] : validRecordHistory[num]);
-		TimeStampLevelData timeStampLevelData2 = validRecordHistory[nextDataIndex];
-		float t = Mathf.InverseLerp(timeStampLevelData.TimeStamp, timeStampLevelData2.TimeStamp, timeSinceStart);
-		targetTransform.position = new Vector3(Mathf.Lerp(timeStampLevelData.PlayerPos[0], timeStampLevelData2.PlayerPos[0], t), Mathf.Lerp(timeStampLevelData.PlayerPos[1], timeStampLevelData2.PlayerPos[1], t), Mathf.Lerp(timeStampLevelData.PlayerPos[2], timeStampLevelData2.PlayerPos[2], t));
+		TimeStampLevelData previousData = ((nextDataIndex == 0) ? validRecordHistory[nextDataIndex] : validRecordHistory[previousDataIndex]);
+		TimeStampLevelData nextData = validRecordHistory[nextDataIndex];
+		float t = Mathf.InverseLerp(previousData.TimeStamp, nextData.TimeStamp, timeSinceStart);
+		targetTransform.position = new Vector3(Mathf.Lerp(previousData.PlayerPos[0], nextData.PlayerPos[0], t), Mathf.Lerp(previousData.PlayerPos[1], nextData.PlayerPos[1], t), Mathf.Lerp(previousData.PlayerPos[2], nextData.PlayerPos[2], t));
 	}
 
 	public void ApplyRotation(ref Transform targetTransform, float timeSinceStart, bool useLastRecorded, int customDataIndex = -1)
@@ -263,17 +263,17 @@ public class ReplayData
 			Debug.Log("Can't find valid next Data Index");
 			return;
 		}
-		int num = ((nextDataIndex != _lastDataIndexDisplayed) ? _lastDataIndexDisplayed : (_lastDataIndexDisplayed - 1));
+		int previousDataIndex = ((nextDataIndex != _lastDataIndexDisplayed) ? _lastDataIndexDisplayed : (_lastDataIndexDisplayed - 1));
 		IList<TimeStampLevelData> validRecordHistory = GetValidRecordHistory(useLastRecorded);
-		TimeStampLevelData timeStampLevelData = ((nextDataIndex == 0) ? validRecordHistory[nextDataIndex] : validRecordHistory[num]);
-		TimeStampLevelData timeStampLevelData2 = validRecordHistory[nextDataIndex];
-		float t = Mathf.InverseLerp(timeStampLevelData.TimeStamp, timeStampLevelData2.TimeStamp, timeSinceStart);
-		targetTransform.rotation = new Quaternion(Mathf.Lerp(timeStampLevelData.CameraRotation[0], timeStampLevelData2.CameraRotation[0], t), Mathf.Lerp(timeStampLevelData.CameraRotation[1], timeStampLevelData2.CameraRotation[1], t), Mathf.Lerp(timeStampLevelData.CameraRotation[2], timeStampLevelData2.CameraRotation[2], t), Mathf.Lerp(timeStampLevelData.CameraRotation[3], timeStampLevelData2.CameraRotation[3], t));
+		TimeStampLevelData previousData = ((nextDataIndex == 0) ? validRecordHistory[nextDataIndex] : validRecordHistory[previousDataIndex]);
+		TimeStampLevelData nextData = validRecordHistory[nextDataIndex];
+		float t = Mathf.InverseLerp(previousData.TimeStamp, nextData.TimeStamp, timeSinceStart);
+		targetTransform.rotation = new Quaternion(Mathf.Lerp(previousData.CameraRotation[0], nextData.CameraRotation[0], t), Mathf.Lerp(previousData.CameraRotation[1], nextData.CameraRotation[1], t), Mathf.Lerp(previousData.CameraRotation[2], nextData.CameraRotation[2], t), Mathf.Lerp(previousData.CameraRotation[3], nextData.CameraRotation[3], t));
 	}
 
 	public void ApplyToPlayer(ref PlayerController targetPlayer, bool useLastRecorded, float timeSinceStart)
 	{
-		int num = -1;
+		int lastSnapIndex = -1;
 		if (!GetNextDataIndex(timeSinceStart, useLastRecorded, out var nextDataIndex))
 		{
 			OnReplayFinishPlaying?.Invoke();
@@ -283,26 +283,26 @@ public class ReplayData
 		Transform targetTransform = targetPlayer.transform;
 		ApplyPosition(ref targetTransform, timeSinceStart, useLastRecorded, nextDataIndex);
 		ApplyRotation(ref targetPlayer.PlayerCamRotationX, timeSinceStart, useLastRecorded, nextDataIndex);
-		int num2 = ((nextDataIndex != _lastDataIndexDisplayed) ? _lastDataIndexDisplayed : (_lastDataIndexDisplayed - 1));
+		int previousDataIndex = ((nextDataIndex != _lastDataIndexDisplayed) ? _lastDataIndexDisplayed : (_lastDataIndexDisplayed - 1));
 		IList<TimeStampLevelData> validRecordHistory = GetValidRecordHistory(useLastRecorded);
-		TimeStampLevelData timeStampLevelData = ((nextDataIndex == 0) ? validRecordHistory[nextDataIndex] : validRecordHistory[num2]);
-		TimeStampLevelData timeStampLevelData2 = validRecordHistory[nextDataIndex];
-		if (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp > 0f)
+		TimeStampLevelData previousData = ((nextDataIndex == 0) ? validRecordHistory[nextDataIndex] : validRecordHistory[previousDataIndex]);
+		TimeStampLevelData nextData = validRecordHistory[nextDataIndex];
+		if (nextData.TimeStamp - previousData.TimeStamp > 0f)
 		{
-			targetPlayer.GetComponent<Rigidbody>().velocity = new Vector3((timeStampLevelData2.PlayerPos[0] - timeStampLevelData.PlayerPos[0]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp), (timeStampLevelData2.PlayerPos[1] - timeStampLevelData.PlayerPos[1]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp), (timeStampLevelData2.PlayerPos[2] - timeStampLevelData.PlayerPos[2]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp));
-			targetPlayer.ActiveSpeed = new Vector3((timeStampLevelData2.PlayerPos[0] - timeStampLevelData.PlayerPos[0]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp), (timeStampLevelData2.PlayerPos[1] - timeStampLevelData.PlayerPos[1]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp), (timeStampLevelData2.PlayerPos[2] - timeStampLevelData.PlayerPos[2]) / (timeStampLevelData2.TimeStamp - timeStampLevelData.TimeStamp));
+			targetPlayer.GetComponent<Rigidbody>().velocity = new Vector3((nextData.PlayerPos[0] - previousData.PlayerPos[0]) / (nextData.TimeStamp - previousData.TimeStamp), (nextData.PlayerPos[1] - previousData.PlayerPos[1]) / (nextData.TimeStamp - previousData.TimeStamp), (nextData.PlayerPos[2] - previousData.PlayerPos[2]) / (nextData.TimeStamp - previousData.TimeStamp));
+			targetPlayer.ActiveSpeed = new Vector3((nextData.PlayerPos[0] - previousData.PlayerPos[0]) / (nextData.TimeStamp - previousData.TimeStamp), (nextData.PlayerPos[1] - previousData.PlayerPos[1]) / (nextData.TimeStamp - previousData.TimeStamp), (nextData.PlayerPos[2] - previousData.PlayerPos[2]) / (nextData.TimeStamp - previousData.TimeStamp));
 		}
 		for (int i = _lastDataIndexDisplayed; i < nextDataIndex; i++)
 		{
 			if (validRecordHistory[i].IsShooting)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionShoot);
-				num = i;
+				lastSnapIndex = i;
 			}
 			if (validRecordHistory[i].IsHookLaunch)
 			{
 				_actionToForce.Add(targetPlayer.ActivePlayerState.ActionHook);
-				num = i;
+				lastSnapIndex = i;
 			}
 			if (validRecordHistory[i].IsHookJumping)
 			{
@@ -346,16 +346,16 @@ public class ReplayData
 			}
 			if (!string.IsNullOrWhiteSpace(validRecordHistory[i].NextLevelToLoadID))
 			{
-				int num3 = Mathf.Min(nextDataIndex + 1, validRecordHistory.Count - 1);
-				ForceLoadNextLevel(validRecordHistory[i].NextLevelToLoadID, num3, validRecordHistory[num3].TimeStamp);
+				int nextLoadIndex = Mathf.Min(nextDataIndex + 1, validRecordHistory.Count - 1);
+				ForceLoadNextLevel(validRecordHistory[i].NextLevelToLoadID, nextLoadIndex, validRecordHistory[nextLoadIndex].TimeStamp);
 				return;
 			}
 		}
 		_lastDataIndexDisplayed = nextDataIndex;
-		if (num != -1)
+		if (lastSnapIndex != -1)
 		{
-			targetPlayer.transform.position = new Vector3(validRecordHistory[num].PlayerPos[0], validRecordHistory[num].PlayerPos[1], validRecordHistory[num].PlayerPos[2]);
-			targetPlayer.PlayerCamRotationX.rotation = new Quaternion(validRecordHistory[num].CameraRotation[0], validRecordHistory[num].CameraRotation[1], validRecordHistory[num].CameraRotation[2], validRecordHistory[num].CameraRotation[3]);
+			targetPlayer.transform.position = new Vector3(validRecordHistory[lastSnapIndex].PlayerPos[0], validRecordHistory[lastSnapIndex].PlayerPos[1], validRecordHistory[lastSnapIndex].PlayerPos[2]);
+			targetPlayer.PlayerCamRotationX.rotation = new Quaternion(validRecordHistory[lastSnapIndex].CameraRotation[0], validRecordHistory[lastSnapIndex].CameraRotation[1], validRecordHistory[lastSnapIndex].CameraRotation[2], validRecordHistory[lastSnapIndex].CameraRotation[3]);
 		}
 		for (int j = 0; j < _actionToForce.Count; j++)
 		{

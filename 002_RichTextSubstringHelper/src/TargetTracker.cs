@@ -40,13 +40,13 @@ public class TargetTracker : MonoBehaviour
 	{
 		for (int i = 0; i < _targets.Count; i++)
 		{
-			Vector3 vector = _targets[i].transform.position - LookCam.transform.position;
-			float num = Vector3.Angle(LookCam.transform.forward, vector.normalized);
-			if (num < 180f)
+			Vector3 toTarget = _targets[i].transform.position - LookCam.transform.position;
+			float angle = Vector3.Angle(LookCam.transform.forward, toTarget.normalized);
+			if (angle < 180f)
 			{
-				Vector3 vector2 = Vector3.ProjectOnPlane(vector, -LookCam.transform.forward);
-				_pointers[i].transform.localRotation = Quaternion.AngleAxis(Vector3.SignedAngle(LookCam.transform.up, vector2.normalized, LookCam.transform.forward), _targets[i].transform.forward);
-				_pointers[i].alpha = Mathf.Lerp(0f, 1f, Mathf.InverseLerp(LookCam.fieldOfView * minFOV, LookCam.fieldOfView * maxFOV, num));
+				Vector3 toTargetOnScreen = Vector3.ProjectOnPlane(toTarget, -LookCam.transform.forward);
+				_pointers[i].transform.localRotation = Quaternion.AngleAxis(Vector3.SignedAngle(LookCam.transform.up, toTargetOnScreen.normalized, LookCam.transform.forward), _targets[i].transform.forward);
+				_pointers[i].alpha = Mathf.Lerp(0f, 1f, Mathf.InverseLerp(LookCam.fieldOfView * minFOV, LookCam.fieldOfView * maxFOV, angle));
 				ParticleSystem.MainModule main = _pointers[i].GetComponentInChildren<ParticleSystem>().main;
 				main.startColor = main.startColor.color.SetAlpha(_pointers[i].alpha * 0.3f);
 				continue;
