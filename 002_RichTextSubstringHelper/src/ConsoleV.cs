@@ -79,7 +79,7 @@ public class ConsoleV : GenericSingleton<ConsoleV>
     private bool _isOpen, _needReselect,
         _isDisplayingPP, _isDisplayingFPS,
         _isForcingUIAlpha, _isForcingTimerAlpha, _isForcingReplayNameAlpha;
-    private void ShowKeyboard(string osef)
+    private void ShowKeyboard(string selectedText)
     {
         SwitchKeyboardOpen.ShowKeyboard(InputField);
     }
@@ -123,9 +123,9 @@ public class ConsoleV : GenericSingleton<ConsoleV>
         public FunctionScope SecurityLevel;
         public bool ShowInPreview = true;
 
-        public ConsoleFunctionAttribute(FunctionScope secu = FunctionScope.None, bool showInPreview = true)
+        public ConsoleFunctionAttribute(FunctionScope securityLevel = FunctionScope.None, bool showInPreview = true)
         {
-            SecurityLevel = secu;
+            SecurityLevel = securityLevel;
             ShowInPreview = showInPreview;
         }
     }
@@ -1047,7 +1047,7 @@ public class ConsoleV : GenericSingleton<ConsoleV>
     }
 
     [ConsoleFunction(FunctionScope.Debug, true)]
-    void ForceStars(string[] usused)
+    void ForceStars(string[] unused)
     {
         ActiveCheats.ForceStarsDisplay = !ActiveCheats.ForceStarsDisplay;
 

@@ -305,17 +305,17 @@ public class LevelData
             DateBestTime = DateTime.UtcNow;
             BestTime = newTime;
 
-            var leventData = targetPack.GetLevelFromID(LevelUniqueID, 0);
-            if (leventData != null)
+            var level = targetPack.GetLevelFromID(LevelUniqueID, 0);
+            if (level != null)
             {
-                StarsHighest = Mathf.Max(StarsHighest, leventData.GetStarsUnlocked(BestTime));
+                StarsHighest = Mathf.Max(StarsHighest, level.GetStarsUnlocked(BestTime));
             }
 
             Debug.Log("Level " + ToString() + " new best time => " + BestTime);
 
 
-            int nexPackStar = targetPack.GetPackStarsUnlocked(true);
-            GameManager.UpdateStarCount(targetPack, oldPackStar, nexPackStar);
+            int newPackStar = targetPack.GetPackStarsUnlocked(true);
+            GameManager.UpdateStarCount(targetPack, oldPackStar, newPackStar);
         }
     }
 

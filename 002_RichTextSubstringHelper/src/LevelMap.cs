@@ -250,10 +250,10 @@ public class LevelMap
     {
         for (var i = 0; i < AllRootObjects.Count; i++)
         {
-            var toto = AllRootObjects[i].FindObjectInSelfOrChildren(goInstanceID);
-            if (toto != null)
+            var found = AllRootObjects[i].FindObjectInSelfOrChildren(goInstanceID);
+            if (found != null)
             {
-                return toto;
+                return found;
             }
         }
 

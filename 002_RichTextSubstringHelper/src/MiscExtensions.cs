@@ -276,8 +276,8 @@ public static class MiscExtensions
         return member.DeclaringType.GetMember(memberName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy | BindingFlags.GetProperty | BindingFlags.SetProperty).Length > 0;
     }
 
-    public static string GetAfterLast(this string sauce, string lastCharacter)
+    public static string GetAfterLast(this string source, string lastCharacter)
     {
-        return sauce.Substring(sauce.LastIndexOf(lastCharacter) + 1);
+        return source.Substring(source.LastIndexOf(lastCharacter) + 1);
     }
 }

@@ -654,9 +654,9 @@ public class PropulzoneSerializer : GOSerializer
     /// </summary>
     public override GameObject DeSerialize(GOSerializer obj, Transform parent)
     {
-        var cybeHookPlayer = base.DeSerialize(obj, parent).GetComponent<PropulsionZone>();
-        EnumerateValidFields<PropulsionZone>(cybeHookPlayer,ApplyFieldToObject);
-        return cybeHookPlayer.gameObject;
+        var propulsionZone = base.DeSerialize(obj, parent).GetComponent<PropulsionZone>();
+        EnumerateValidFields<PropulsionZone>(propulsionZone,ApplyFieldToObject);
+        return propulsionZone.gameObject;
     }
 }
 

@@ -19,16 +19,16 @@ public class StoryFlowDLC : StoryFlowNormal
     protected override void OnStarCountChange(Levelpack levelpackTarget, int beforeStars, int afterStars)
     {
         base.OnStarCountChange(levelpackTarget, beforeStars, afterStars);
-        var test = GenericSingleton<StoryManager>.Instance.GetTargetStoryProgression(StoryKeys.Main);
-        var test2 = GenericSingleton<StoryManager>.Instance.GetTargetStoryProgression(StoryKeys.DLC_01);
+        var mainProgression = GenericSingleton<StoryManager>.Instance.GetTargetStoryProgression(StoryKeys.Main);
+        var dlcProgression = GenericSingleton<StoryManager>.Instance.GetTargetStoryProgression(StoryKeys.DLC_01);
 
         if (levelpackTarget.PackTag == StoryKeys.DLC_01)
         {
-            int myIndex = test2.RequestedIndex;
+            int myIndex = dlcProgression.RequestedIndex;
             int unlockIndex = CheckLevelPackForUnlocks(levelpackTarget, beforeStars, afterStars);
 
             myIndex = myIndex > unlockIndex ? unlockIndex : myIndex;
-            test2.SafeSetRequestedIndex(myIndex);
+            dlcProgression.SafeSetRequestedIndex(myIndex);
         }
         
     }

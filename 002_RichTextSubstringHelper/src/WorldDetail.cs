@@ -287,10 +287,10 @@ public class WorldDetail
     {
         if (GetInstantiatedLevelList.Count == 0)
             return 3;
-        var enu = GetInstantiatedLevelList.Where(a => !a.IsUnlockable && a.DisplayOnStageSelect);
-        if (enu.Count() == 0)
+        var shownLevels = GetInstantiatedLevelList.Where(a => !a.IsUnlockable && a.DisplayOnStageSelect);
+        if (shownLevels.Count() == 0)
             return 0;
-        return enu.Min(a => a.GetStarsUnlocked());
+        return shownLevels.Min(a => a.GetStarsUnlocked());
     }
 
     public bool AreAllCollectibleUnlocked()
