@@ -171,7 +171,7 @@ public class AchievementData
 			return;
 		if (!_allFieldsDico.ContainsKey(nameOfVariable))
 			return;
-		_allFieldsDico[nameOfVariable].SetValue(this, (float) value);
+		_allFieldsDico[nameOfVariable].SetValue(this, value);
 		if (forceUpdate)
 			SendData(nameOfVariable, (float) _allFieldsDico[nameOfVariable].GetValue(this));
 	}

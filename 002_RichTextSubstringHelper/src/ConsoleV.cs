@@ -1366,7 +1366,7 @@ public class ConsoleV : GenericSingleton<ConsoleV>
     {
         string[] p = StandaloneFileBrowser.OpenFilePanel("Load CyberHook Custom Level",
             "",
-            new[] { new ExtensionFilter("CyberHook Custom Level", "chcl") },
+            new[] { new ExtensionFilter("CyberHook Custom Level", LevelExporter.LevelFileExtension) },
             false);
 
         if (p.Length == 0)

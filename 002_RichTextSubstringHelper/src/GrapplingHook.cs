@@ -832,7 +832,7 @@ public class GrapplingHook : MonoBehaviour
 		Vector3 pointRelative = pointAfter + Vector3.Project(point - pointAfter, pointBefore - pointAfter);
 
 		Debug.DrawLine(point, pointRelative, Color.white);
-		if (!Physics.Linecast(pointAfter, pointBefore, CollisionMask & ~(1 << LayerMask.NameToLayer("GoThrough"))) && !Physics.Linecast(point + (((Vector3)point) - pointRelative) * .01f, pointRelative, CollisionMask & ~(1 << LayerMask.NameToLayer("GoThrough"))))
+		if (!Physics.Linecast(pointAfter, pointBefore, CollisionMask & ~(1 << LayerMask.NameToLayer("GoThrough"))) && !Physics.Linecast(point + (point - pointRelative) * .01f, pointRelative, CollisionMask & ~(1 << LayerMask.NameToLayer("GoThrough"))))
 		{
 			return false;
 		}

@@ -32,8 +32,8 @@ public class KeyboardTypeCondition : MonoBehaviour
 
 	private bool IsKeyboardAZERTY()
 	{
-		// A capacity of 9 matches KL_NAMELENGTH: eight hex characters plus a terminator.
-		StringBuilder stringBuilder = new StringBuilder(9);
+		// KL_NAMELENGTH: eight hex characters plus a terminator.
+		StringBuilder stringBuilder = new StringBuilder(KL_NAMELENGTH);
 		GetKeyboardLayoutName(stringBuilder);
 		string text = stringBuilder.ToString();
 		if (text == "0000080C" || text == "00000813" || text == "0001080C" || text == "0000040C" || text == "00020401")

@@ -61,7 +61,7 @@ public class MainManager : GenericSingleton<MainManager>
         Shader.DisableKeyword("REFLECTION_OFF");//Keyword for tweaks
         Shader.EnableKeyword("REFLECTION_ON");
 
-        Debug.LogFormat("Start game with data version \"{0}\" and leaderboard version \"{1}\"", "1.1.0", "1.0");
+        Debug.LogFormat("Start game with data version \"{0}\" and leaderboard version \"{1}\"", GameData.GameVersion, GameData.LeaderboardVersion);
 
         Application.backgroundLoadingPriority = ThreadPriority.Normal;
 

@@ -182,7 +182,7 @@ public class NumeroBossControllerPhase3 : NumeroBossController
                 break;
         }
 
-        _playerDPS = (float)_queueHitTS.Count / _playerDPSWindow;
+        _playerDPS = _queueHitTS.Count / _playerDPSWindow;
     }
 
     private float CalculateDamageTaken()

@@ -125,7 +125,7 @@ public class OptionField_Control : OptionFieldUI<Button>
         k = OptionManager.GetActionElementMapsForAction(ControllerType.Keyboard, ActionName).Where(a => a.axisContribution == AxisContribution).ToArray();
         
 
-        ActionElementMap[] asd = GameManager.ActiveRewiredPlayer.controllers.maps.ElementMapsWithAction(ActionName).Where(a => a.controllerMap.controllerType is ControllerType.Mouse or ControllerType.Keyboard).ToArray();
+        ActionElementMap[] mouseAndKeyboardMaps = GameManager.ActiveRewiredPlayer.controllers.maps.ElementMapsWithAction(ActionName).Where(a => a.controllerMap.controllerType is ControllerType.Mouse or ControllerType.Keyboard).ToArray();
 
         _contextPrimaryKeyboard = new InputMapper.Context
         {

@@ -83,7 +83,7 @@ public class PlayerGroundedState : PlayerState
         if (PlayerData._hasReleasedVault )
             PlayerData._canVault = true;
 
-          ((MonoBehaviour)_PlayerControllerTarget.GetSoundList["character_footsteps"]).gameObject.SetActive(IsGrounded);
+          _PlayerControllerTarget.GetSoundList["character_footsteps"].gameObject.SetActive(IsGrounded);
         _PlayerControllerTarget.GunAnimator.SetFloat("MoveSpeedPercent", _activeSpeed.magnitude / GroundedSpeed);
     }
 

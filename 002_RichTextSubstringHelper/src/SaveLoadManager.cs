@@ -216,7 +216,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
         if (data == null)
         {
-            Debug.LogWarning("Failed to deserialize GameData @" + SavePath + "/CyberHook/GameData.shd!\nCreating a new one.");
+            Debug.LogWarning("Failed to deserialize GameData @" + SavePath + PlayerSavePath + "!\nCreating a new one.");
 
             data = new GameData();
             data.LanguageEnum = LanguageInitializer.systemDefault;
