@@ -10,11 +10,11 @@ namespace UnityEditor
 namespace UnityEditor.SceneManagement
 {
     // Keeps the namespace that the game names in a using.
-    internal static class Namespace { }
+    internal static class NamespaceAnchor { }
 }
 
 namespace UnityEditor.Localization
 {
     // Keeps the namespace that the game names in a using.
-    internal static class Namespace { }
+    internal static class NamespaceAnchor { }
 }

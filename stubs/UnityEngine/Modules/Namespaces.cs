@@ -2,23 +2,23 @@
 namespace UnityEngine.Animations
 {
     // Keeps the namespace that the game names in a using.
-    internal static class Namespace { }
+    internal static class NamespaceAnchor { }
 }
 
 namespace UnityEngine.Playables
 {
     // Keeps the namespace that the game names in a using.
-    internal static class Namespace { }
+    internal static class NamespaceAnchor { }
 }
 
 namespace UnityEngine.VFX
 {
     // Keeps the namespace that the game names in a using.
-    internal static class Namespace { }
+    internal static class NamespaceAnchor { }
 }
 
 namespace UnityEngine.Localization.Tables
 {
     // Keeps the namespace that the game names in a using.
-    internal static class Namespace { }
+    internal static class NamespaceAnchor { }
 }
