@@ -107,7 +107,7 @@ public class PlayerState : CharacterState
 	}
 	public virtual bool InputTestWallRideStart()
 	{
-		return PlayerData._rewiredPlayer.GetButton( "Jump" ) && _PlayerControllerTarget.AllowMovement && !this.GetState<PlayerWallRideState>().CanWallride();
+		return PlayerData._rewiredPlayer.GetButton( "Jump" ) && _PlayerControllerTarget.AllowMovement && !this.GetState<PlayerWallRideState>().IsInWallRideLockout();
 	}
 	public virtual bool InputTestWallRideStop()
 	{

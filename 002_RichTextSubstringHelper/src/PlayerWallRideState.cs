@@ -4,7 +4,7 @@
  * the colliders again, refreshes the normal, and applies wall attraction, drag and camera-relative
  * input, capped by the grounded state's speed curve. The shared _vaultNormal feeds movement,
  * camera roll and pushback. Leaving the state hands control to the grounded state, or pushes the
- * player off the wall into the airborne state, and stamps a time that CanWallride compares
+ * player off the wall into the airborne state, and stamps a time that IsInWallRideLockout compares
  * against.
  */
 using UnityEngine;
@@ -283,7 +283,7 @@ public class PlayerWallRideState : PlayerState
 		_wallRideLockoutTS = Time.realtimeSinceStartup;
 	}
 
-	public bool CanWallride()
+	public bool IsInWallRideLockout()
 	{
 		// True while fewer than WallRideLockoutDelay seconds have passed since the last
 		// WallRideLockOut.
