@@ -32,8 +32,8 @@ public class DialogTests : GameTest
         Assert.False(language.KeyExists("lonely"));
     }
 
-    [Fact]
-    public void Dialog_OfTwoLines_HoldsOnTheBlockingLine_ThenTheSubmitTypesTheNextOneToItsEndEventAndCloses()
+    // The game manager started, and a speaker without typing sounds.
+    static DialogSpeaker StartManagersAndSpeaker()
     {
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
@@ -41,6 +41,13 @@ public class DialogTests : GameTest
         managers.SetActive(true);
         DialogSpeaker speaker = ScriptableObject.CreateInstance<DialogSpeaker>();
         speaker.TypingSoundEvents = new DialogSpeaker.TypingData[0];
+        return speaker;
+    }
+
+    [Fact]
+    public void Dialog_OfTwoLines_HoldsOnTheBlockingLine_ThenTheSubmitTypesTheNextOneToItsEndEventAndCloses()
+    {
+        DialogSpeaker speaker = StartManagersAndSpeaker();
         DialogLine first = Line(speaker, "Hello", true);
         first.NextLines = new[] { Line(speaker, "Press <sprite=0> to go", false, "Done") };
 
@@ -82,12 +89,7 @@ public class DialogTests : GameTest
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         try
         {
-            GameObject managers = new GameObject("Managers");
-            managers.SetActive(false);
-            AddGameManager(managers, ScriptableObject.CreateInstance<Levelpack>());
-            managers.SetActive(true);
-            DialogSpeaker speaker = ScriptableObject.CreateInstance<DialogSpeaker>();
-            speaker.TypingSoundEvents = new DialogSpeaker.TypingData[0];
+            DialogSpeaker speaker = StartManagersAndSpeaker();
             GameObject box = new GameObject("Dialog");
             GameObject textObject = new GameObject("Text", typeof(RectTransform));
             textObject.transform.SetParent(box.transform);

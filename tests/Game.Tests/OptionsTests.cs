@@ -72,10 +72,10 @@ public class OptionsTests : GameTest
     static T Field<T>(OptionPanel_Dynamic panel, string name) where T : OptionFieldBase
         => panel.GetComponentsInChildren<T>(true).Single(f => f.TargetFieldInfo.Name == name);
 
-    [Fact]
-    public void OptionsChangedInTheMenuAndApplied_TakeEffect_AndAreLoadedAgainAtTheNextStart()
+    // The managers and the game manager started, the options menu opened.
+    static OptionPanel_Dynamic OpenOptionsMenu(out PostProcessProfile world)
     {
-        PostProcessProfile world = SaveLoadTests.StartManagers();
+        world = SaveLoadTests.StartManagers();
         GameObject game = new GameObject("Game");
         game.SetActive(false);
         AddGameManager(game, ScriptableObject.CreateInstance<Levelpack>());
@@ -83,6 +83,13 @@ public class OptionsTests : GameTest
         OptionPanel_Dynamic panel = OptionsMenu();
         Assert.True(RunUntil(() => panel.FirstSelected != null));
         panel.Open();
+        return panel;
+    }
+
+    [Fact]
+    public void OptionsChangedInTheMenuAndApplied_TakeEffect_AndAreLoadedAgainAtTheNextStart()
+    {
+        OptionPanel_Dynamic panel = OpenOptionsMenu(out PostProcessProfile world);
 
         // The player picks French on the first tab: the language changes at once, the saved options not yet.
         Field<OptionField_Enum>(panel, nameof(GameData.LanguageEnum)).TargetSelectable.value = (int)OptionEnums.AvailableLanguages.fr;
@@ -117,14 +124,7 @@ public class OptionsTests : GameTest
     [Fact]
     public void PlayerNameTypedInTheMenu_KeepsItsHyphens_AndLosesTheCharactersNotAllowed()
     {
-        SaveLoadTests.StartManagers();
-        GameObject game = new GameObject("Game");
-        game.SetActive(false);
-        AddGameManager(game, ScriptableObject.CreateInstance<Levelpack>());
-        game.SetActive(true);
-        OptionPanel_Dynamic panel = OptionsMenu();
-        Assert.True(RunUntil(() => panel.FirstSelected != null));
-        panel.Open();
+        OptionPanel_Dynamic panel = OpenOptionsMenu(out _);
 
         Field<OptionField_String>(panel, nameof(GameData.DisplayedPlayerName)).TargetSelectable.text = "Jean-Luc; the 2nd";
         panel.ApplyModification();

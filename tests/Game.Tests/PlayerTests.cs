@@ -38,13 +38,19 @@ public class PlayerTests : LevelSceneTest
         return component;
     }
 
-    [Fact]
-    public void PlayerFromInput_LandsWalksJumpsAirDashesOnce_IsPulledByTheHookToAWall_AndLeavesNestedGravityZones()
+    // A level launched, its player falling with the input on.
+    void LaunchLevel()
     {
         SO_Level level = Level("a");
         StartManagers(Pack(level));
         Assert.True(level.Launch());
         Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+    }
+
+    [Fact]
+    public void PlayerFromInput_LandsWalksJumpsAirDashesOnce_IsPulledByTheHookToAWall_AndLeavesNestedGravityZones()
+    {
+        LaunchLevel();
         // The level's ground and a wall ahead, on the layer the ground check and the hook collide with.
         _floor = Box<BoxCollider>("Floor", new Vector3(0f, -1f, 0f), new Vector3(200f, 1f, 200f));
         _player.GroundCheck.GroundMask = _player.Hook.CollisionMask = LayerMask.GetMask("Default");
@@ -100,10 +106,7 @@ public class PlayerTests : LevelSceneTest
     [Fact]
     public void PlayerHoldingJumpBesideAWall_RidesItOnceTheLockoutIsOver()
     {
-        SO_Level level = Level("a");
-        StartManagers(Pack(level));
-        Assert.True(level.Launch());
-        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        LaunchLevel();
         _player.WallRideColliders = new[] { (CapsuleCollider)Child(_player, "Side", typeof(CapsuleCollider)) };
         _player.VaultLayerMask = LayerMask.GetMask("Default");
         RunFrames(30);
@@ -118,10 +121,7 @@ public class PlayerTests : LevelSceneTest
     [Fact]
     public void PlayerHeldInOneOfTwoPropulsionZones_SeesThatZonesVignette()
     {
-        SO_Level level = Level("a");
-        StartManagers(Pack(level));
-        Assert.True(level.Launch());
-        Assert.True(RunUntil(() => Animate(() => _player != null && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        LaunchLevel();
         PropulsionZone[] zones = { Box<PropulsionZone>("Zone", Vector3.zero, new Vector3(4f, 40f, 4f), true), Box<PropulsionZone>("Idle Zone", new Vector3(0f, 0f, 60f), new Vector3(4f, 40f, 4f), true) };
         Collider body = _player.GetComponent<Collider>();
         for (int i = 0; i < 30; i++)
