@@ -13,7 +13,7 @@ public class PlayerTests : LevelSceneTest
         for (int i = 0; i < frames && !condition(); i++)
         {
             if (_player.transform.position.y - _floor.bounds.max.y <= _player.GroundCheck.GroundDistance) _player.GroundCheck.gameObject.SendMessage("OnTriggerStay", _floor);
-            RunUntil(() => false, 1);
+            RunFrames(1);
         }
         return condition();
     }
@@ -127,7 +127,7 @@ public class PlayerTests : LevelSceneTest
         for (int i = 0; i < 30; i++)
         {
             zones[0].gameObject.SendMessage("OnTriggerStay", body);
-            RunUntil(() => false, 1);
+            RunFrames(1);
         }
         Assert.Equal(zones[0].VignetteEffect, _player.PropulsionZoneEffect.DistanceMultiplier, 2);
     }
