@@ -81,6 +81,25 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
     private static BinaryFormatter _binFormat = new BinaryFormatter();
 
+    // Resolves only the types the game's data is made of: its own and the engine's, primitives, strings, dates,
+    // and arrays and generic collections of them; a downloaded file naming any other type is refused.
+    private sealed class SaveDataBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (IsSaveDataType(type)) return type;
+            throw new System.Runtime.Serialization.SerializationException("Type not allowed in downloaded data: " + typeName);
+        }
+
+        private static bool IsSaveDataType(Type type) =>
+            type != null && !typeof(Delegate).IsAssignableFrom(type) &&
+            (type.IsArray ? IsSaveDataType(type.GetElementType())
+            : type.IsGenericType && type.Namespace == "System.Collections.Generic" ? Array.TrueForAll(type.GetGenericArguments(), IsSaveDataType)
+            : type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(DateTime)
+              || type.Assembly == typeof(SaveLoadManager).Assembly || type.Assembly == typeof(Vector3).Assembly);
+    }
+
     /// <typeparam name="T">Type of object you want to convert to ByteArray</typeparam>
     public static byte[] ConvertToByteArray<T>(T obj)
     {
@@ -241,13 +260,13 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
         if (!DirectoryExistsOverride(customPath)) CreateDirectoryOverride(customPath);
 
-        using var saveStream = GetStreamOverride(customPath + LevelNameString.Replace("{0}", dataToSave + customName), FileMode.OpenOrCreate, FileAccess.ReadWrite);
+        using var saveStream = GetStreamOverride(customPath + LevelNameString.Replace("{0}", dataToSave + customName), FileMode.Create, FileAccess.ReadWrite);
         _binFormat.Serialize(saveStream, dataToSave); // File written here
     }
     
     /// <returns>Path to the newly saved replay !</returns>
     public string SaveReplayData(ReplayData dataToSave) 
-        => SaveReplayData(dataToSave, SavePath);
+        => SaveReplayData(dataToSave, ReplaySaveRoot);
 
     public string SaveReplayData(ReplayData dataToSave, string customPath) 
         => SaveReplayDataAs(dataToSave, "", customPath + ReplaySaveFolderPath);
@@ -260,7 +279,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
         if (!DirectoryExistsOverride(customPath)) CreateDirectoryOverride(customPath);
 
-        using var saveStream = GetStreamOverride(customPath + ReplayNameString.Replace("{0}", dataToSave + customName), FileMode.OpenOrCreate, FileAccess.ReadWrite);
+        using var saveStream = GetStreamOverride(customPath + ReplayNameString.Replace("{0}", dataToSave + customName), FileMode.Create, FileAccess.ReadWrite);
         var objToWrite = ZipObject(dataToSave);
         saveStream.Write(objToWrite, 0, objToWrite.Length); // File written here
 
@@ -386,7 +405,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
         {
             try
             {
-                achievementData = ParseByteArray<AchievementData>(LoadByteArray(filePath, -1L));
+                achievementData = ParseByteArray<AchievementData>(LoadByteArray(filePath, -1L)) ?? new AchievementData();
             }
             catch (Exception ex)
             {
@@ -509,7 +528,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
             
             if (containing.Length == 0 ||
                 path.Contains(containing) &&
-                !path.Contains(NOTcontaining)) {
+                (NOTcontaining.Length == 0 || !path.Contains(NOTcontaining))) {
                 allActiveTasks.Add(DeserializeData(path, isLevelData));
                 
                 if (allActiveTasks.Count == 2) {
@@ -712,7 +731,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
         if (!DirectoryExistsOverride(PathTo)) CreateDirectoryOverride(PathTo);
 
-        using (Stream destinationStream = GetStreamOverride(PathTo + PathFrom.Substring(PathFrom.LastIndexOf("\\"), PathFrom.Length - PathFrom.LastIndexOf("\\")), FileMode.OpenOrCreate, FileAccess.Write))
+        using (Stream destinationStream = GetStreamOverride(PathTo + PathFrom.Substring(PathFrom.LastIndexOf("\\"), PathFrom.Length - PathFrom.LastIndexOf("\\")), FileMode.Create, FileAccess.Write))
         using (Stream sourceStream = GetStreamOverride(PathFrom, FileMode.Open, FileAccess.Read)) 
         {
             _binFormat.Serialize(destinationStream, 
@@ -738,7 +757,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
         
         if (!DirectoryExistsOverride(SavePath + PDP_SaveLocation))  CreateDirectoryOverride(SavePath + PDP_SaveLocation);
 
-        using var saveStream = GetStreamOverride(SavePath + PDP_SaveLocation + customName + ".pdp", FileMode.OpenOrCreate, FileAccess.ReadWrite);
+        using var saveStream = GetStreamOverride(SavePath + PDP_SaveLocation + customName + ".pdp", FileMode.Create, FileAccess.ReadWrite);
         _binFormat.Serialize(saveStream, dataToSave); // File written here
         saveStream.Close();
 
@@ -860,7 +879,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
     /// <param name="filePathsToZip">List of files to zip</param>
     /// <param name="directoriesToZip">List of directories to include in archive</param>
     public void ZipPackFiles(string destinationPath, string archiveName, string[] filePathsToZip, string[] directoriesToZip) {
-        Stream destinationStream = GetStreamOverride(destinationPath + archiveName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+        Stream destinationStream = GetStreamOverride(destinationPath + archiveName, FileMode.Create, FileAccess.ReadWrite);
         using ( ZipFile zip = new ZipFile(archiveName) )
         {
             zip.AlternateEncoding            = Encoding.UTF8;
@@ -933,7 +952,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
         {
             using (MemoryStream memory = new MemoryStream(downloadFile.downloadHandler.data))
             {
-                callback.Invoke((T)_binFormat.Deserialize(memory));
+                callback.Invoke((T)new BinaryFormatter { Binder = new SaveDataBinder() }.Deserialize(memory));
                 yield break;
             }
 
@@ -941,6 +960,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
         catch (Exception ex)
         {
             Debug.LogError(ex);
+            callback.Invoke(null);
         }
     }
     
@@ -1033,7 +1053,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
             CreateDirectoryOverride(fullPath.Substring(0, fullPath.LastIndexOf("/")));
         }
 
-        using var saveStream = GetStreamOverride(fullPath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+        using var saveStream = GetStreamOverride(fullPath, FileMode.Create, FileAccess.ReadWrite);
         if (compress) {
             var objToWrite = ZipObject(objToSave);
             saveStream.Write(objToWrite, 0, objToWrite.Length); // File written here
@@ -1061,7 +1081,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
     }
     
     public static void TryCopyOldGameData() {
-        if (Directory.Exists(Application.dataPath + "/CyberHook")) {
+        if (SavePath != Application.dataPath && Directory.Exists(Application.dataPath + "/CyberHook")) {
             Debug.Log("Found old save directory => copying files");
             DirectoryCopy(Application.dataPath + "/CyberHook", SavePath + "/CyberHook", true);
             Directory.Delete(Application.dataPath + "/CyberHook", true);

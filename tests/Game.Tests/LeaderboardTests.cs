@@ -102,8 +102,14 @@ public class LeaderboardTests : LevelSceneTest
         entry = Assert.Single(detail.GlobalLeaderboard.GetComponentsInChildren<LeaderboardEntry>(true));
         Assert.Same(entry.ButtonSelf, detail.GlobalLeaderboard.ParentSelectable.navigation.selectOnDown);
 
-        // Its first click downloads the replay, the second plays it (the button wired as in the prefab: the stand-in's events keep only listeners added at run time).
+        // Its click downloads the replay, the next plays it (the button wired as in the prefab: the stand-in's events keep only listeners added at run time);
+        // while the server has lost the file, the download fails and the button comes back for another try.
+        string replayFile = Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(Application.persistentDataPath, "BrainCloud"), "*", System.IO.SearchOption.AllDirectories));
+        System.IO.File.Move(replayFile, replayFile + ".lost");
         entry.ButtonSelf.onClick.AddListener(entry.OnClickAction);
+        entry.ButtonSelf.onClick.Invoke();
+        Assert.True(RunUntil(() => entry.DownloadButton.activeSelf && !entry.Loading.activeSelf));
+        System.IO.File.Move(replayFile + ".lost", replayFile);
         entry.ButtonSelf.onClick.Invoke();
         Assert.True(RunUntil(() => entry.ViewButton.activeSelf));
         entry.ButtonSelf.onClick.Invoke();
