@@ -184,7 +184,7 @@ public abstract class ALevelBehavior
     /// Triggersed on speed cheat detection
     /// If detected, it reports the suspicious time by mail
     /// </summary>
-    void OnCheatDetected(float gameTime, float realTime)
+    async void OnCheatDetected(float gameTime, float realTime)
     {
         // Anti multiple calls of this function if the game lag spikes
         if (Time.time - _safetyTimeSent < 10f)
@@ -194,7 +194,7 @@ public abstract class ALevelBehavior
         _safetyTimeSent = Time.time;
 
         string declaredIP = "none found";
-        try { declaredIP = new WebClient().DownloadString("http://icanhazip.com"); } catch (Exception e) { throw e; }
+        try { declaredIP = await new WebClient().DownloadStringTaskAsync("http://icanhazip.com"); } catch (Exception) { }
 
         string additionalInfo = $"Suspicious time detected => T:{gameTime} DT:{realTime} / Diff:{gameTime - realTime} \n" +
             $"Ingame Name {OptionManager.GameDataLoaded.DisplayedName} / GS id {OptionManager.GameDataLoaded.UniquePlayerID} / Discord Name {(DiscordManager.IsReady ? "<@" + DiscordManager.CurrentUser.Id + "> " + DiscordManager.CurrentUser.Username : "Discord not connected")} / IP {declaredIP} \n" +
@@ -336,7 +336,6 @@ public abstract class ALevelBehavior
 
         LevelManager.OnCountdownStart?.Invoke();
 
-        _speedDetector?.Start();
         StartCoroutine(BeginLoopCoroutine());
     }
     /// <summary>
@@ -421,6 +420,7 @@ public abstract class ALevelBehavior
 
         _isStarting = false;
         _canUpdate = true;
+        _speedDetector?.Start();
         ParentMusicVariableChanger.SetLockStepValue(false);
 
         // RESET MAP

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -59,12 +60,21 @@ public class MarathonTests : LevelSceneTest
         // The full-marathon div's seed answer comes from the server (unreachable here: the answer is given as it arrives).
         MarathonDiv div = Menu<MarathonDiv_Full>();
         RunFrames(2);
-        typeof(MarathonDiv).GetMethod("OnMarathonSeedResponse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+        typeof(MarathonDiv).GetMethod("OnMarathonSeedResponse", BindingFlags.NonPublic | BindingFlags.Instance)
             .Invoke(div, new object[] { new BrainCloudManager.BCMarathonData() });
         Assert.True(MarathonManager.OwnMarathonSerializer.TryGetSerializedData("MarathonSeed-Beta", "1.0", out MarathonSerializedData record));
         Assert.Equal(new[] { "a", "b" }, record.LevelIDs);
 
+        // The first countdown takes seconds of real time to end: the run that follows is not taken for a speed cheat.
+        Action stall = () => System.Threading.Thread.Sleep(2500);
+        LevelManager.OnCountdownOver += stall;
         div.OnPlay();
+        Assert.True(RunUntil(() => Animate(() => _level?.LevelDataSO?.LevelUniqueID == "a" && _player.AllowInput && _player.ActiveState is PlayerAirborneState)));
+        LevelManager.OnCountdownOver -= stall;
+        System.Threading.Thread.Sleep(150);
+        RunFrames(2);
+        object detector = typeof(ALevelBehavior).GetField("_speedDetector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_level.ActiveBehavior);
+        Assert.False((bool)detector.GetType().GetField("detected", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(detector));
         float endA = RunToTheDoor("a");
         float endB = RunToTheDoor("b");
         Assert.True(RunUntil(() => Animate(() => PauseManager.Instance.VictoryIsOpen)));
