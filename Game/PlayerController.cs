@@ -113,11 +113,11 @@ public class PlayerController : ACharacterController, ISoundList, IPreventChildS
     public bool AllowMovement
     {
         get => AllowInput && Time.unscaledTime - _allowMovement > 0; 
-        set => _allowMovement = (value ? -1 : 0);
+        set => _allowMovement = (value ? -1 : float.MaxValue);
     }
     public void LockMovement(float delay = -1)
     {
-        _allowMovement = (delay == -1) ? 1 : Time.unscaledTime + delay;
+        _allowMovement = (delay == -1) ? float.MaxValue : Time.unscaledTime + delay;
     }    
     public void UnlockMovement()
     {

@@ -102,6 +102,22 @@ public class PlayerTests : LevelSceneTest
         Assert.Equal(zones[0].GravityModifier, _player.PlayerData._gravityModifier);
     }
 
+    // Held by a scripted sequence, as the story and the tutorial hold the player, it does not walk.
+    [Fact]
+    public void PlayerHeldByAScriptedSequence_DoesNotWalk()
+    {
+        LaunchLevel();
+        _floor = Box<BoxCollider>("Floor", new Vector3(0f, -1f, 0f), new Vector3(200f, 1f, 200f));
+        _player.GroundCheck.GroundMask = LayerMask.GetMask("Default");
+        Assert.True(Play(() => _player.ActiveState is PlayerGroundedState));
+        _player.AllowMovement = false;
+        Vector3 held = _player.transform.position;
+        _input.SetAxis("Move Y", 1f);
+        Play(() => false, 30);
+        _input.SetAxis("Move Y", 0f);
+        Assert.Equal(held.z, _player.transform.position.z, 2);
+    }
+
     // Falling past the lockout that leaving the ground starts, the player holding Jump beside a wall rides it.
     [Fact]
     public void PlayerHoldingJumpBesideAWall_RidesItOnceTheLockoutIsOver()
