@@ -1,5 +1,5 @@
 /*
- * Measures the UTC ticks elapsed between Update calls and hands that delta to every registered
+ * Measures the whole milliseconds elapsed between Update calls and hands that delta to every registered
  * timer, so timers advance by the real time that has passed rather than by a fixed step per frame.
  */
 using System;
@@ -20,10 +20,10 @@ namespace GameSparks.Platforms{
 
 		public void Update()
 		{
-			long timeSinceLastUpdate = DateTime.UtcNow.Ticks - timeOfLastUpdate;
+			long timeSinceLastUpdate = (DateTime.UtcNow.Ticks - timeOfLastUpdate) / TimeSpan.TicksPerMillisecond;
 			// Advancing by the measured delta leaves no gap between one update's measured span and
 			// the next.
-			timeOfLastUpdate += timeSinceLastUpdate;
+			timeOfLastUpdate += timeSinceLastUpdate * TimeSpan.TicksPerMillisecond;
 			foreach (IControlledTimer timer in timers.ToArray()) 
 			{
 				timer.Update(timeSinceLastUpdate);

@@ -1,5 +1,5 @@
 /*
- * Adds up the tick deltas pushed by a TimerController and runs the callback whenever the total
+ * Adds up the millisecond deltas pushed by a TimerController and runs the callback whenever the total
  * passes the interval, carrying the remainder forward; SetController registers the timer and Stop
  * unregisters it.
  */
