@@ -839,8 +839,8 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
     }
     
     public static void RemoveAllReplays() {
-        if (DirectoryExistsOverride(SavePath + ReplaySaveFolderPath)) {
-            Directory.Delete(SavePath + ReplaySaveFolderPath, true);
+        if (DirectoryExistsOverride(ReplaySaveRoot + ReplaySaveFolderPath)) {
+            Directory.Delete(ReplaySaveRoot + ReplaySaveFolderPath, true);
         }
 
         Levelpack levelPack = GameManager.Instance.LevelPack;

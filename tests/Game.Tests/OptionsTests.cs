@@ -130,4 +130,19 @@ public class OptionsTests : GameTest
         panel.ApplyModification();
         Assert.Equal("Jean-Luc the 2nd", OptionManager.GameDataLoaded.DisplayedPlayerName);
     }
+
+    // The menu's button that clears the replays deletes the runs saved before.
+    [Fact]
+    public void ClearReplaysInTheMenu_DeletesTheSavedRuns()
+    {
+        OpenOptionsMenu(out _);
+        OptionPanel panel = new GameObject("Data Options").AddComponent<OptionPanel>();
+        new ReplayData("a").SaveLastReplay();
+        string folder = SaveLoadManager.ReplaySaveRoot + SaveLoadManager.ReplaySaveFolderPath;
+        Assert.Single(System.IO.Directory.GetFiles(folder));
+        Button clear = new GameObject("Clear Replays").AddComponent<Button>();
+        clear.onClick.AddListener(panel.ClearAllReplayData); // as the menu's scene wires it
+        clear.onClick.Invoke();
+        Assert.False(System.IO.Directory.Exists(folder));
+    }
 }
