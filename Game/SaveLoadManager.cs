@@ -976,7 +976,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
         try {
             using (MemoryStream memory = new MemoryStream(webRequest.downloadHandler.data)) {
-                var objectUnzipped = UnZipStream<T>(memory);
+                var objectUnzipped = UnZipStream<T>(memory, new BinaryFormatter { Binder = new SaveDataBinder() });
                 
                 callback.Invoke(objectUnzipped);
                 yield break;
@@ -1012,7 +1012,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
     }
     
 
-    private static T UnZipStream<T>(Stream zipStream) where T : class
+    private static T UnZipStream<T>(Stream zipStream, BinaryFormatter formatter = null) where T : class
     {
         if (zipStream.Length == 0)
         {
@@ -1033,7 +1033,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
                 try
                 {
-                    return _binFormat.Deserialize(ms) as T;
+                    return (formatter ?? _binFormat).Deserialize(ms) as T;
                 }
                 catch (Exception ex)
                 {

@@ -46,6 +46,7 @@ public abstract class GameTest : IDisposable
         GameManager.OnStarCountChange = null;
         GameManager.OnWorldUnlocked = null;
         LevelManager.OnLevelEnd = null;
+        LanguageManager.OnLanguageChanged = null;
     }
 
     // A level asset with its ID, scene and star times.
