@@ -100,6 +100,8 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
               || type.Assembly == typeof(SaveLoadManager).Assembly || type.Assembly == typeof(Vector3).Assembly);
     }
 
+    private static BinaryFormatter _downloadFormat = new BinaryFormatter { Binder = new SaveDataBinder() };
+
     /// <typeparam name="T">Type of object you want to convert to ByteArray</typeparam>
     public static byte[] ConvertToByteArray<T>(T obj)
     {
@@ -952,7 +954,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
         {
             using (MemoryStream memory = new MemoryStream(downloadFile.downloadHandler.data))
             {
-                callback.Invoke((T)new BinaryFormatter { Binder = new SaveDataBinder() }.Deserialize(memory));
+                callback.Invoke((T)_downloadFormat.Deserialize(memory));
                 yield break;
             }
 
@@ -976,7 +978,7 @@ public class SaveLoadManager : GenericSingleton<SaveLoadManager>
 
         try {
             using (MemoryStream memory = new MemoryStream(webRequest.downloadHandler.data)) {
-                var objectUnzipped = UnZipStream<T>(memory, new BinaryFormatter { Binder = new SaveDataBinder() });
+                var objectUnzipped = UnZipStream<T>(memory, _downloadFormat);
                 
                 callback.Invoke(objectUnzipped);
                 yield break;
